@@ -1,0 +1,105 @@
+using System;
+using System.Collections;
+
+namespace axTrans.Core
+{
+	/// <summary>
+	/// Single data item of the input document, split into parts.
+	/// </summary>
+	public class axIDFItem
+	{
+		private int m_nProcSeq;
+		private ArrayList m_arrData = new ArrayList();
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		public axIDFItem(String strData, int nProcSeq, int nPart)
+		{
+			// The data lands at index nPart, with nulls before it.
+			for(int i=0; i<nPart; i++)
+				m_arrData.Add(null);
+			m_arrData.Add(strData);
+			m_nProcSeq = nProcSeq;
+		}
+
+		/// <summary>
+		/// Empty constructor.
+		/// </summary>
+		protected axIDFItem()
+		{
+		}
+
+		/// <summary>
+		/// Put data into the given part.
+		/// </summary>
+		public void AddPart(String strData, int nPart)
+		{
+			if(m_arrData.Count <= nPart)
+			{
+				for(int i=m_arrData.Count; i<nPart; i++)
+					m_arrData.Add(null);
+				m_arrData.Add(strData);
+			}
+			else
+				m_arrData[nPart] = strData;
+		}
+
+		/// <summary>
+		/// Indicates if the given part already holds data.
+		/// </summary>
+		public bool IsPartTaken(int nProcSeq, int nPart)
+		{
+			// An item holding a single entry always counts as taken, so the next Add starts a new
+			// item.
+			if(m_arrData.Count == 1)
+				return true;
+			else if(m_arrData.Count <= nPart)
+				return false;
+			else if(m_arrData[nPart] == null)
+				return false;
+			else
+				return true;
+		}
+
+		/// <summary>
+		/// Returns the data with parts joined by the sub element separator.
+		/// </summary>
+		public String GetData(String strSubElementSep)
+		{
+			// A null separator defaults to ':'. Only the first character is ever used.
+			if(strSubElementSep == null)
+				strSubElementSep = ":";
+
+			string strData = "";
+			// Index 0 is skipped for multi-part items and each part is prefixed with the
+			// separator. For example, [null,"A",null,"B"] gives ":A::B".
+			if(m_arrData.Count > 1)
+			{
+				for(int i=1; i<m_arrData.Count; i++)
+					if(m_arrData[i] == null)
+						strData += strSubElementSep[0];
+					else
+						strData += strSubElementSep[0] + m_arrData[i].ToString();
+			}
+			else
+				return m_arrData[0] != null ? m_arrData[0].ToString() : null;
+
+			return strData;
+		}
+
+		/// <summary>
+		/// Process sequence number.
+		/// </summary>
+		public int ProcSeq
+		{
+			get { return m_nProcSeq; }
+			set { m_nProcSeq = value; }
+		}
+
+		public override String ToString()
+		{
+			return GetData(":");
+		}
+	}
+}

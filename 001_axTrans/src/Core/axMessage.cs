@@ -1,0 +1,22 @@
+namespace axTrans.Core
+{
+	/// <summary> This is a class for handling the document being transformed.</summary>
+	public class axMessage
+	{
+		/// <summary> Constructor</summary>
+		public axMessage()
+		{
+		}
+	}
+	
+	/// <summary>
+	/// Incoming document being transformed.
+	/// </summary>
+	public class axInMessage : axMessage
+	{
+		/// <summary> Constructor</summary>
+		public axInMessage()
+		{
+		}
+	}
+}

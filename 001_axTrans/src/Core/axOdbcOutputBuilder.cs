@@ -1,0 +1,32 @@
+using axTrans.Exceptions;
+using axTrans.Map;
+using axTrans.Util;
+
+namespace axTrans.Core
+{
+	/// <summary>
+	/// Output builder for ODBC targets. Create returns null and Open and Close do nothing.
+	/// </summary>
+	public class axOdbcOutputBuilder:axOutputBuilder
+	{
+
+		public axOdbcOutputBuilder(axInputParams prInput,axMap prMap):base(prInput,prMap)
+		{
+		}
+
+		override public axWriter Create(axMapRoot mapRoot)
+		{
+			return null;
+		}
+
+		override public void Open(axMapRoot mapRoot)
+		{
+
+		}
+
+		override public void Close()
+		{
+			
+		}
+	}
+}

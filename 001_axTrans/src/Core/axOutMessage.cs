@@ -1,0 +1,17 @@
+using axTrans.Map;
+using axTrans.Exceptions;
+using axTrans.Util;
+using axTrans;
+
+namespace axTrans.Core
+{
+	/// <summary>
+	/// An outgoing message. It adds nothing to axMessage.
+	/// </summary>
+	public class axOutMessage:axMessage
+	{
+		public axOutMessage()
+		{
+		}
+	}
+}

@@ -1,0 +1,1328 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using axTrans.Plugin;
+using axTrans.Core;
+using axTrans.Exceptions;
+using axTrans.PluginBase;
+
+namespace axTrans.Map
+{
+	/// <summary>
+	/// Segment map type. 
+	/// </summary>
+	public class axMapSegment : axMapLoop
+	{
+		#region Construction/Destruction
+
+		public axMapSegment()
+		{
+			m_enItemType = axItemType.Segment;
+			m_txtSearch = new axTextSearchable();
+		}
+
+		/// <summary>
+		/// Copy constructor
+		/// </summary>
+		/// <param name="right">Input</param>
+		/// <param name="bKeepId">True if mapping key should be kept</param>
+		public axMapSegment(axMapSegment right, bool bKeepId):
+			base((axMapLoop)right, bKeepId)
+		{
+			m_txtSearch = new axTextSearchable(right.m_txtSearch);
+		}
+
+		public axMapSegment(SerializationInfo info, StreamingContext context):
+			base(info, context)
+		{
+			m_txtSearch = new axTextSearchable(info, context);
+			// Bumped after the base fields and the search fields are read, mirroring GetObjectData
+			// below. Moving it before the reads would shift every key of the objects read after
+			// it.
+			axMapFile.IncObjCount();	//keep synch. with mapobject inc.
+		}
+
+		#endregion Construction/Destruction
+
+		#region Properties
+
+		[Browsable(false)]
+		public string InternStartTag
+		{
+			get		{return m_txtSearch.StartTag;}
+			set		{m_txtSearch.StartTag = value;}
+		}
+
+		[Browsable(false)]
+		public string InternEndTag1
+		{
+			get		{return m_txtSearch.EndTag1;}
+			set		{m_txtSearch.EndTag1 = value;}
+		}
+
+		[Browsable(false)]
+		public string InternEndTag2
+		{
+			get		{return m_txtSearch.EndTag2;}
+			set		{m_txtSearch.EndTag2 = value;}
+		}
+
+		/// <summary>
+		/// The setter stores the value through ToCodes and the getter returns it through ToChar;
+		/// the Intern properties expose the stored form unchanged.
+		/// </summary>
+		[Description("Describes exact location of data, can be segment name or start tag text"), Category("Processing")]
+		public string StartTag
+		{
+			get		{return ToChar(m_txtSearch.StartTag);}
+			set		{m_txtSearch.StartTag = ToCodes(value);}
+		}
+
+		[Description("Describes exact end of data, can be segment terminator or end tag text"), Category("Processing")]
+		public string EndTag1
+		{
+			get		{return ToChar(m_txtSearch.EndTag1);}
+			set		{m_txtSearch.EndTag1 = ToCodes(value);}
+		}
+		
+		[Description("Describes exact end of data if EndTag1 is not enough and data can end with any one of two tags"), Category("Processing")]
+		public string EndTag2
+		{
+			get		{return ToChar(m_txtSearch.EndTag2);}
+			set		{m_txtSearch.EndTag2 = ToCodes(value);}
+		}
+
+		[Description("True if it is fixed length segment"), Category("Processing")]
+		public bool FixedLength
+		{
+			get		{return m_txtSearch.IsFixedLen;}
+			set		{m_txtSearch.IsFixedLen = value;}
+		}
+
+		[Description("Should be set if it is fixed length segment"), Category("Processing")]
+		public int Length
+		{
+			get		{return m_txtSearch.FixenLen;}
+			set		{m_txtSearch.FixenLen = value;}
+		}
+
+		[Description("Should be set if it is fixed length segment. Indicates where to add padding characters"), Category("Processing")]
+		public axPadType PadType
+		{
+			get		{return m_txtSearch.PadType;}
+			set		{m_txtSearch.PadType = value;}
+		}
+
+		[Description("Should be set if it is fixed length segment"), Category("Processing")]
+		public string PadCharacter
+		{
+			get		{return m_txtSearch.PadChar;}
+			set		{m_txtSearch.PadChar = value;}
+		}
+
+		#endregion Properties
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData (info, context);
+			m_txtSearch.GetObjectData (info, context);
+			// Must stay after both writes so the loading constructor, which increments at the same
+			// point, sees the same count.
+			axMapFile.IncObjCount();	//keep synch. with mapobject inc.
+
+		}
+
+		public override string ToString()
+		{
+			return base.ToString ();
+		}
+
+
+	} //class axMapSegment : axMapLoop
+
+
+	/// <summary>
+	/// StoredProcedure map type. 
+	/// </summary>
+	public class axMapStorProc : axMapLoop
+	{
+		#region Construction/Destruction
+
+		public axMapStorProc()
+		{
+			m_enItemType = axItemType.StoredProcedure;
+		}
+
+		/// <summary>
+		/// Copy constructor
+		/// </summary>
+		/// <param name="right">Input</param>
+		/// <param name="bKeepId">True if mapping key should be kept</param>
+		public axMapStorProc(axMapStorProc right, bool bKeepId):
+			base((axMapLoop)right, bKeepId)
+		{
+			m_enItemType = axItemType.Table;
+		}
+
+		protected axMapStorProc(SerializationInfo info, StreamingContext context):
+			base(info, context)
+		{
+		}
+		#endregion Construction/Destruction
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData (info, context);
+
+		}
+
+		public void Add(axMapParameter obj)
+		{
+			m_arrItems.Add(obj);			
+		}
+
+		#region Clone
+
+		public object Clone()
+		{
+			axMapStorProc tmp = new axMapStorProc();
+			return tmp;
+		}
+
+		#endregion
+
+		public override string ToString()
+		{
+			return base.ToString ();
+		}
+
+
+	} //class axMapStorProc : axMapLoop
+
+
+	/// <summary>
+	/// Mapping key for two map objects
+	/// </summary>
+	public class axMapMapping
+	{
+		#region Private members
+
+		protected axMapObject	m_mapObj;
+		protected int			m_nId = 0;
+		protected int			m_nPartFrom = 0;
+		protected int			m_nPartTo = 0;
+
+		#endregion Private members
+
+		#region Concstruction/Destruction
+
+		public axMapMapping()
+		{
+		}
+
+		public axMapMapping(int nId, int nPartFrom, int nPartTo)
+		{
+			m_nId = nId;
+			m_nPartFrom = nPartFrom;
+			m_nPartTo = nPartTo;
+		}
+
+		/// <summary>
+		/// Copies the reference to the map object, so both mappings point at the same instance.
+		/// </summary>
+		public axMapMapping(axMapMapping right)
+		{
+			m_nId = right.m_nId;
+			m_nPartFrom = right.m_nPartFrom;
+			m_nPartTo = right.m_nPartTo;
+			m_mapObj = right.m_mapObj;
+		}
+		#endregion Concstruction/Destruction
+
+		#region Properties
+
+		public int Id
+		{
+			get		{return m_nId;}
+			set		{m_nId = value;}
+		}
+
+		public axMapObject MapObject
+		{
+			get		{return m_mapObj;}
+			set		{m_mapObj = value;}
+		}
+
+		public int PartFrom
+		{
+			get		{return m_nPartFrom;}
+			set		{m_nPartFrom = value;}
+		}
+
+		public int PartTo
+		{
+			get		{return m_nPartTo;}
+			set		{m_nPartTo = value;}
+		}
+
+
+		#endregion Properties
+
+
+
+	} //class axMapMapping 
+
+
+	[Serializable]
+	abstract public class axMapRoot : axMapObject, IEnumerable
+	{
+		#region Private members
+		protected axRootType		m_enRootType = axRootType.Input;
+		protected axSourceType		m_enSourceType = axSourceType.File;
+		protected axTransType		m_enTransType = axTransType.Txt;
+
+		protected string			m_strDataPath;
+		protected string			m_strIniFile;
+
+		#endregion Private members
+
+		#region Construction/Destruction
+
+		public axMapRoot(axSourceType enSourceType, axTransType enTransType)
+		{
+			m_enTransType = enTransType;
+			m_enSourceType = enSourceType;
+		}
+
+		/// <summary>
+		/// Copy constructor
+		/// </summary>
+		/// <param name="right">Input</param>
+		/// <param name="bKeepId">True if mapping key should be kept</param>
+		public axMapRoot(axMapRoot right, bool bKeepId)
+			:base(right, bKeepId)
+		{
+			m_enRootType = right.m_enRootType;
+			m_enSourceType = right.m_enSourceType;
+			m_enTransType = right.m_enTransType;
+			m_strDataPath = right.m_strDataPath;
+			m_strIniFile = right.m_strIniFile;
+		}
+
+		protected axMapRoot(SerializationInfo info, StreamingContext context):
+			base(info, context)
+		{
+			axMapFile.IncObjCount();
+			// Each value's key ends with the shared object counter, so this increment and every
+			// read must run in the same order as the matching writes in GetObjectData; a shifted
+			// count makes every later key miss.
+			m_enTransType = (axTransType)info.GetInt32("m_nTransType" +	axMapFile.GetObjCount());
+			m_enSourceType = (axSourceType)info.GetInt32("m_nSourceType" + axMapFile.GetObjCount());
+			m_enRootType = (axRootType)info.GetInt32("m_nRootType" +axMapFile.GetObjCount());
+			m_strDataPath = info.GetString("m_strDataPath" + axMapFile.GetObjCount());
+			m_strIniFile = info.GetString("m_strIniFile" +axMapFile.GetObjCount());
+		}
+
+
+
+		#endregion Construction/Destruction
+
+		#region Properties
+
+		[Browsable(false)]
+		public axTransType TransType
+		{
+			get		{return m_enTransType;}
+		}
+
+		[Description("Map tree type"), Category("Processing"), ReadOnly(true)]
+		public axRootType RootType
+		{
+			get		{return m_enRootType;}
+			set		{m_enRootType = value;}
+		}
+
+		[Description("Type of translation to be performed on the message"), Category("Processing"), ReadOnly(false)]
+		public axTransType TranslationType
+		{
+			get		{return m_enTransType;}
+			set		{m_enTransType = value;}
+		}
+
+		[Description("Data source type"), Category("Processing"), ReadOnly(true)]
+		public axSourceType SourceType
+		{
+			get		{return m_enSourceType;}
+			set		{m_enSourceType = value;}
+		}
+
+		[Description("Data source or destination as file path, database connection, bradato."), Category("Processing")]
+		public string DataPath
+		{
+			get		{return m_strDataPath;}
+			set		{m_strDataPath = value;}
+		}
+
+		[Description("INI file, used to generate sequences, pass parameters, bradato."), Category("Processing")]
+		public string IniFile
+		{
+			get		{return m_strIniFile;}
+			set		{m_strIniFile = value;}
+		}
+
+		#endregion Properties
+
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData (info, context);
+			// The counter is bumped once here and once in the constructor that reads it back, so
+			// all five keys of this object share one suffix. For example, a count of 7 gives
+			// "m_nTransType7".
+			axMapFile.IncObjCount();
+			info.AddValue("m_nTransType" + axMapFile.GetObjCount(), (int)m_enTransType);
+			info.AddValue("m_nSourceType" + axMapFile.GetObjCount(), (int)m_enSourceType);
+			info.AddValue("m_nRootType" + axMapFile.GetObjCount(), (int)m_enRootType);
+			info.AddValue("m_strDataPath" +axMapFile.GetObjCount(), m_strDataPath);
+			info.AddValue("m_strIniFile" + axMapFile.GetObjCount(), m_strIniFile);
+		}
+
+
+		#region IEnumerable interface implementation
+
+		public IEnumerator GetEnumerator()
+		{
+			return new axMapEnumerator(this);
+		}
+
+
+		#endregion IEnumerable interface implementation
+
+		#region Translator and builder factories
+
+		/// <summary>
+		/// X12 and EDIFACT share one translator. Any other value throws.
+		/// </summary>
+		internal axTranslator CreateTranslator(axPluginEngine plEngine)
+		{
+			switch (m_enTransType)
+			{
+				case axTransType.Txt:
+					return new axTxtTranslator(this, plEngine);
+				case axTransType.X12:
+				case axTransType.Edifact:
+					return new axEDITranslator(this, plEngine);
+				case axTransType.Xml:
+					return new axXMLTranslator(this, plEngine);
+				default:
+					throw new axException("Translator type not set");
+			}
+		}
+
+		/// <summary>
+		/// Only File and Odbc sources get a builder; every other value throws.
+		/// </summary>
+		internal axInputBuilder CreateInputBuilder(axInputParams prInput, axMap prMap)
+		{
+			switch (m_enSourceType)
+			{
+				case axSourceType.File:
+					return new axFileInputBuilder(prInput, prMap);
+				case axSourceType.Odbc:
+					return new axOdbcInputBuilder(prInput, prMap);
+				case axSourceType.Queue:
+				default:
+					throw new axException("Input type not set");
+			}
+		}
+
+		internal axOutputBuilder CreateOutputBuilder(axInputParams prInput, axMap prMap)
+		{
+			switch (m_enSourceType)
+			{
+				case axSourceType.File:
+					return new axFileOutputBuilder(prInput, prMap);
+				case axSourceType.Odbc:
+					return new axOdbcOutputBuilder(prInput, prMap);
+				case axSourceType.Queue:
+				default:
+					throw new axException("Output type not set");
+			}
+		}
+
+		#endregion Translator and builder factories
+
+		#region Class axMapEnumerator
+
+		public class axMapEnumerator : IEnumerator
+		{
+			#region Private members
+			private axMapRoot			m_mapRoot;
+			private ArrayList			m_arrMapObjects = new ArrayList();
+			private bool				m_bBacked = false;
+			private bool				m_bStepIn = false;
+			private int					m_nCurrId = -1;
+			private int					m_nMarkedId = 0;
+			private	bool				m_bComplete = false;
+			private bool				m_bTagged = false;
+			private	axLoopingStyle		m_enLoopingStyle = axLoopingStyle.enDataTerminated; //default
+			private int					m_nBookmarkId = -1;
+			private bool				m_bBookmarkedBacked;
+			private bool				m_bBookmarkedStepIn;
+			private int					m_nBookmarkedMarkedId;
+			private bool				m_bCachedBookmark;
+
+
+			#region Class axMapEnumeratorObj
+
+			/// <summary>
+			/// One flattened tree entry, holding its depth, whether it is a loop, and the data
+			/// location last assigned while positioned on it.
+			/// </summary>
+			private class axMapEnumeratorObj
+			{
+				public axMapObject		m_mapObj;
+				public int				m_nLoopId;
+				public bool				m_bLoop;
+				public axDataLocation	m_datLocation;
+
+				public axMapEnumeratorObj(axMapObject mapObj, int nLoopId, bool bLoop)
+				{
+					m_mapObj	= mapObj;
+					m_nLoopId	= nLoopId;
+					m_bLoop		= bLoop;
+				}
+			} //class axMapEnumeratorObj
+
+			#endregion Class axMapEnumeratorObj
+
+			#endregion Private members
+
+			#region Construction/Destruction
+
+			/// <summary>
+			/// Flattens the tree into one pre-order list where each entry records its nesting
+			/// depth. Top-level loops get depth 0, their children depth 1, and so on. For root [L1
+			/// [S1, L2 [S2]]] the list is L1:0, S1:1, L2:1, S2:2. Each top-level item is cast to
+			/// axMapLoop, so it must be a loop.
+			/// </summary>
+			public axMapEnumerator(axMapRoot root)
+			{
+				m_mapRoot = root;
+				int nLoopId = 0;
+
+				for (int i = 0; i < m_mapRoot.ItemsCount; i++)
+				{
+					axMapLoop currLoop = (axMapLoop)m_mapRoot[i];
+					m_arrMapObjects.Add(new axMapEnumeratorObj(currLoop, nLoopId, true));
+					AddLoop(currLoop, nLoopId);
+				}
+			}
+
+			/// <summary>
+			/// nLoopId is passed by value, so the increment affects only this level and its
+			/// children, never the caller's siblings.
+			/// </summary>
+			protected void AddLoop(axMapLoop currLoop, int nLoopId)
+			{
+				nLoopId++;
+				
+				foreach (axMapObject obj in currLoop)
+					if (obj is axMapLoop)
+					{
+						m_arrMapObjects.Add(new axMapEnumeratorObj(obj, nLoopId, true));
+						AddLoop((axMapLoop)obj, nLoopId);
+					}
+					else
+						m_arrMapObjects.Add(new axMapEnumeratorObj(obj, nLoopId, false));
+			}
+
+			#endregion Construction/Destruction
+
+			#region MoveNext,MovePrev,Reset
+
+			public void Reset()
+			{
+				m_nCurrId = -1;
+			}
+
+			public bool MoveNext()
+			{
+				m_nCurrId++;
+				if (m_nCurrId < m_arrMapObjects.Count)
+					return true;
+				else
+					return false;
+			}
+
+			public bool MovePrev()
+			{
+				m_nCurrId--;
+				if (m_nCurrId >= 0)
+					return true;
+				else
+					return false;
+
+			}
+
+
+			#endregion MoveNext, MovePrev, Reset
+
+
+			#region MoveCycle and associated functions
+
+			/// <summary>
+			/// Walks forward from mapObj through the following entries. It returns true as soon as
+			/// idfTable holds any of them, and stops once it reaches an entry at or above the depth
+			/// of the current position, i.e. when mapObj's subtree is left.
+			/// </summary>
+			public bool DeepSearch(axIDFTable idfTable, axMapObject mapObj)
+			{
+				int nMarkedLoopId = GetLoopId(m_nCurrId);
+				bool bSearching = false;
+				
+				//the first loop in the first level of tree i.e. lowest one in input file struct.
+				if (idfTable.FirstLoop == null && mapObj is axMapLoop)
+					idfTable.FirstLoop = mapObj;
+
+				foreach (axMapEnumeratorObj mapEnum in m_arrMapObjects)
+				{
+					if (mapEnum.m_mapObj.Id == mapObj.Id)
+						bSearching = true;
+
+					if (bSearching)
+					{
+						bool bLoop = mapEnum.m_mapObj is axMapLoop;
+						if (idfTable.GetItem(mapEnum.m_mapObj, bLoop) != null)
+							return true;
+	
+						if (mapEnum.m_mapObj.Id != mapObj.Id)
+						{
+							if (mapEnum.m_nLoopId <= nMarkedLoopId)
+								break;
+						}
+					}
+				}
+				return false;
+			}
+
+
+			/// <summary>
+			/// Advances one step in the parse walk. With data, it enters the first child if one
+			/// exists, else moves to the next sibling. Without data, it either marks the level as
+			/// backed or leaves it, depending on LoopingStyle. It returns false only for an empty
+			/// tree, or when a forced exit at depth 0 ends a data-terminated walk.
+			/// </summary>
+			public bool MoveCycle(bool bHasData, bool bForcedOut)
+			{
+				const bool NEXT = false;
+				if (m_arrMapObjects.Count == 0)
+					return NEXT;
+				else
+				if (m_nCurrId == -1)
+				{
+					m_nCurrId = 0;
+					return true;
+				}
+
+				m_bComplete = false;
+				// Captures whether the previous step backed out or stepped in before both flags
+				// are cleared, since the branches below set them again.
+				bool bBackedStepIn = m_bBacked || m_bStepIn; //the same
+				m_bBacked = false;
+				m_bStepIn = false;
+				int nCurrLoopId = GetLoopId(m_nCurrId);
+
+				if (bForcedOut)
+				{
+					if (nCurrLoopId == 0 && m_enLoopingStyle == axLoopingStyle.enDataTerminated)
+						return NEXT;
+					JumpOut(nCurrLoopId);
+				}
+				else
+				if (bHasData && StepIn(nCurrLoopId))
+					m_nMarkedId = m_nCurrId;
+				else
+				if (bHasData)
+				{
+					m_nMarkedId = m_nCurrId;
+					Loop(nCurrLoopId);
+				}
+				else
+				{
+					// No data on the very entry that was last marked, and no back-out or step-in
+					// just before, means the loop produced nothing this round.
+					if (m_nCurrId == m_nMarkedId && !bBackedStepIn)
+					{
+						if (m_enLoopingStyle == axLoopingStyle.enDataTerminated)
+							m_bBacked = true;
+						else
+						{
+							JumpOut(nCurrLoopId);
+							return true;
+						}
+					}
+	
+					Loop(nCurrLoopId);
+				}
+				return true;
+			}
+
+
+			/// <summary>
+			/// Moves to the next sibling at the same depth. If none remains, a data-search walk
+			/// leaves the level. Otherwise the position rewinds to the first entry of this level so
+			/// the loop can repeat.
+			/// </summary>
+			private void Loop(int nCurrLoopId)
+			{
+				if (!ForwardTrace(nCurrLoopId))
+				{
+					if (m_enLoopingStyle == axLoopingStyle.enDataSearch)
+						JumpOut(nCurrLoopId);
+					else
+					{
+						while (m_nCurrId > 0)
+						{
+							int nPrevId = m_nCurrId - 1;
+							// Stops on the first entry of the level: the one whose predecessor is
+							// shallower, i.e. its parent.
+							if (nCurrLoopId > GetLoopId(nPrevId))
+								return;
+							m_nCurrId--;
+						}
+					}
+				}
+			}
+
+			/// <summary>
+			/// Rewinds to the nearest shallower entry, the parent loop, and marks it. At depth 0
+			/// there is no parent, so the walk is flagged complete and stops at entry 0.
+			/// </summary>
+			private void JumpOut(int nCurrLoopId)
+			{
+				if (nCurrLoopId == 0)
+					m_bComplete = true;
+				m_bBacked = true;
+				while (m_nCurrId > 0)
+				{
+					if (nCurrLoopId > GetLoopId(m_nCurrId))
+						break;
+					m_nCurrId--;
+				}
+				m_nMarkedId = m_nCurrId;
+			}
+
+			/// <summary>
+			/// Succeeds only when the next entry is exactly one level deeper, i.e. a first child.
+			/// The step-in flag is set even when it fails.
+			/// </summary>
+			private bool StepIn(int nCurrLoopId)
+			{
+				m_bStepIn = true;
+				const bool END = false;
+				int nNextId = m_nCurrId + 1;
+				if (nNextId < m_arrMapObjects.Count)
+				{
+					int nLoopId = GetLoopId(nNextId);
+					if (nLoopId == nCurrLoopId + 1)
+					{
+						m_nCurrId = nNextId;
+						m_nMarkedId = nNextId;
+						return true;
+					}
+				}
+				return END;
+			}
+
+
+			#endregion MoveCycle and associated functions
+
+			#region Properties
+
+			public bool Complete
+			{
+				get		{return m_bComplete;}
+			}
+
+			public bool Backed
+			{
+				get		{return m_bBacked;}
+				set		{m_bBacked = value;}
+			}
+
+			public bool Tagged
+			{
+				get		{return m_bTagged;}
+				set		{m_bTagged = value;}
+			}
+
+			#endregion Properties
+
+			#region  ForwardTrace and BackTrace
+
+			/// <summary>
+			/// Searches forward for the next entry at the same depth. It stops at the first
+			/// shallower one, because that means the parent's subtree has ended.
+			/// </summary>
+			private bool ForwardTrace(int nLoopId)
+			{
+				const bool END = false;
+				for (int i = m_nCurrId + 1; i < m_arrMapObjects.Count; i++)
+				{
+					int currLoopId = GetLoopId(i);
+					if (nLoopId == currLoopId)
+					{
+						m_nCurrId = i;
+						return true;
+					}
+					else 
+					if (nLoopId > currLoopId)
+						return END;
+				}
+				return END;
+			}
+
+			/// <summary>
+			/// Unlike JumpOut, this may rewind to -1 when no shallower entry exists, leaving
+			/// Current null.
+			/// </summary>
+			protected void BackTrace(int nLoopId)
+			{
+				m_bBacked = true;
+				while (m_nCurrId > -1)
+				{
+					if (nLoopId > GetLoopId(m_nCurrId))
+						return;
+					m_nCurrId--;
+				}
+			}
+
+			#endregion  ForwardTrace and BackTrace
+
+			#region JumpOut,IsLoop,GetLoopId
+
+			/// <summary>
+			/// Set current position so that next move will step out of current nested levels
+			/// </summary>
+			public void JumpOut()
+			{
+				axMapObject currObj = (axMapObject)Current;
+				if (currObj != null)
+				{
+					for (int nId = 0; nId < m_arrMapObjects.Count; nId++)
+					{
+						axMapEnumeratorObj currEnumObj = (axMapEnumeratorObj)m_arrMapObjects[nId];
+						if (currEnumObj.m_mapObj.Id == currObj.Id)
+							BackTrace(GetLoopId(nId));
+					}
+				}
+			}
+
+			public bool IsLoop(int nId)
+			{
+				if (nId >= 0 && nId < m_arrMapObjects.Count)
+				{
+					axMapEnumeratorObj obj = (axMapEnumeratorObj)m_arrMapObjects[nId];
+					return obj.m_bLoop;
+				}
+				else
+					return false;
+			}
+
+			/// <summary>
+			/// Out-of-range positions, including -1 before the first move, count as depth 0.
+			/// </summary>
+			protected int GetLoopId(int nId)
+			{
+				if (nId >= 0 && nId < m_arrMapObjects.Count)
+				{
+					axMapEnumeratorObj obj = (axMapEnumeratorObj)m_arrMapObjects[nId];
+					return obj.m_nLoopId;
+				}
+				else
+					return 0;
+			}
+
+
+			#endregion JumpOut,IsLoop,GetLoopId
+
+			#region SetBookmark,IsBookmark,GotoBookmark
+
+			/// <summary>
+			/// A cached bookmark also stores the walk flags and marked entry so GotoBookmark can
+			/// fully restore the state. A plain one stores only the position.
+			/// </summary>
+			public void SetBookmark(bool bCachedBookmark)
+			{
+				m_nBookmarkId = m_nCurrId;
+				if (bCachedBookmark)
+				{
+					m_bBookmarkedBacked = m_bBacked;
+					m_bBookmarkedStepIn = m_bStepIn;
+					m_nBookmarkedMarkedId = m_nMarkedId;
+				}
+				m_bCachedBookmark = bCachedBookmark;
+			}
+
+			public bool IsBookmark
+			{
+				get		{return m_nBookmarkId == m_nCurrId;}
+			}
+
+			/// <summary>
+			/// A cached bookmark is used once and then cleared. A plain one stays set and re-marks
+			/// the restored position.
+			/// </summary>
+			public void GotoBookmark()
+			{
+				m_nCurrId = m_nBookmarkId;
+
+				if (m_bCachedBookmark)
+				{
+					m_nMarkedId = m_nBookmarkedMarkedId;
+					m_bBacked = m_bBookmarkedBacked;
+					m_bStepIn = m_bBookmarkedStepIn;
+					m_nBookmarkId = -1;
+				}
+				else
+					m_nMarkedId = m_nCurrId;
+			}
+
+			public bool HasBookmark
+			{
+				get		{return m_nBookmarkId > -1;}
+			}
+
+
+			#endregion SetBookmark,IsBookmark,GotoBookmark
+
+			#region Properties
+
+			public object Current
+			{
+				get
+				{
+					if (m_nCurrId >= 0 && m_nCurrId < m_arrMapObjects.Count)
+					{
+						axMapEnumeratorObj obj = (axMapEnumeratorObj)m_arrMapObjects[m_nCurrId];
+						return obj.m_mapObj;
+					}
+					else
+						return null;
+				}
+			}
+
+			public axLoopingStyle LoopingStyle
+			{
+				get		{return m_enLoopingStyle;}
+				set		{m_enLoopingStyle = value;}
+			}
+
+			/// <summary>
+			/// The location is kept per list entry, so it stays attached to that entry across
+			/// rewinds and repeated passes.
+			/// </summary>
+			public axDataLocation DataLocation
+			{
+				get
+				{
+					if (m_nCurrId >= 0 && m_nCurrId < m_arrMapObjects.Count)
+					{
+						axMapEnumeratorObj obj = (axMapEnumeratorObj)m_arrMapObjects[m_nCurrId];
+						return obj.m_datLocation;
+					}
+					else
+						return null;
+				}
+				set
+				{
+					if (m_nCurrId >= 0 && m_nCurrId < m_arrMapObjects.Count)
+					{
+						axMapEnumeratorObj obj = (axMapEnumeratorObj)m_arrMapObjects[m_nCurrId];
+						obj.m_datLocation = value;
+					}
+				}
+			}
+
+			public int LoopId
+			{
+				get
+				{
+					// Returns -1 outside the list, while GetLoopId returns 0 for the same case.
+					if (m_nCurrId >= 0 && m_nCurrId < m_arrMapObjects.Count)
+					{
+						axMapEnumeratorObj obj = (axMapEnumeratorObj)m_arrMapObjects[m_nCurrId];
+						return obj.m_nLoopId;
+					}
+					else
+						return -1;
+				}
+			}
+
+
+
+			#endregion Properties
+
+			#region ToString
+
+			public override string ToString()
+			{
+				string strRet = "";
+
+				foreach (axMapEnumeratorObj mapEnum in m_arrMapObjects)
+					strRet += "LoopId: " + mapEnum.m_nLoopId + " Name: " + mapEnum.m_mapObj.Name + "\r\n";
+				
+				return strRet;
+			}
+
+			#endregion ToString
+
+		} //class axMapEnumerator
+		#endregion Class axMapEumerator
+
+
+
+	}//class axMapRoot
+
+
+	/// <summary>
+	/// Offsets of a parsed item. Start and End enclose the whole item, and DataStart and DataEnd
+	/// enclose its payload. All default to 0.
+	/// </summary>
+	public class axDataLocation
+	{
+
+		private int		m_nStart = 0;
+		private int		m_nDataStart = 0;
+		private int		m_nDataEnd = 0;
+		private int		m_nEnd = 0;
+
+		private int		m_nPrevBoundary = 0;
+
+		public axDataLocation(int nStart, int nEnd, int nDataStart, int nDataEnd)
+		{
+			m_nStart = nStart;
+			m_nEnd = nEnd;
+			m_nDataStart = nDataStart;
+			m_nDataEnd = nDataEnd;
+		}
+
+		public axDataLocation()
+		{
+		}
+
+		public override string ToString()
+		{
+			return string.Format("Start= {0}, End= {1}, DataStart= {2}, DataEnd= {3}",
+				m_nStart, m_nEnd, m_nDataStart, m_nDataEnd);
+		}
+
+		public int PrevBoundary
+		{
+			get		{return m_nPrevBoundary;}
+			set		{m_nPrevBoundary = value;}
+		}
+
+		public int Start
+		{
+			get		{return m_nStart;}
+			set		{m_nStart = value;}
+		}
+
+		public int DataStart
+		{
+			get		{return m_nDataStart;}
+			set		{m_nDataStart = value;}
+		}
+
+		public int DataEnd
+		{
+			get		{return m_nDataEnd;}
+			set		{m_nDataEnd = value;}
+		}
+
+		public int End
+		{
+			get		{return m_nEnd;}
+			set		{m_nEnd = value;}
+		}
+
+	} //class axDataLocation
+
+
+
+
+	[Serializable]
+	public class axMapFileMsg : axMapRoot
+	{
+		#region Private members
+
+		private bool		m_bUseBuffer = true;
+		private string		m_strSegmentSep;
+		private string		m_strElementSep;
+		private string		m_strSubElementSep;
+		private string		m_strEscapeChar;
+		private string		m_strFilter;
+		private bool		m_bAutoDetect = true;
+		private bool		m_bUseSep = false;
+
+		#endregion Private members
+
+		#region Construction/Destruction
+
+		public axMapFileMsg(axSourceType enSourceType, axTransType enTransType):
+			base(enSourceType, enTransType)
+		{
+			m_enItemType = axItemType.Message;
+		}
+
+		/// <summary>
+		/// Copy constructor
+		/// </summary>
+		/// <param name="right">Input</param>
+		/// <param name="bKeepId">True if mapping key should be kept</param>
+		public axMapFileMsg(axMapFileMsg right, bool bKeepId):
+			base(right, bKeepId)
+		{
+			m_bUseBuffer = right.m_bUseBuffer;
+			m_bAutoDetect = right.m_bAutoDetect;
+			m_bUseSep = right.m_bUseSep;
+			m_strSegmentSep = right.m_strSegmentSep;
+			m_strElementSep = right.m_strElementSep;
+			m_strSubElementSep = right.m_strSubElementSep;
+			m_strEscapeChar = right.m_strEscapeChar;
+			m_strFilter = right.m_strFilter;
+		}
+
+		public axMapFileMsg(SerializationInfo info, StreamingContext context):
+			base(info, context)
+		{
+			// Runs after the base constructor has consumed its own suffix, matching the second
+			// increment in GetObjectData.
+			axMapFile.IncObjCount();
+			m_bUseBuffer = info.GetBoolean("m_bUseBuffer" + axMapFile.GetObjCount());
+			m_bAutoDetect = info.GetBoolean("m_bAutoDetect" + axMapFile.GetObjCount());
+			m_strSegmentSep = info.GetString("m_strSegmentSep" + axMapFile.GetObjCount());
+			m_strElementSep = info.GetString("m_strElementSep" + axMapFile.GetObjCount());
+			m_strSubElementSep = info.GetString("m_strSubElementSep" + axMapFile.GetObjCount());
+			m_strEscapeChar = info.GetString("m_strEscapeChar" + axMapFile.GetObjCount());
+			m_strFilter = info.GetString("m_strFilter" + axMapFile.GetObjCount());
+
+			// Older map files carry no "m_bUseSep" entry, so it is read only for file version 102.
+			// Otherwise UseSep keeps its default of false.
+			if (axMapFile.FileVersionInt == 102)
+				m_bUseSep = info.GetBoolean("m_bUseSep" + axMapFile.GetObjCount());
+
+		}
+
+		#endregion Construction/Destruction
+
+		#region Properties
+
+
+		[BrowsableAttribute(false)]
+		public string InternEscapeCharacter
+		{
+			get		{return m_strEscapeChar;}
+			set		{m_strEscapeChar = value;}
+		}
+
+		[Browsable(false)]
+		public string InternSegmentSep
+		{
+			get		{return m_strSegmentSep;}
+			set		{m_strSegmentSep = value;}
+		}
+
+		[Browsable(false)]
+		public string InternElementSep
+		{
+			get		{return m_strElementSep;}
+			set		{m_strElementSep = value;}
+		}
+
+		[Browsable(false)]
+		public string InternSubElementSep
+		{
+			get		{return m_strSubElementSep;}
+			set		{m_strSubElementSep = value;}
+		}
+
+		[Description("Read all data from data source and cache in memory"), Category("Processing"), ReadOnly(true)]
+		public bool UseBuffer
+		{
+			get		{return m_bUseBuffer;}
+			set		{m_bUseBuffer = value;}
+		}
+
+		[Description("Segment separator"), Category("Separators")]
+		public string SegmentSep
+		{
+			get		{return ToChar(m_strSegmentSep);}
+			set		{m_strSegmentSep = ToCodes(value);}
+		}
+
+		[Description("Use separators"), Category("Separators")]
+		public bool UseSep
+		{
+			get		{return m_bUseSep;}
+			set		{m_bUseSep = value;}
+		}
+
+		[Description("Element separator"), Category("Separators")]
+		public string ElementSep
+		{
+			get		{return ToChar(m_strElementSep);}
+			set		{m_strElementSep = ToCodes(value);}
+		}
+
+		[Description("Subelement separator"), Category("Separators")]
+		public string SubElementSep
+		{
+			get		{return ToChar(m_strSubElementSep);}
+			set		{m_strSubElementSep = ToCodes(value);}
+		}
+
+		[Description("Escape Character"), Category("Separators")]
+		public string EscapeCharacter
+		{
+			get		{return ToChar(m_strEscapeChar);}
+			set		{m_strEscapeChar = ToCodes(value);}
+		}
+
+		/// <summary>
+		/// Stored through ToCodes like the separators, so InternFilter returns the coded form.
+		/// </summary>
+		[Description("List of characters to be filtered from message. Use #13#10 for carriage return and line feed"), Category("Tools")]
+		public string Filter
+		{
+			get		{return ToChar(m_strFilter);}
+			set		{m_strFilter = ToCodes(value);}
+		}
+
+		[Browsable(false)]
+		public string InternFilter
+		{
+			get		{return m_strFilter;}	
+			set		{m_strFilter = value;}
+		}
+	
+		[Description("Detect separators during processing"), Category("Tools")]
+		public bool AutoDetect
+		{
+			get		{return m_bAutoDetect;}
+			set		{m_bAutoDetect = value;}
+		}
+
+		#endregion Properties
+
+		#region GetSegmStartTag, GetSegmEndTag
+
+		/// <summary>
+		/// For XML the tag gets a leading "&lt;"; the other formats use the stored tag unchanged.
+		/// An unset translation type yields null.
+		/// </summary>
+		public string GetSegmStartTag(axMapSegment mapSegm)
+		{
+			switch (m_enTransType)
+			{
+				case axTransType.Txt:
+				case axTransType.X12:
+				case axTransType.Edifact:
+				return mapSegm.InternStartTag;
+				case axTransType.Xml:
+					return "<" + mapSegm.InternStartTag;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// X12 and EDIFACT segments end at the message segment separator rather than a per-segment
+		/// tag, and XML start tags close with "&gt;".
+		/// </summary>
+		public string GetSegmEndTag1(axMapSegment mapSegm)
+		{
+			switch (m_enTransType)
+			{
+				case axTransType.Txt:
+					return mapSegm.InternEndTag1;
+				case axTransType.X12:
+				case axTransType.Edifact:
+					return m_strSegmentSep;
+				case axTransType.Xml:
+					return ">";
+			}
+			return null;
+
+		}
+
+		/// <summary>
+		/// X12 and EDIFACT have no second terminator, so an empty string is returned instead of
+		/// null. For a tag "A", XML gives "&lt;/A&gt;" plus CR LF.
+		/// </summary>
+		public string GetSegmEndTag2(axMapSegment mapSegm)
+		{
+			switch (m_enTransType)
+			{
+				case axTransType.Txt:
+					return mapSegm.InternEndTag2;
+				case axTransType.X12:
+				case axTransType.Edifact:
+					return "";
+				case axTransType.Xml:
+					return "</" + mapSegm.InternStartTag + ">\r\n";
+			}
+			return null;
+		}
+
+
+		#endregion GetSegmStartTag, GetSegmEndTag
+
+		#region FormatElement
+
+		/// <summary>
+		/// X12 and EDIFACT put the element separator before each value. XML writes an attribute,
+		/// e.g. tag "id" and data "5" give " id='5'". Data is inserted as given, with no escaping.
+		/// </summary>
+		public string FormatElement(axMapElement mapElem, string strData)
+		{
+			switch (m_enTransType)
+			{
+				case axTransType.Txt:
+					return mapElem.InternStartTag + strData + mapElem.InternEndTag1 + mapElem.InternEndTag2;
+				case axTransType.X12:
+				case axTransType.Edifact:
+					return m_strElementSep + strData;
+				case axTransType.Xml:
+					return " " + mapElem.InternStartTag + "='" + strData + "'";
+			}
+			return null;
+		}
+
+		#endregion FormatElement
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData (info, context);
+			axMapFile.IncObjCount();
+			info.AddValue("m_bUseBuffer" + axMapFile.GetObjCount(), m_bUseBuffer);
+			info.AddValue("m_bAutoDetect" + axMapFile.GetObjCount(), m_bAutoDetect);
+			info.AddValue("m_strSegmentSep" + axMapFile.GetObjCount(), m_strSegmentSep);
+			info.AddValue("m_strElementSep" + axMapFile.GetObjCount(), m_strElementSep);
+			info.AddValue("m_strSubElementSep" + axMapFile.GetObjCount(), m_strSubElementSep);
+			info.AddValue("m_strEscapeChar" + axMapFile.GetObjCount(), m_strEscapeChar);
+			info.AddValue("m_strFilter" + axMapFile.GetObjCount(), m_strFilter);
+			// Always written, even though loading reads it back only for version 102 files.
+			info.AddValue("m_bUseSep" + axMapFile.GetObjCount(), m_bUseSep);
+
+		}
+
+		public override string ToString()
+		{
+			return base.ToString ();
+		}
+
+	} //class axMapFileMsg : axMapRoot
+}

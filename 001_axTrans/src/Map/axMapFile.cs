@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using axTrans.Exceptions;
+
+namespace axTrans.Map
+{
+	public class axMapFile
+	{
+
+		private static int		m_nObjCount		= 0;
+		private static string	m_strFileVersion= "1.04";
+		private static int		m_nFileVersion	= 100;
+		
+		public axMapFile()
+		{
+		}
+		
+		public static string CurrentVersion
+		{
+			get
+			{
+				return "1.04";
+			}
+		}
+
+		public static string FileVersion
+		{
+			get
+			{
+				return m_strFileVersion;
+			}
+			set
+			{
+				m_strFileVersion = value;
+				if (m_strFileVersion=="1.0")
+					m_nFileVersion = 100;
+				else
+					if (m_strFileVersion=="1.01")
+						m_nFileVersion = 101;
+					else
+						if (m_strFileVersion=="1.02")
+							m_nFileVersion = 102;
+						else
+							if (m_strFileVersion=="1.03")
+								m_nFileVersion = 103;
+							else
+								if (m_strFileVersion=="1.04")
+									m_nFileVersion = 104;
+			}
+		}
+
+		public static int FileVersionInt
+		{
+			get
+			{
+				return m_nFileVersion;
+			}
+		}
+		public static int IncObjCount()
+		{
+			return ++m_nObjCount;
+		}
+		public static void ResetObjCount()
+		{
+			m_nObjCount=0;
+		}
+		public static string GetObjCount()
+		{
+			return m_nObjCount.ToString();
+		}
+		public static void Save(string strFileName, axMap map)
+		{
+			Stream f = null;
+			try
+			{
+				f = File.Open(strFileName, FileMode.Create);
+				IFormatter formatter=new BinaryFormatter();	
+				formatter.Serialize(f, map);
+			}
+			catch(Exception exc)
+			{
+				throw new axMapException("Unable to save data", exc);
+			}
+			finally
+			{
+				if (f!=null) f.Close();
+			}
+		}
+
+		/// <summary>
+		/// Returns axMap 
+		/// </summary>
+		public static axMap Load(string strFileName)
+		{
+			Stream f = null;
+			axMap map= null;
+			try
+			{
+				f = File.Open(strFileName, FileMode.Open);
+				IFormatter formatter= new BinaryFormatter();
+				map = (axMap)formatter.Deserialize(f);
+			}
+			catch(Exception exc)
+			{
+				throw new axMapException("Unable to load data. Unrecognized file format", exc);
+			}
+			finally
+			{
+				if (f!=null) f.Close();
+			}
+			
+			return map;
+		}
+
+	}
+}

@@ -1,0 +1,11 @@
+namespace axTrans.Map
+{
+	/// <summary>
+	/// Left or right padding.
+	/// </summary>
+	public enum axPadType
+	{
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,669 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace axTrans.Core
+{
+	public class axFTPClient
+	{
+		public axFTPClient()	{Init();}
+		public axFTPClient(string connectString) {Init();ParseString(connectString);}
+        public bool ParseString(string connectString)
+        {
+            if (connectString.Length < 6) return false;
+            string ftp = connectString.Substring(0,6);
+            if (!ftp.StartsWith("ftp://")) return false;
+            string strCon = connectString.Substring(6);
+            // The last '/' separates the file name, so a URL ending in '/' leaves an empty file
+            // name.
+            int n = strCon.LastIndexOf("/");
+            if (n > -1)
+            {
+                m_remoteFile = strCon.Substring(n+1);
+                strCon = strCon.Substring(0,n);
+            }
+            else
+                return false;
+
+            int n1 = strCon.IndexOf("/");
+            if (n1 > -1)
+            {
+                m_remotePath = strCon.Substring(n1);
+                strCon = strCon.Substring(0,n1);
+            }
+            
+            int n2 = strCon.IndexOf("@");
+            // With no '@', n2 is -1 and the whole remaining text becomes the host, keeping the
+            // default user and password.
+            m_remoteHost = strCon.Substring(n2 + 1);
+            if (n2 > 0)
+            {
+                strCon = strCon.Substring(0,n2);                
+                int n3 = strCon.IndexOf(":");
+                if (n3 > -1)
+                {
+                    m_remotePass = strCon.Substring(n3 + 1);
+                    m_remoteUser = strCon.Substring(0,n3);
+                }
+                else
+                {
+                    m_remotePass = "";
+                    m_remoteUser = strCon;
+                }
+            }
+            return true;
+        }		
+
+		void Init()
+		{			
+			// Defaults used when the connection string has no user part: anonymous login on port
+			// 21 with no directory change.
+			m_remoteHost = "localhost";
+			m_remotePath = ".";
+			m_remoteUser = "anonymous";
+			m_remotePass = "test@ftp.example";
+			m_remotePort = 21;
+			m_remoteFile = "";
+			m_debug = false;
+			m_logined = false;
+		}
+
+		public void SetRemoteFile(string remoteFile)			{	m_remoteFile = remoteFile;	}
+		public string GetRemoteFile()	{	return m_remoteFile;	}
+		public void SetRemoteHost(string remoteHost)			{	m_remoteHost = remoteHost;	}
+		public string GetRemoteHost() {	return m_remoteHost;	}
+		public void SetRemotePort(int remotePort)				{	m_remotePort = remotePort;	}
+		public int GetRemotePort()	{	return m_remotePort;	}
+		public void SetRemotePath(string remotePath)			{	m_remotePath = remotePath;	}
+		public string GetRemotePath() {	return m_remotePath;	}
+		public void SetRemoteUser(string remoteUser)	{	m_remoteUser = remoteUser;	}
+		public void SetRemotePass(string remotePass)			{	m_remotePass = remotePass;	}
+
+		public string[] GetFileList(string mask)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}			
+			Socket cSocket = CreateDataSocket();			
+			SendCommand("NLST " + mask);			
+			// 150 or 125 means the server opened or is using the data connection for the listing.
+			if(!(m_retValue == 150 || m_retValue == 125))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}			
+			m_mes = "";			
+			while(true)
+			{
+				int bytes = cSocket.Receive(buffer, buffer.Length, 0);
+				m_mes += ASCII.GetString(buffer, 0, bytes);
+				// A receive shorter than the buffer is taken as the end of the listing.
+				if(bytes < buffer.Length)
+				{
+					break;
+				}
+			}
+			char[] seperator ={'\n'};
+			string[] mess = m_mes.Split(seperator);			
+            
+			cSocket.Close();
+			ReadReply();
+            
+			// 226 confirms the transfer finished after the data socket is closed.
+			if(m_retValue != 226)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+			return mess;
+		}
+
+		public long GetFileSize(string fileName)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}
+			SendCommand("SIZE " + fileName);
+			long size = 0;
+			if(m_retValue == 213)
+			{
+				// The size is the text after the 3-digit code and the space.
+				size = long.Parse(m_reply.Substring(4));
+			}
+			else
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+			return size;
+		}
+		
+		public void Login()
+		{
+			// IPv4 only; a host made of digits and dots is parsed directly, any other name uses
+			// the first DNS address.
+			m_clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            IPAddress ipAddress;
+            if (IsIPAddress())
+                ipAddress = IPAddress.Parse(m_remoteHost);
+            else
+                ipAddress = Dns.GetHostEntry(m_remoteHost).AddressList[0];
+			IPEndPoint ep = new IPEndPoint(ipAddress, m_remotePort); 			
+			try
+			{
+				m_clientSocket.Connect(ep);				
+			}
+			catch(Exception)
+			{
+				throw new IOException("Couldn't connect to remote server");
+			}			
+			ReadReply();
+			if(m_retValue != 220)
+			{
+                this.Close();
+				throw new IOException(m_reply.Substring(4));
+			}
+			
+			SendCommand("USER " + m_remoteUser);
+			// 230 means logged in without a password, so PASS is sent only after 331.
+			if(!(m_retValue == 331 || m_retValue == 230))
+			{
+				Cleanup();
+				throw new IOException(m_reply.Substring(4));
+			}
+			if(m_retValue != 230)
+			{
+				SendCommand("PASS " + m_remotePass);
+				if(!(m_retValue == 230 || m_retValue == 202))
+				{
+					Cleanup();
+					throw new IOException(m_reply.Substring(4));
+				}
+			}
+			m_logined = true;			
+			// Changes to the parsed remote path once logged in; the default "." skips this.
+			Chdir(m_remotePath);
+		} 
+        
+		public void SetBinaryMode(bool mode)
+		{
+			if(mode)
+			{
+				SendCommand("TYPE I");
+			}
+			else
+			{
+				SendCommand("TYPE A");
+			}
+			if(m_retValue != 200)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+
+		public void Download(string remFileName, bool resume)
+		{
+			Download(remFileName, "", resume);
+		}
+		
+		public void Download(string remFileName, string locFileName)
+		{
+			Download(remFileName, locFileName, false);
+		}
+		
+		public void Download(string remFileName, string locFileName, bool resume)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}
+			SetBinaryMode(true);			
+			if(locFileName.Equals(""))
+			{
+				locFileName = remFileName;
+			}
+			if(!File.Exists(locFileName))
+			{
+				Stream st = File.Create(locFileName);
+				st.Close();
+			}			
+			// The file is opened without truncation, so without resume a shorter download leaves
+			// the old tail in place.
+			FileStream output = new FileStream(locFileName, FileMode.Open);			
+            Socket cSocket = CreateDataSocket();
+			long offset = 0;			
+			if(resume)
+			{
+				offset = output.Length;
+				if(offset > 0)
+				{
+					SendCommand("REST " + offset);
+					// If the server refuses REST, the transfer restarts from the start of the
+					// file.
+					if(m_retValue != 350)
+					{
+						offset = 0;
+					}
+				}
+				if(offset > 0)
+				{
+					long pos = output.Seek(offset, SeekOrigin.Begin);
+				}
+			}
+			SendCommand("RETR " + remFileName);
+			if(!(m_retValue == 150 || m_retValue == 125))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}			
+			while(true)
+			{
+				m_bytes = cSocket.Receive(buffer, buffer.Length, 0);				
+				output.Write(buffer, 0, m_bytes);				
+				if(m_bytes <= 0)
+				{
+					break;
+				}
+			}
+			output.Close();
+			if(cSocket.Connected)
+			{
+				cSocket.Close();
+			}			
+			ReadReply();
+			if(!(m_retValue == 226 || m_retValue == 250))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+
+        public string DownloadData(string remFileName)
+        {
+            if(!m_logined)
+            {
+                Login();
+            }           
+            StringBuilder sb = new StringBuilder();
+            // Names ending in .TXT use ASCII mode; all others use binary mode.
+            if(remFileName.ToUpper().EndsWith(".TXT"))
+                SetBinaryMode(false);
+            else
+                SetBinaryMode(true);
+            Socket cSocket = CreateDataSocket();            
+            SendCommand("RETR " + remFileName);
+            if(!(m_retValue == 150 || m_retValue == 125))
+            {
+                throw new IOException(m_reply.Substring(4));
+            }			
+            while(true)
+            {
+                m_bytes = cSocket.Receive(buffer, buffer.Length, 0);				
+                if (m_bytes <= 0)
+                {
+                    break;
+                }
+                // Each byte becomes one char, the inverse of Convert(string).
+                sb.Append(Convert(buffer, m_bytes));
+            }            
+            if(cSocket.Connected)
+            {
+                cSocket.Close();
+            }			
+            ReadReply();
+            if(!(m_retValue == 226 || m_retValue == 250))
+            {
+                throw new IOException(m_reply.Substring(4));
+            }
+            return sb.ToString();
+        }
+
+        private string Convert(byte[] byteBuf, int nlen)
+        {
+            StringBuilder stb = new StringBuilder(nlen+10);
+            for (int n=0;n < nlen; n++)
+            {
+                stb.Append((char)byteBuf[n]);
+            }
+            return stb.ToString();
+        }
+
+        private byte[] Convert(string strBuffer)
+        {
+            int nLength = strBuffer.Length;
+            byte[] byteBuffer = new byte[nLength];
+            for (int n =0;n < nLength; n++)
+            {
+                byteBuffer[n] = (byte)strBuffer[n];
+            }
+              
+            return byteBuffer;
+        }
+
+        public void UploadData(string fileName, string strData)
+		{
+			if(!m_logined) 
+			{
+				Login();
+			}
+			// Same ASCII or binary choice by extension as DownloadData.
+			if(fileName.ToUpper().EndsWith(".TXT"))
+				SetBinaryMode(false);
+			else
+				SetBinaryMode(true);
+
+			Socket cSocket = CreateDataSocket();
+			// Only the file name part is sent, so the file goes to the current remote directory
+			// set at login.
+			SendCommand("STOR " + Path.GetFileName(fileName));
+			if(!(m_retValue == 125 || m_retValue == 150))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}            
+            // Sends one byte per character, so the byte count equals strData.Length.
+            cSocket.Send(Convert(strData), strData.Length, 0);
+            
+			if(cSocket.Connected)
+			{
+				cSocket.Close();
+			}			
+			ReadReply();
+			if(!(m_retValue == 226 || m_retValue == 250))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+        
+		public void Upload(string fileName, bool resume)
+		{
+			if(!m_logined) 
+			{
+				Login();
+			}
+			Socket cSocket = CreateDataSocket();			
+			long offset = 0;
+			if(resume)
+			{
+				try
+				{
+					SetBinaryMode(true);
+					// The remote size is the resume offset; any failure falls back to a full
+					// upload.
+					offset = GetFileSize(fileName);
+				}
+				catch(Exception)
+				{
+					offset = 0;
+				}
+			}
+			if(offset > 0)
+			{
+				SendCommand("REST " + offset);
+				if(m_retValue != 350)
+				{
+					offset = 0;
+				}
+			}
+			SendCommand("STOR " + Path.GetFileName(fileName));
+			if(!(m_retValue == 125 || m_retValue == 150))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}            
+			FileStream input = new FileStream(fileName, FileMode.Open);			
+			if(offset != 0)
+			{
+				input.Seek(offset, SeekOrigin.Begin);
+			}            
+			while((m_bytes = input.Read(buffer, 0, buffer.Length)) > 0)
+			{
+				cSocket.Send(buffer, m_bytes, 0);
+			}			
+			input.Close();			
+			if(cSocket.Connected)
+			{
+				cSocket.Close();
+			}			
+			ReadReply();
+			if(!(m_retValue == 226 || m_retValue == 250))
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+
+		public void DeleteRemoteFile(string fileName)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}
+			SendCommand("DELE " + fileName);
+			if(m_retValue != 250)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+
+		public void RenameRemoteFile(string oldFileName, string newFileName)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}
+			SendCommand("RNFR " + oldFileName);
+			if(m_retValue != 350)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+            			
+			SendCommand("RNTO " + newFileName);
+			if(m_retValue != 250)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+		
+		public void Mkdir(string dirName)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}
+			SendCommand("MKD " + dirName);
+			if(m_retValue != 250)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+
+		public void Rmdir(string dirName)
+		{
+			if(!m_logined)
+			{
+				Login();
+			}
+			SendCommand("RMD " + dirName);
+			if(m_retValue != 250)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+		}
+
+		public void Chdir(string dirName)
+		{
+			// "." stands for the current directory, so no CWD is sent and login is not forced.
+			if(dirName.Equals("."))
+			{
+				return;
+			}
+			if(!m_logined)
+			{
+				Login();
+			}
+			SendCommand("CWD " + dirName);			
+			if(m_retValue != 250)
+			{				
+				throw new IOException(m_reply.Substring(4));
+			}
+			m_remotePath = dirName;
+		}
+
+		public void Close()
+		{
+			if(m_clientSocket != null)
+			{
+				// QUIT is sent only when a control connection exists; Cleanup then closes it and
+				// clears the login flag.
+				SendCommand("QUIT");
+			}
+			Cleanup();
+		}
+		
+		public void SetDebug(bool debug) 	{	m_debug = debug;	}
+
+		void ReadReply()
+		{
+			m_mes = "";
+			m_reply = ReadLine();
+			// The first three characters of the reply line are the numeric FTP reply code.
+			m_retValue = int.Parse(m_reply.Substring(0, 3));
+		}
+		
+		void Cleanup()
+		{
+			if(m_clientSocket != null)
+			{
+				m_clientSocket.Close();
+				m_clientSocket = null;
+			}
+			m_logined = false;
+		}
+
+
+        bool IsIPAddress()
+        {
+            string strHost = m_remoteHost;
+            for (int n=0; n < strHost.Length; n++)
+            {
+                char c = strHost[n];
+                if (!(c == '.' || Char.IsNumber(c)))
+                    return false;
+            }
+            return true;
+        }
+
+		string ReadLine()
+		{						
+			while(true)
+			{
+				m_bytes = m_clientSocket.Receive(buffer, buffer.Length, 0);
+				m_mes += ASCII.GetString(buffer, 0, m_bytes);
+				// A receive shorter than the buffer is treated as the end of the reply.
+				if(m_bytes < buffer.Length)
+				{
+					break;
+				}
+			}
+			char[] seperator = {'\n'};
+			string[] mess = m_mes.Split(seperator);			
+			if(m_mes.Length > 2)
+			{
+				// When the reply ends with '\n', the split leaves an empty last element, so the
+				// second-to-last item is the last complete line.
+				m_mes = mess[mess.Length - 2];
+			}
+			else 
+			{
+				m_mes = mess[0];
+			}						
+			// A space after the code marks the final line of a reply; a '-' marks a multi-line
+			// reply, so reading continues.
+			if(!m_mes.Substring(3, 1).Equals(" "))
+			{
+				return ReadLine();
+			}						
+			return m_mes;
+		}
+		
+		void SendCommand(string command)
+		{
+			// FTP commands end with CRLF; every command reads its reply at once so m_retValue
+			// matches it.
+			Byte[] bcommand = Encoding.ASCII.GetBytes((command + "\r\n").ToCharArray());                         
+			m_clientSocket.Send(bcommand, bcommand.Length, 0);
+			ReadReply();
+		}
+		
+		Socket CreateDataSocket()
+		{
+			SendCommand("PASV");
+			if(m_retValue != 227)
+			{
+				throw new IOException(m_reply.Substring(4));
+			}
+			int index1 = m_reply.IndexOf('(');
+			int index2 = m_reply.IndexOf(')');
+			// The PASV reply holds six comma-separated numbers, h1,h2,h3,h4,p1,p2, inside
+			// brackets.
+			string ipData = m_reply.Substring(index1+1, index2-index1-1);
+			int[] parts = new int[6];			
+			int len = ipData.Length;
+			int partCount = 0;
+			string buf = "";
+			char ch;
+			for(int i=0; i<len && partCount<=6; i++)
+			{
+				ch = char.Parse(ipData.Substring(i, 1));
+				if(char.IsDigit(ch))
+					buf += ch;
+				else if(ch != ',')				
+				{
+                    throw new IOException("Malformed PASV reply: " + m_reply);
+				}
+				if(ch == ',' || i+1 == len)
+				{
+					try
+					{
+						parts[partCount++] = int.Parse(buf);
+						buf = "";
+					}
+					catch(Exception)
+					{
+						throw new IOException("Malformed PASV reply: " + m_reply);
+					}
+				}
+			}						
+			string ipAddress = parts[0] + "." + parts[1] + "." + 
+					parts[2] + "." + parts[3];				
+			// The port is p1*256+p2; for p1=4 and p2=1 the port is 1025.
+			int port = (parts[4] << 8) + parts[5];							
+            Socket ds = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);			
+			IPEndPoint ep = new IPEndPoint(Dns.GetHostEntry(ipAddress).AddressList[0], port);			
+            try
+			{
+				ds.Connect(ep);
+			}
+            catch(Exception)
+            {
+				throw new IOException("Can't connect to remote server");
+			}
+			return ds;
+		}		
+
+		static int BLOCK_SIZE = 512;
+		Socket m_clientSocket;
+		string m_remoteHost;
+		string m_remotePath;
+		string m_remoteUser;
+		string m_remotePass;		
+		string m_mes;
+		string m_remoteFile;
+		int m_remotePort;
+		int m_bytes;
+		int m_retValue;
+		bool m_debug;
+		bool m_logined;
+		string m_reply;
+		byte[] buffer = new byte[BLOCK_SIZE];
+		Encoding ASCII = Encoding.ASCII;
+        
+		}
+}

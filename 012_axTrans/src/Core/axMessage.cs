@@ -1,0 +1,11 @@
+namespace axTrans.Core
+{
+	/// <summary>
+	/// Common message.
+	/// </summary>
+	public class axMessage
+	{
+		public axMessage()
+		{}
+	}
+}
