@@ -1,6 +1,5 @@
 using axTrans.Exceptions;
 using axTrans.Map;
-using axTrans.Util;
 
 namespace axTrans.Core
 {

@@ -1,5 +1,4 @@
 using axTrans.Map;
-using axTrans.Util;
 using axTrans.Exceptions;
 
 namespace axTrans.Core

@@ -1,6 +1,5 @@
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans.Util;
 using axTrans;
 
 namespace axTrans.Core

@@ -1,5 +1,4 @@
 using System;
-using axTrans.Util;
 using axTrans.Exceptions;
 using axTrans.Map;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using axTrans.Map;
-using axTrans.Util;
 using axTrans.Exceptions;
 
 namespace axTrans.Core

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.Schema;
 using axTrans.Map;
-using axTrans.Util;
 using axTrans.Exceptions;
 using axTrans.Plugin;
 

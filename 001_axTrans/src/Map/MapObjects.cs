@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using axTrans.Plugin;
 using axTrans.Core;
 using axTrans.Exceptions;
-using axTrans.PluginBase;
 
 namespace axTrans.Map
 {

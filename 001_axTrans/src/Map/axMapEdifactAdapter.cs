@@ -1,5 +1,4 @@
 using axTrans.Exceptions;
-using axTrans.XML;
 
 namespace axTrans.Map
 {

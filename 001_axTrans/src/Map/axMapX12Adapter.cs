@@ -1,6 +1,5 @@
 using System;
 using axTrans;
-using axTrans.Util;
 using axTrans.Exceptions;
 
 namespace axTrans.Map

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml;
 using axTrans;
 using axTrans.Core;
-using axTrans.Util;
 using axTrans.Exceptions;
 
 namespace axTrans.Map

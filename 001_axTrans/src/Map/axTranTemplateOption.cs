@@ -1,7 +1,6 @@
 using System;
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans.Util;
 
 namespace axTrans.Map
 {

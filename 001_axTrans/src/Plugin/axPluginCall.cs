@@ -3,7 +3,6 @@ using System.Reflection;
 using axTrans;
 using axTrans.Core;
 using axTrans.Map;
-using axTrans.Util;
 using axTrans.Exceptions;
 
 namespace axTrans.Plugin

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.IO;
 using axTrans;
 using axTrans.Core;
-using axTrans.Util;
 using axTrans.Exceptions;
 
 namespace axTrans.Plugin

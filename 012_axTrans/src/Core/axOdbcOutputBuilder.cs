@@ -1,6 +1,5 @@
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans.Log;
 
 namespace axTrans.Core
 {

@@ -4,7 +4,6 @@ using System.Resources;
 
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans.Log;
 using axTrans.Core;
 
 namespace axTrans.Core

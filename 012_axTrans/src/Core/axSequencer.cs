@@ -2,7 +2,6 @@ using System;
 
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans.Log;
 
 namespace axTrans.Core
 {

@@ -3,7 +3,6 @@ using System.Text;
 using System.IO;
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans.Log;
 
 namespace axTrans.Core
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Runtime.Serialization;
 using axTrans.Exceptions;
-using axTrans.Lib;
 
 namespace axTrans.Map
 {

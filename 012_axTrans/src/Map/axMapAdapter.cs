@@ -3,17 +3,9 @@ using System.Collections;
 using System.Resources;
 using System.IO;
 using System.Text;
-using axGlobals;
-using axUtility;
-using axLibrary;
-using axTrans.Functions;
-using axTrans.Dialogs;
-using axTrans.Helpers;
-using axInfoControls;
-using axTrans.ControlHelpers;
 using axTrans.Exceptions;
 
-using epreport;
+using bradato.epreport;
 
 
 namespace axTrans.Map

@@ -2,8 +2,7 @@ using System;
 using System.Data.Odbc;
 using System.Runtime.Serialization;
 using axTrans.Core;
-using axTrans.Util;
-using epreport;
+using bradato.epreport;
 
 namespace axTrans.Map
 {

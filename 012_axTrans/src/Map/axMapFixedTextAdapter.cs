@@ -1,12 +1,4 @@
 using System.Resources;
-using axGlobals;
-using axUtility;
-using axLibrary;
-using axTrans.Functions;
-using axTrans.Dialogs;
-using axTrans.Helpers;
-using axInfoControls;
-using axTrans.ControlHelpers;
 using axTrans.Exceptions;
 
 

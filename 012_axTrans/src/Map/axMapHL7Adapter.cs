@@ -1,15 +1,7 @@
 using System.Resources;
-using axGlobals;
-using axUtility;
-using axLibrary;
-using axTrans.Functions;
-using axTrans.Dialogs;
-using axTrans.Helpers;
-using axInfoControls;
-using axTrans.ControlHelpers;
 using axTrans.Exceptions;
 
-using epreport;
+using bradato.epreport;
 
 namespace axTrans.Map
 {

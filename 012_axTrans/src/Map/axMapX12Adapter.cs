@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using axTrans.D3Tables;
-using axTrans.DiagramDll;
 using axTrans.Exceptions;
 
 

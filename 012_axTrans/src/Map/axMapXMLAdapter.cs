@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Xml;
 using axTrans.Core;
-using axTrans.D3Tables;
-using axTrans.DiagramDll;
 using axTrans.Exceptions;
 
 

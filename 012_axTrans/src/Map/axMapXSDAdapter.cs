@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Xml;
 using System.Xml.Schema;
-using axTrans.D3Tables;
-using axTrans.DiagramDll;
 using axTrans.Exceptions;
 using System.IO;
-using epreport;
+using bradato.epreport;
 
 namespace axTrans.Map
 {

@@ -1,5 +1,3 @@
-using axTrans.D3Tables;
-using axTrans.DiagramDll;
 
 namespace axTrans.Map
 {

@@ -5,7 +5,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 using axTrans;
 using axTrans.Exceptions;
-using axTrans.Utility;
 
 namespace axTrans.Map 
 {

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.ComponentModel;
 
 using axTrans.Core;
-using axTrans.Utility;
 using axTrans.Map;
 
 namespace axTrans.Service 
