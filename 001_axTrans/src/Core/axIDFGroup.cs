@@ -6,7 +6,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Summary description for axIDFGroup.
 	/// </summary>
-	public class axIDFGroup : IEnumerator
+	public partial class axIDFGroup
 	{
 		/// <summary>
 		/// Last item created. It keeps taking parts until a part that is already filled arrives.
@@ -70,20 +70,6 @@ namespace axTrans.Core
 				if(idfItem.ProcSeq < nCurrProcSeq || nCurrProcSeq == -1)
 					nCurrProcSeq = idfItem.ProcSeq;
 			}
-		}
-
-		/// <summary>
-		/// Advances the current item to a next element in a list;
-		/// </summary>
-		public bool MoveNext()
-		{
-			m_nCurrItem++;
-			// Returns false once the index reaches the last item. Current still returns that item,
-			// so a caller reading Current after false still sees it.
-			if(m_nCurrItem+1 >= m_arrItems.Count)
-				return false;
-			else
-				return true;
 		}
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Supporting class for input document and map loop synchronizations.
 	/// </summary>
-	public class axIDFTable
+	public partial class axIDFTable
 	{
 		private Hashtable m_tabItemGroupsView = new Hashtable();
 		private Hashtable m_tabItemGroups = new Hashtable();
@@ -80,13 +80,6 @@ namespace axTrans.Core
 					return idfItem.GetData(strSubElementSep);
 				}
 			}
-			return null;
-		}
-
-		public axIDFGroup GetGroupForView(int nIndex)
-		{
-			if(m_tabItemGroupsView.ContainsKey(nIndex))
-				return (axIDFGroup)(m_tabItemGroupsView[nIndex]);
 			return null;
 		}
 
@@ -176,7 +169,7 @@ namespace axTrans.Core
 			}
 		}
 
-		public void Add(int nId, String strData, int nProcSeq, int nPart)
+		public void Add(int nId, String strData, long nProcSeq, int nPart)
 		{
 			if(m_tabItemGroups.ContainsKey(nId))
 			{

@@ -7,17 +7,8 @@ namespace axTrans.Core
 	/// <summary>
 	/// Summary description for axLicenseKey.
 	/// </summary>
-	public class axLicenseKey
+	public sealed partial class axLicenseKey
 	{
-		public axLicenseKey()
-		{
-		}
-
-		static private void Warn()
-		{
-			throw new axLicenseException("Product is not licensed and can be used for 90 days only. License key is not valid.");
-		}
-
 		/// <summary>
 		/// The first character is a check digit. The rest maps back to digits that are read as a
 		/// file time, which is the expiry moment.

@@ -1,7 +1,7 @@
 namespace axTrans.Core
 {
 	/// <summary> This is a class for handling the document being transformed.</summary>
-	public class axMessage
+	public partial class axMessage
 	{
 		/// <summary> Constructor</summary>
 		public axMessage()
@@ -12,11 +12,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Incoming document being transformed.
 	/// </summary>
-	public class axInMessage : axMessage
+	public partial class axInMessage
 	{
-		/// <summary> Constructor</summary>
-		public axInMessage()
-		{
-		}
 	}
 }

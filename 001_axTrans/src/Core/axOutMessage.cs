@@ -7,10 +7,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// An outgoing message. It adds nothing to axMessage.
 	/// </summary>
-	public class axOutMessage:axMessage
+	public partial class axOutMessage
 	{
-		public axOutMessage()
-		{
-		}
 	}
 }

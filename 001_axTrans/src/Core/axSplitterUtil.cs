@@ -5,12 +5,8 @@ using axTrans.Exceptions;
 
 namespace axTrans.Core
 {
-	public class axSplitterUtil
+	public partial class axSplitterUtil
 	{
-		public axSplitterUtil()
-		{
-		}
-
 		/// <summary>
 		/// Returns the position where strFragStart occurs for the nFragCount-th time at or after
 		/// nInitPos, or -1 if it does not. A match ending at the last character is not checked.

@@ -8,7 +8,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Base class for all translators.
 	/// </summary>
-	public abstract class axTranslator
+	public abstract partial class axTranslator
 	{
         /// <summary>
         /// Writers keep this pointing at the current parent loop of the map.
@@ -18,12 +18,6 @@ namespace axTrans.Core
 
         protected axMapRoot     m_mapRoot;
         private axPluginEngine  m_plEngine;
-
-        protected int m_nProcSeq       = 1;
-        protected int m_nMandatoryCount = 0;
-
-        protected System.Collections.Hashtable m_tabMandTable = new System.Collections.Hashtable();
-        protected System.Collections.Hashtable m_tabFlatOutput = new System.Collections.Hashtable();
 
 		public axTranslator(axMapRoot mapRoot, axPluginEngine plEngine)
 		{
@@ -105,44 +99,6 @@ namespace axTrans.Core
             // Each stored value gets its own processing sequence number, increasing across all
             // calls on this translator.
             m_nProcSeq ++;
-        }
-
-        /// <summary>
-        /// Returns the nPartFrom-th piece of strData split on the first character of SubElementSep.
-        /// For "A:B:C" with ":", part 2 gives "B", and a part past the end gives "". Roots that are
-        /// not file messages get the whole string.
-        /// </summary>
-        private string ExtractSubElement(string strData, int nPartFrom)
-        {
-            // need to evaluate each map type
-            if (m_mapRoot is axMapFileMsg)
-            {
-                axMapFileMsg fmRoot = (axMapFileMsg)m_mapRoot;
-
-                string strSubElem = fmRoot.SubElementSep;
-
-                if (strSubElem != null)
-                {
-                    string strRetVal = "";
-
-                    int partCount = 1;
-
-                    for (int i=0; i<strData.Length; i++)
-                    {
-                        if (strSubElem[0] == strData[i])
-                            partCount ++;
-                        else
-                            if (partCount == nPartFrom)
-                                strRetVal += strData[i];
-                    }
-
-                    return strRetVal;
-                }
-                else
-                    throw new axMapException("SubElementSep property must be defined for the map root");
-            }
-
-            return strData;
         }
 
         /// <summary>
@@ -257,166 +213,5 @@ namespace axTrans.Core
             return strData;
         }
 
-        // implementations for particular reading. These routines
-        // are broken out for easier readability.
-        protected void WriteFile(axWriter outWriter, axIDFTable idfTable, axExpList expList)
-        {
-            // Both casts throw InvalidCastException unless the writer and the map are file-based.
-            axFileWriter fileWriter		= (axFileWriter)outWriter;
-            axMapFileMsg fileMsg         = (axMapFileMsg)m_mapRoot;
-
-			System.Text.StringBuilder sbOut = new System.Text.StringBuilder();
-			bool	bPut					= true;
-			axMapSegment mapPrevSegm	= null;
-
-            axMapRoot.axMapEnumerator enMap = (axMapRoot.axMapEnumerator)m_mapRoot.GetEnumerator();
-            // The data-search looping style lets the enumerator skip branches that have no data,
-            // based on bPut.
-            enMap.LoopingStyle = axLoopingStyle.enDataSearch;
-
-            // The count restarts for each write, so ProduceSegmentCount only counts segments
-            // written in this call.
-            m_nSegmentCount = 0;
-
-			while (enMap.MoveCycle(bPut,false))
-            {
-                axMapObject mapObj = (axMapObject)enMap.Current;
-
-                if (enMap.Complete)
-                    /* terminated because of inability to write it. By passing data search
-                     * there is no ability to check for for empty items. The only way to make
-                     * sure this a total palm trool is to dump the data now before we blow up */
-                    break;
-                  
-                // After 100000 segments the loop is treated as endless. The partial output is
-                // flushed first so it can be inspected.
-                if (m_nSegmentCount > 100000)
-                {
-                    fileWriter.Buffer = sbOut.ToString();
-                    fileWriter.Write();
-                    throw new axException("Infinite loop detected during output");
-                }
-
-                // 
-                // determine if there is data
-                //
-
-                bPut = SearchDataBelow(enMap,idfTable);
-
-                // below search sets backed = false
-                if (bPut || enMap.Backed)
-                {
-                    // SEGMENT PROCEDURE
-                    if (mapObj is axMapSegment)
-                    {
-                        axMapSegment mapSegm = (axMapSegment)mapObj;
-
-                        // Only segments that are actually written add to the segment count.
-                        // Segments visited only to close them on the way back do not.
-                        if (bPut)
-                            m_nSegmentCount ++; // only increment for segments that are written
-
-                        // the tag has be tagged to the parent that is written, so if necessary
-                        // write it before we write the new segment start tag
-                        if (!enMap.Tagged && (enMap.Backed || mapPrevSegm != null))
-                        {
-                            sbOut.Append(fileMsg.GetSegmEndTag1(mapSegm));
-                            enMap.Tagged = true;
-                        }
-
-                        mapPrevSegm = mapSegm;
-                        // A segment with no child items is written whole straight away: start tag,
-                        // end tag 1, its own value and end tag 2.
-                        if (mapSegm.ItemsCount == 0 && bPut != false)
-                        {
-                            // this is an empty segment, has no dependents, it can just be output now
-                            sbOut.Append(fileMsg.GetSegmStartTag(mapSegm));
-                            sbOut.Append(fileMsg.GetSegmEndTag1(mapPrevSegm));
-
-                            string strData = idfTable.Next(mapSegm.Id,fileMsg.SubElementSep);
-                            strData = ExtraFunctions(mapSegm,strData);
-
-                            idfTable.AddForView(mapSegm.Id,strData,0);
-
-                            if (strData != null)
-                                sbOut.Append(strData);
-
-                            sbOut.Append(fileMsg.GetSegmEndTag2(mapSegm));
-                        }
-                        else
-                        {
-                            // When backing out of a segment, its closing tag is written. If
-                            // nothing is written for the current object, no previous segment
-                            // remains open.
-                            if (enMap.Backed)
-                            {
-                                sbOut.Append(fileMsg.GetSegmEndTag2(mapSegm));
-
-                                if (!bPut)
-                                    mapPrevSegm = null;
-                            }
-
-                            if (bPut)
-                            {
-                                sbOut.Append(fileMsg.GetSegmStartTag(mapSegm));
-
-                                string strData = idfTable.Next(mapSegm.Id,fileMsg.SubElementSep);
-                                strData = ExtraFunctions(mapSegm,strData);
-
-                                idfTable.AddForView(mapSegm.Id,strData,0);
-
-                                if (strData != null)
-                                    sbOut.Append(strData);
-
-                                // The new segment is open, and its first end tag has not yet been
-                                // written.
-                                enMap.Tagged = false;
-                            }
-                        }
-                    } // segment
-
-                    // ELEMENT PROCEDURE
-                    if (mapObj is axMapElement)
-                    {
-                        axMapElement mapElem = (axMapElement)mapObj;
-                        string strData = idfTable.Next(mapElem.Id,fileMsg.SubElementSep);
-                        strData = ExtraFunctions(mapObj,strData);
-            
-                        // check for fixed length record
-                        if (strData != null)
-                        {
-                            // Fixed-length elements are padded up to Length with PadCharacter, or
-                            // a space if none is set. Longer values are cut to Length.
-                            if (mapElem.FixedLength)
-                                if (strData.Length < mapElem.Length)
-                                {
-                                    char cPad = (mapElem.PadCharacter.Length == 0 ? ' ' : mapElem.PadCharacter[0]);
-
-                                    if (mapElem.PadType == axPadType.Right)
-                                        strData = strData.PadRight(mapElem.Length,cPad);
-                                    else
-                                        strData = strData.PadLeft(mapElem.Length,cPad);
-                                }
-                                else
-                                    strData = strData.Substring(0,mapElem.Length);
-
-                            // put this data into the table to reserve it for other maps
-                            idfTable.AddForView(mapElem.Id,strData,0);
-                            sbOut.Append(fileMsg.FormatElement(mapElem,strData));
-                        }
-                        else
-                            sbOut.Append(fileMsg.FormatElement(mapElem,""));
-                    } // element
-                } // writeable
-            }
-
-            // All output is built in memory and written in a single call at the end. Nothing is
-            // written when there is no output.
-            if (sbOut.Length > 0)
-            {
-                fileWriter.Buffer = sbOut.ToString();
-                fileWriter.Write();
-            }
-        }
 	}
 }

@@ -1,6 +1,6 @@
 namespace axTrans.Exceptions
 {
-	public class axValidationException : axException
+	public partial class axValidationException
 	{
 		/// <summary>
 		/// strMsg is a composite format string with the placeholders {0} and {1}.

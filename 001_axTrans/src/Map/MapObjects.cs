@@ -11,15 +11,9 @@ namespace axTrans.Map
 	/// <summary>
 	/// Segment map type. 
 	/// </summary>
-	public class axMapSegment : axMapLoop
+	public partial class axMapSegment
 	{
 		#region Construction/Destruction
-
-		public axMapSegment()
-		{
-			m_enItemType = axItemType.Segment;
-			m_txtSearch = new axTextSearchable();
-		}
 
 		/// <summary>
 		/// Copy constructor
@@ -31,53 +25,9 @@ namespace axTrans.Map
 		{
 			m_txtSearch = new axTextSearchable(right.m_txtSearch);
 		}
-
-		public axMapSegment(SerializationInfo info, StreamingContext context):
-			base(info, context)
-		{
-			m_txtSearch = new axTextSearchable(info, context);
-			// Bumped after the base fields and the search fields are read, mirroring GetObjectData
-			// below. Moving it before the reads would shift every key of the objects read after
-			// it.
-			axMapFile.IncObjCount();	//keep synch. with mapobject inc.
-		}
-
 		#endregion Construction/Destruction
 
 		#region Properties
-
-		[Browsable(false)]
-		public string InternStartTag
-		{
-			get		{return m_txtSearch.StartTag;}
-			set		{m_txtSearch.StartTag = value;}
-		}
-
-		[Browsable(false)]
-		public string InternEndTag1
-		{
-			get		{return m_txtSearch.EndTag1;}
-			set		{m_txtSearch.EndTag1 = value;}
-		}
-
-		[Browsable(false)]
-		public string InternEndTag2
-		{
-			get		{return m_txtSearch.EndTag2;}
-			set		{m_txtSearch.EndTag2 = value;}
-		}
-
-		/// <summary>
-		/// The setter stores the value through ToCodes and the getter returns it through ToChar;
-		/// the Intern properties expose the stored form unchanged.
-		/// </summary>
-		[Description("Describes exact location of data, can be segment name or start tag text"), Category("Processing")]
-		public string StartTag
-		{
-			get		{return ToChar(m_txtSearch.StartTag);}
-			set		{m_txtSearch.StartTag = ToCodes(value);}
-		}
-
 		[Description("Describes exact end of data, can be segment terminator or end tag text"), Category("Processing")]
 		public string EndTag1
 		{
@@ -91,52 +41,7 @@ namespace axTrans.Map
 			get		{return ToChar(m_txtSearch.EndTag2);}
 			set		{m_txtSearch.EndTag2 = ToCodes(value);}
 		}
-
-		[Description("True if it is fixed length segment"), Category("Processing")]
-		public bool FixedLength
-		{
-			get		{return m_txtSearch.IsFixedLen;}
-			set		{m_txtSearch.IsFixedLen = value;}
-		}
-
-		[Description("Should be set if it is fixed length segment"), Category("Processing")]
-		public int Length
-		{
-			get		{return m_txtSearch.FixenLen;}
-			set		{m_txtSearch.FixenLen = value;}
-		}
-
-		[Description("Should be set if it is fixed length segment. Indicates where to add padding characters"), Category("Processing")]
-		public axPadType PadType
-		{
-			get		{return m_txtSearch.PadType;}
-			set		{m_txtSearch.PadType = value;}
-		}
-
-		[Description("Should be set if it is fixed length segment"), Category("Processing")]
-		public string PadCharacter
-		{
-			get		{return m_txtSearch.PadChar;}
-			set		{m_txtSearch.PadChar = value;}
-		}
-
 		#endregion Properties
-
-		public override void GetObjectData(SerializationInfo info, StreamingContext context)
-		{
-			base.GetObjectData (info, context);
-			m_txtSearch.GetObjectData (info, context);
-			// Must stay after both writes so the loading constructor, which increments at the same
-			// point, sees the same count.
-			axMapFile.IncObjCount();	//keep synch. with mapobject inc.
-
-		}
-
-		public override string ToString()
-		{
-			return base.ToString ();
-		}
-
 
 	} //class axMapSegment : axMapLoop
 
@@ -144,14 +49,9 @@ namespace axTrans.Map
 	/// <summary>
 	/// StoredProcedure map type. 
 	/// </summary>
-	public class axMapStorProc : axMapLoop
+	public partial class axMapStorProc
 	{
 		#region Construction/Destruction
-
-		public axMapStorProc()
-		{
-			m_enItemType = axItemType.StoredProcedure;
-		}
 
 		/// <summary>
 		/// Copy constructor
@@ -163,114 +63,9 @@ namespace axTrans.Map
 		{
 			m_enItemType = axItemType.Table;
 		}
-
-		protected axMapStorProc(SerializationInfo info, StreamingContext context):
-			base(info, context)
-		{
-		}
 		#endregion Construction/Destruction
 
-		public override void GetObjectData(SerializationInfo info, StreamingContext context)
-		{
-			base.GetObjectData (info, context);
-
-		}
-
-		public void Add(axMapParameter obj)
-		{
-			m_arrItems.Add(obj);			
-		}
-
-		#region Clone
-
-		public object Clone()
-		{
-			axMapStorProc tmp = new axMapStorProc();
-			return tmp;
-		}
-
-		#endregion
-
-		public override string ToString()
-		{
-			return base.ToString ();
-		}
-
-
 	} //class axMapStorProc : axMapLoop
-
-
-	/// <summary>
-	/// Mapping key for two map objects
-	/// </summary>
-	public class axMapMapping
-	{
-		#region Private members
-
-		protected axMapObject	m_mapObj;
-		protected int			m_nId = 0;
-		protected int			m_nPartFrom = 0;
-		protected int			m_nPartTo = 0;
-
-		#endregion Private members
-
-		#region Concstruction/Destruction
-
-		public axMapMapping()
-		{
-		}
-
-		public axMapMapping(int nId, int nPartFrom, int nPartTo)
-		{
-			m_nId = nId;
-			m_nPartFrom = nPartFrom;
-			m_nPartTo = nPartTo;
-		}
-
-		/// <summary>
-		/// Copies the reference to the map object, so both mappings point at the same instance.
-		/// </summary>
-		public axMapMapping(axMapMapping right)
-		{
-			m_nId = right.m_nId;
-			m_nPartFrom = right.m_nPartFrom;
-			m_nPartTo = right.m_nPartTo;
-			m_mapObj = right.m_mapObj;
-		}
-		#endregion Concstruction/Destruction
-
-		#region Properties
-
-		public int Id
-		{
-			get		{return m_nId;}
-			set		{m_nId = value;}
-		}
-
-		public axMapObject MapObject
-		{
-			get		{return m_mapObj;}
-			set		{m_mapObj = value;}
-		}
-
-		public int PartFrom
-		{
-			get		{return m_nPartFrom;}
-			set		{m_nPartFrom = value;}
-		}
-
-		public int PartTo
-		{
-			get		{return m_nPartTo;}
-			set		{m_nPartTo = value;}
-		}
-
-
-		#endregion Properties
-
-
-
-	} //class axMapMapping 
 
 
 	[Serializable]
@@ -984,73 +779,6 @@ namespace axTrans.Map
 
 
 	}//class axMapRoot
-
-
-	/// <summary>
-	/// Offsets of a parsed item. Start and End enclose the whole item, and DataStart and DataEnd
-	/// enclose its payload. All default to 0.
-	/// </summary>
-	public class axDataLocation
-	{
-
-		private int		m_nStart = 0;
-		private int		m_nDataStart = 0;
-		private int		m_nDataEnd = 0;
-		private int		m_nEnd = 0;
-
-		private int		m_nPrevBoundary = 0;
-
-		public axDataLocation(int nStart, int nEnd, int nDataStart, int nDataEnd)
-		{
-			m_nStart = nStart;
-			m_nEnd = nEnd;
-			m_nDataStart = nDataStart;
-			m_nDataEnd = nDataEnd;
-		}
-
-		public axDataLocation()
-		{
-		}
-
-		public override string ToString()
-		{
-			return string.Format("Start= {0}, End= {1}, DataStart= {2}, DataEnd= {3}",
-				m_nStart, m_nEnd, m_nDataStart, m_nDataEnd);
-		}
-
-		public int PrevBoundary
-		{
-			get		{return m_nPrevBoundary;}
-			set		{m_nPrevBoundary = value;}
-		}
-
-		public int Start
-		{
-			get		{return m_nStart;}
-			set		{m_nStart = value;}
-		}
-
-		public int DataStart
-		{
-			get		{return m_nDataStart;}
-			set		{m_nDataStart = value;}
-		}
-
-		public int DataEnd
-		{
-			get		{return m_nDataEnd;}
-			set		{m_nDataEnd = value;}
-		}
-
-		public int End
-		{
-			get		{return m_nEnd;}
-			set		{m_nEnd = value;}
-		}
-
-	} //class axDataLocation
-
-
 
 
 	[Serializable]

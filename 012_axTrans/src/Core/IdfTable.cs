@@ -8,7 +8,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Represents all idfs
 	/// </summary>
-	public class axIDFTable : ArrayList
+	public partial class axIDFTable : ArrayList
 	{
 		public axIDFTable(axMap map)
 		{
@@ -40,12 +40,6 @@ namespace axTrans.Core
 			
 		}
 
-		public Hashtable ParentsTable
-		{
-			// used to leave links to parents
-			set { m_tabParents = value; }
-		}
-		
 		public axIDFGroup GetGroupForView(int nIndex)
 		{
 			if(m_tabItemGroupsView.ContainsKey(nIndex))
@@ -96,8 +90,6 @@ namespace axTrans.Core
 		}
 
 		
-		Hashtable m_tabItemGroupsView = new Hashtable();
-		Hashtable m_tabParents = null;
         axMap m_map = null;
 
 	}

@@ -12,7 +12,7 @@ namespace axTrans.Core
     /// filled either by Detect or through the properties, and Read refuses to split until segment,
     /// element and subelement separators are all non-zero.
     /// </summary>
-    public class axEDIMessage : IEnumerable
+    public partial class axEDIMessage : IEnumerable
     {
         private ArrayList m_arrSegms = new ArrayList();
         char m_cSegmentSep = '\0';
@@ -248,7 +248,7 @@ namespace axTrans.Core
     /// Reads EDI input into intermediate data by walking the message definition alongside the
     /// parsed segments.
     /// </summary>
-    public class axEDITranslator : axTranslator
+    public partial class axEDITranslator : axTranslator
     {
         public axEDITranslator(axInputParams prInput, axMapRoot mapRoot, Plugin.axPluginEngine plEngine, viScriptEngine scriptEngine)
             : base(prInput, mapRoot, plEngine, scriptEngine) { }

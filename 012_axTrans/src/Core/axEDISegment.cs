@@ -11,7 +11,7 @@ namespace axTrans.Core
     /// One segment: its name, its elements in order, and its raw text. SegmentData and
     /// SegmentBuffer read and write the same field.
     /// </summary>
-    public class axEDISegment : IEnumerable
+    public partial class axEDISegment : IEnumerable
     {
         private string m_strBuffer;
         private string m_strSegmName = "";

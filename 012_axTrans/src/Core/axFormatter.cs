@@ -9,7 +9,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// All methods related to parsing of the format and that builds output according to instructions.
 	/// </summary>
-	public class axFormatter
+	public partial class axFormatter
 	{
 		public axFormatter()
 		{

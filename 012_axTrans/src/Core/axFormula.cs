@@ -3,7 +3,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Formula and optional parameter extracted from a format expression.
 	/// </summary>
-	public class axFormula
+	public partial class axFormula
 	{
 		private string m_strFormula;
 		private string m_strParam;

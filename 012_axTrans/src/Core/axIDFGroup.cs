@@ -3,37 +3,11 @@ using System.Collections;
 
 namespace axTrans.Core
 {
-	public class axIDFGroup : IEnumerator
+	public partial class axIDFGroup : IEnumerator
 	{
-		axIDFItem m_idfLastItem = null;
-		int m_nCurrItem = 0;
-		ArrayList	m_arrItems = new ArrayList();
-
-		public axIDFGroup()	{}
-
 		public int Count
 		{
 			get { return m_arrItems.Count; }
-		}
-
-		public axIDFItem this[int nindex] { get { return (axIDFItem) m_arrItems [nindex]; } }
-
-		public void Reset()
-		{
-			m_nCurrItem = -1;
-		}
-
-		public object Current
-		{
-			get 
-			{ 
-				if (m_nCurrItem >= 0 && m_nCurrItem < m_arrItems.Count)
-					return m_arrItems[m_nCurrItem]; 
-
-				return null;
-			}
-
-			set { m_arrItems[m_nCurrItem] = value; }
 		}
 
 		public long GetNextProcSeq()
@@ -93,21 +67,5 @@ namespace axTrans.Core
 			}
 		}
 
-		public IEnumerator GetEnumerator()
-		{
-			return m_arrItems.GetEnumerator();
-		}
-
-		public override string ToString()
-		{
-			string strOut = "";
-
-			foreach (axIDFItem idfItem in m_arrItems)
-			{
-				strOut += idfItem.ToString();
-			}
-
-			return strOut;
-		}
 	}
 }

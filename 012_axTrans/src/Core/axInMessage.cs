@@ -3,7 +3,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// In message abstraction.
 	/// </summary>
-	public class axInMessage : axMessage
+	public partial class axInMessage : axMessage
 	{
 		public axInMessage() : base() 
 		{}

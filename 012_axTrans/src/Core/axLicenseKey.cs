@@ -3,7 +3,7 @@ using axTrans.Exceptions;
 
 namespace axTrans.Core
 {
-	public sealed class axLicenseKey
+	public sealed partial class axLicenseKey
 	{
 		public axLicenseKey()
 		{}

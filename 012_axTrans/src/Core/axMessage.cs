@@ -3,9 +3,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Common message.
 	/// </summary>
-	public class axMessage
+	public partial class axMessage
 	{
-		public axMessage()
-		{}
 	}
 }

@@ -6,7 +6,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Summary description for axOdbcInputBuilder.
 	/// </summary>
-	public class axOdbcInputBuilder : axInputBuilder
+	public partial class axOdbcInputBuilder : axInputBuilder
 	{
 	
 		/// <summary>

@@ -6,7 +6,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Summary description for axOutMessage.
 	/// </summary>
-	public class axOutMessage : axMessage
+	public partial class axOutMessage : axMessage
 	{
 		/// <summary>
 		/// Constructor

@@ -9,7 +9,7 @@ namespace axTrans.Core
 	/// <summary>
 	/// Summary description for axSplitterUtil.
 	/// </summary>
-	public class axSplitterUtil
+	public partial class axSplitterUtil
 	{
 
 		/// <summary>

@@ -8,14 +8,10 @@ using axTrans.Plugin;
 
 namespace axTrans.Core
 {
-	public abstract class axTranslator
+	public abstract partial class axTranslator
 	{
 		protected static readonly string m_version = "2.0";
 
-		protected axMapObject m_mapLoop;
-		protected int m_nSegmentCount;
-		protected axMapRoot m_mapRoot;
-		private axPluginEngine m_plEngine;
 		private viScriptEngine m_scriptEngine;
 		private axInputParams m_prInput;
 		
@@ -49,9 +45,6 @@ namespace axTrans.Core
 		}
 
 
-		public abstract void Read(axReader inReader, axIDFTable idfTable, axExpList expList);
-		public abstract void Write(axWriter outWriter, axIDFTable idfTable, axExpList expList);
-		public abstract bool IsEOR();
 
 		protected bool IsCondition(axMapSegment mapSegm)
 		{

@@ -33,7 +33,7 @@ namespace axTrans.Exceptions
     /// <summary>
     /// Formats the message with two arguments and keeps the position.
     /// </summary>
-    public class axValidationException : axException
+    public partial class axValidationException : axException
     {
         public axValidationException(string strMsg, object arg0, object arg1, int nPosition) : base(string.Format(strMsg, arg0, arg1)) { m_nPosition = nPosition; }
     }

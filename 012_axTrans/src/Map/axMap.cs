@@ -12,7 +12,7 @@ namespace axTrans.Map
 	/// </summary>
 	/// 
 	[Serializable]
-	public class axMap : IEnumerable, ISerializable, IaxSerializable
+	public partial class axMap : IEnumerable, ISerializable, IaxSerializable
 	{
 		private String m_strFileName = null;
 		private String m_strLocalDir = null;

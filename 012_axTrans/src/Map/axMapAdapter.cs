@@ -14,7 +14,7 @@ namespace axTrans.Map
 	/// Base for the sample-file readers; Open loads the whole file into m_strBuff and subclasses
 	/// build segments and elements from it.
 	/// </summary>
-	public class axMapAdapter
+	public partial class axMapAdapter
 	{
 		protected string			m_strBuff;
 		private StreamReader		m_srRead;

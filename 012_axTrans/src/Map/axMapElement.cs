@@ -8,7 +8,7 @@ namespace axTrans.Map
 	/// Description of axMapElement.
 	/// </summary>
 	[Serializable]
-	public class axMapElement : axMapItem
+	public partial class axMapElement : axMapItem
 	{
 		/// <summary>
 		/// Default constructor

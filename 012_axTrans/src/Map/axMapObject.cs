@@ -9,18 +9,20 @@ namespace axTrans.Map
 	/// Represents an object in meta level
 	/// </summary>
     [Serializable]
-    public  class axMapObject : System.Runtime.Serialization.ISerializable,
+    public  partial class axMapObject : System.Runtime.Serialization.ISerializable,
                                 IaxSerializable
     {
 		public enum  axItemType{
-			Message,
-			Database,
-			Element,
-			Segment,
-			SQLQuery,
-			Field,
-            StoredProcedure,
-            Parameter
+			Message = 0,
+			Database = 1,
+			Element = 2,
+			Segment = 3,
+			SQLQuery = 4,
+			// 001's name for value 4 (the same stored number as SQLQuery).
+			Table = 4,
+			Field = 5,
+            StoredProcedure = 6,
+            Parameter = 7
 		};
 		protected int                     m_nId;
         static protected int m_nNextId = 1;

@@ -7,7 +7,7 @@ namespace axTrans.Map
 	/// <summary>
 	/// Represents segment object
 	/// </summary>
-	public class axMapSegment : axMapLoop
+	public partial class axMapSegment : axMapLoop
 	{
 		#region Constructor/destructor
 		public axMapSegment()

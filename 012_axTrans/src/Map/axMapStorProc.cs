@@ -6,7 +6,7 @@ namespace axTrans.Map
 	/// <summary>
 	/// axMapStorProc - represents stored procedure object in map structure
 	/// </summary>
-	public class axMapStorProc : axMapLoop
+	public partial class axMapStorProc : axMapLoop
 	{
 		public axMapStorProc()
 		{

@@ -9,7 +9,7 @@ using axTrans.Exceptions;
 namespace axTrans.Map
 {
     //Map File Adapter Class for XML Adapter
-	public class axMapXMLAdapter: axMapAdapter
+	public partial class axMapXMLAdapter: axMapAdapter
 	{
 
         /// <summary>
@@ -37,18 +37,6 @@ namespace axTrans.Map
 			ReadXML(msgRoot, param);
 			return true;
 		}
-
-        // Class to hold XML tag info in a list
-        internal class axXMLTag
-        {
-            public axMapSegment m_mapSegm;
-            public int m_nDepth;
-            public axXMLTag(axMapSegment segm, int nDepth)
-            {
-                m_mapSegm = segm;
-                m_nDepth = nDepth;
-            }
-        }
 
         // Find the parent in the Xml nodes
         private axMapSegment FindParent(int nDepth)

@@ -5,7 +5,7 @@ namespace axTrans.Map
 	/// <summary>
 	/// This is the base class for all Mapper searches on the original file.
 	/// </summary>
-	public class axTextSearchable : IaxSerializable
+	public partial class axTextSearchable : IaxSerializable
 	{
 		private int			m_nMinRepeat;
 		private int			m_nMaxRepeat;

@@ -11,7 +11,7 @@ namespace axTrans.Map
 	/// <summary>
 	/// User options file
 	/// </summary>
-	public class axTranOptionsFile
+	public partial class axTranOptionsFile
 	{
 		/// <summary>
 		/// Object counter used during serialisation.
