@@ -1,30 +1,101 @@
 using axTrans.Map;
 using axTrans.Exceptions;
+using System.Data.Odbc;
 
 namespace axTrans.Core
 {
 	/// <summary>
-	/// Reader for ODBC sources. Open always reports failure and Read does nothing.
+	/// Reader for ODBC sources: the data path is the connection string; each prepared query is
+	/// run by Read, and IsEOF moves to the next row, reporting true when none is left.
 	/// </summary>
 	public class axOdbcReader:axReader
 	{
+		private OdbcConnection m_odbcConnection = null;
+		private OdbcCommand m_odbcCommand = null;
+		private OdbcDataReader m_dataReader = null;
+
 		public axOdbcReader(axMapRoot mapRoot):base(mapRoot)
 		{
 		}
 
 		override public bool Open(axInputParams prInput,axMap map)
 		{
-			return false;
+			base.Open(prInput, map);
+			try
+			{
+				string strDataPath = DetermineDataPath(prInput, map, m_mapRoot);
+
+				prInput.CurrentInputFile = strDataPath;
+				prInput.ReportItem.SetInputReport(map.FileName, m_mapRoot.Name, strDataPath);
+
+				m_odbcConnection = new OdbcConnection(strDataPath);
+				m_odbcConnection.Open();
+			}
+			catch (OdbcException oe)
+			{
+				new axOdbcWriter(m_mapRoot).Rethrow(oe);
+			}
+			return true;
+		}
+
+		public override void Prepare(string strStatement)
+		{
+			CloseDataReader();
+			m_odbcCommand = new OdbcCommand(strStatement, m_odbcConnection);
+		}
+
+		public void AddParameter(OdbcParameter odbcParameter)
+		{
+			m_odbcCommand.Parameters.Add(odbcParameter);
 		}
 
 		override public void Read()
 		{
-			
+			try
+			{
+				m_dataReader = m_odbcCommand.ExecuteReader();
+			}
+			catch (OdbcException oe)
+			{
+				new axOdbcWriter(m_mapRoot).Rethrow(oe);
+			}
+		}
+
+		public override bool IsEOF()
+		{
+			return !m_dataReader.Read();
+		}
+
+		/// <summary>
+		/// The value of the field's column in the current row; a database NULL gives null.
+		/// </summary>
+		public string Retrieve(axMapField mapField)
+		{
+			object objValue = m_dataReader[mapField.Name];
+			if (objValue == null || objValue is System.DBNull)
+				return null;
+			return objValue.ToString();
+		}
+
+		/// <summary>
+		/// A reader changes nothing, so there is nothing to commit.
+		/// </summary>
+		public override void Commit()
+		{
+		}
+
+		private void CloseDataReader()
+		{
+			if (m_dataReader != null)
+				m_dataReader.Close();
+			m_dataReader = null;
 		}
 
 		override public void Close()
 		{
-		
+			CloseDataReader();
+			if (m_odbcConnection != null)
+				m_odbcConnection.Close();
 		}
 	}
 }

@@ -3,6 +3,8 @@ using axTrans.Map;
 
 namespace axTrans.Core
 {
+	public enum axAccessProtocol { File, Http, Ftp, Buffer, Synchronic }
+
 	/// <summary>
 	/// base class for all accessors
 	/// </summary>

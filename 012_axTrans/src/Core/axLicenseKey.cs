@@ -3,6 +3,8 @@ using axTrans.Exceptions;
 
 namespace axTrans.Core
 {
+	public enum axEdition { Lite, Enterprise }
+
 	public sealed partial class axLicenseKey
 	{
 		public axLicenseKey()

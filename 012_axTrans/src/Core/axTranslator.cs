@@ -580,7 +580,7 @@ namespace axTrans.Core
 					}
 					// Synchronic writers are flushed after every map step; other writers get a
 					// single write per frame.
-					if ( outWriter.Protocol == axWriterProtocol.Synchronic && sbFileData.Length > 0)
+					if ( outWriter.Protocol == axAccessProtocol.Synchronic && sbFileData.Length > 0)
 					{
 						flOutWriter.Buffer = sbFileData.ToString();
 						sbFileData = null;
@@ -588,7 +588,7 @@ namespace axTrans.Core
 						flOutWriter.Write();
 					}
 				}
-				if ( outWriter.Protocol != axWriterProtocol.Synchronic && sbFileData.Length > 0)
+				if ( outWriter.Protocol != axAccessProtocol.Synchronic && sbFileData.Length > 0)
 				{
 					flOutWriter.Buffer = sbFileData.ToString();
 					sbFileData = null;

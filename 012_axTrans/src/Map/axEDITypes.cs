@@ -23,4 +23,6 @@ namespace axTrans.Map
     public enum axRuntimeMode { Batch, Manual }
     public enum axPadType {Left, Right }
     public enum axLoopingType { BasedOnParentOnly, BasedOnAllParents }
+    public enum axTrimSpaces { None, Left, Right, LeftAndRight }
+    public enum axChangeCase { None, AllUpperCase, AllLowerCase }
 }
