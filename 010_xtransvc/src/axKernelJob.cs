@@ -110,7 +110,7 @@ namespace xtransvc
 			}
 
 			// Non-hourly timers are removed here so Run can schedule the next occurrence.
-			if(scheduleNow.ScheduleType != axScheduleType.Hourly)
+			if(scheduleNow.ScheduleType != axScheduleType.Interval)
 				RemoveTimer(scheduleNow, true);
 		}
 
@@ -171,7 +171,7 @@ namespace xtransvc
 						
 						switch(scheduleNow.ScheduleType)
 						{
-							case axScheduleType.Hourly:
+							case axScheduleType.Interval:
 								// Period in milliseconds, e.g. Hours 2 and Minutes 30 give
 								// 2*3600000 + 30*60000 = 9000000. The first run is immediate (due
 								// time 0).
@@ -186,19 +186,19 @@ namespace xtransvc
 								// keeps firing at this period.
 								continue;
 
-							case axScheduleType.Daily:
+							case axScheduleType.Everyday:
 								dtRun = new System.DateTime(dtNow.Year, dtNow.Month, dtNow.Day, 
 									scheduleNow.Hours, scheduleNow.Minutes , 0);
 								break;
 
-							case axScheduleType.Monthly:
+							case axScheduleType.SpecificDayOfMonth:
 								// Throws if Day does not exist in the current month, e.g. Day 31
 								// in April, which also stops the service.
 								dtRun = new System.DateTime(dtNow.Year, dtNow.Month, scheduleNow.Day, 
 									scheduleNow.Hours, scheduleNow.Minutes , 0);
 								break;
 						
-							case axScheduleType.Weekly:
+							case axScheduleType.SpecificDayOfWeek:
 								dtRun = new System.DateTime(dtNow.Year, dtNow.Month, scheduleNow.Day, 
 									scheduleNow.Hours, scheduleNow.Minutes , 0);
 								break;

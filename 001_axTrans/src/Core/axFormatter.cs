@@ -30,7 +30,7 @@ namespace axTrans.Core
 
 			try
 			{
-				axMapObject mapObj = new axMapObject();
+				axMapElement mapObj = new axMapElement();
 				mapObj.Name = "test object";
 				mapObj.Format = strFormat;
 				System.Console.WriteLine(" Output=" + Format(mapObj, strData));

@@ -68,7 +68,7 @@ namespace axTrans.Core
 			{
 				axIDFItem idfItem = (axIDFItem)m_arrItems[nNextItem];
 				if(idfItem.ProcSeq < nCurrProcSeq || nCurrProcSeq == -1)
-					nCurrProcSeq = idfItem.ProcSeq;
+					nCurrProcSeq = (int)idfItem.ProcSeq;
 			}
 		}
 

@@ -8,13 +8,13 @@ namespace axTrans.Core
 	/// </summary>
 	public class axIDFItem
 	{
-		private int m_nProcSeq;
+		private long m_nProcSeq;
 		private ArrayList m_arrData = new ArrayList();
 
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		public axIDFItem(String strData, int nProcSeq, int nPart)
+		public axIDFItem(String strData, long nProcSeq, int nPart)
 		{
 			// The data lands at index nPart, with nulls before it.
 			for(int i=0; i<nPart; i++)
@@ -48,7 +48,7 @@ namespace axTrans.Core
 		/// <summary>
 		/// Indicates if the given part already holds data.
 		/// </summary>
-		public bool IsPartTaken(int nProcSeq, int nPart)
+		public bool IsPartTaken(long nProcSeq, int nPart)
 		{
 			// An item holding a single entry always counts as taken, so the next Add starts a new
 			// item.
@@ -63,9 +63,10 @@ namespace axTrans.Core
 		}
 
 		/// <summary>
-		/// Returns the data with parts joined by the sub element separator.
+		/// Returns the data with parts joined by the sub element separator. With an escape
+		/// string, a separator inside a part is written escaped.
 		/// </summary>
-		public String GetData(String strSubElementSep)
+		public String GetData(String strSubElementSep, String strEscape = null)
 		{
 			// A null separator defaults to ':'. Only the first character is ever used.
 			if(strSubElementSep == null)
@@ -80,7 +81,7 @@ namespace axTrans.Core
 					if(m_arrData[i] == null)
 						strData += strSubElementSep[0];
 					else
-						strData += strSubElementSep[0] + m_arrData[i].ToString();
+						strData += strSubElementSep[0] + (strEscape == null ? m_arrData[i].ToString() : m_arrData[i].ToString().Replace(strSubElementSep.Substring(0, 1), strEscape + strSubElementSep[0]));
 			}
 			else
 				return m_arrData[0] != null ? m_arrData[0].ToString() : null;
@@ -91,7 +92,7 @@ namespace axTrans.Core
 		/// <summary>
 		/// Process sequence number.
 		/// </summary>
-		public int ProcSeq
+		public long ProcSeq
 		{
 			get { return m_nProcSeq; }
 			set { m_nProcSeq = value; }

@@ -127,7 +127,7 @@ namespace axTrans.Core
                 m_tabMandTable.Clear();
                 m_nMandatoryCount = 0;
             }
-            else if (mapObj.Mandatory && !m_tabMandTable.ContainsKey(mapObj.Id))
+            else if (mapObj.GetMandatory() && !m_tabMandTable.ContainsKey(mapObj.Id))
             {
                 m_tabMandTable.Add(mapObj.Id, mapObj);
                 m_nMandatoryCount ++;
@@ -143,7 +143,7 @@ namespace axTrans.Core
         /// </summary>
         private string ExtraFunctions (axMapObject mapObj, string strData)
         {
-            switch (mapObj.SpecialFunction)
+            switch (mapObj.GetSpecialFunction())
             {
                 case axSpecialFunction.None:
                     break;
@@ -167,7 +167,7 @@ namespace axTrans.Core
 
                         // Parsing and reprinting normalises the text, so "007" becomes "7". Other
                         // data types pass through unchanged.
-                        switch (mapObj.DataType)
+                        switch (mapObj.GetDataType())
                         {
                             case axDataType.Number:
                                 dbl = double.Parse(strData);
@@ -196,18 +196,18 @@ namespace axTrans.Core
                 throw new axValidationException("Item: {0} is equal to: {1}",mapObj,strData);
 
             // A configured sequence replaces the incoming value completely.
-            if (mapObj.Sequence != null && mapObj.Sequence.Length > 0)
+            if (mapObj.GetSequence() != null && mapObj.GetSequence().Length > 0)
                 strData = axSequencer.GetNext(this.m_mapRoot,mapObj);
 
-            if (mapObj.Format != null && mapObj.Format.Length > 0)
+            if (mapObj.GetFormat() != null && mapObj.GetFormat().Length > 0)
                 strData = axFormatter.Format(mapObj,strData);
 
             // call any external functions for manipulation of
-            if (mapObj.ExternalFunction != null && mapObj.ExternalFunction.Length > 0)
+            if (mapObj.GetExternalFunction() != null && mapObj.GetExternalFunction().Length > 0)
             {
-                axPluginCall ai_plFunc = new axPluginCall(m_plEngine,mapObj.ExternalFunction);
+                axPluginCall ai_plFunc = new axPluginCall(m_plEngine,mapObj.GetExternalFunction());
 
-                strData = ai_plFunc.Execute(mapObj.Id,strData,mapObj.Parameters);
+                strData = ai_plFunc.Execute(mapObj.Id,strData,mapObj.GetParameters());
             }
 
             return strData;

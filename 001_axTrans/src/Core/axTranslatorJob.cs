@@ -12,6 +12,8 @@ namespace axTrans.Core
 	public class axTranslatorJob
 	{
 		private axPluginEngine m_plEngine = new axPluginEngine();
+		// One script engine, built from the map's scripts, serves every root of the job.
+		private viScriptEngine m_scEngine = null;
 
 		private ArrayList m_arrExpList= new ArrayList();
 
@@ -22,8 +24,10 @@ namespace axTrans.Core
 		public axIDFTable RunInput(axInputParams prInput, axMap prMap )
 		{
 			m_plEngine.PluginDir = prMap.GetFullPluginDir();
+			if (m_scEngine == null)
+				m_scEngine = new viScriptEngine(prMap.Scripts);
 
-			axIDFTable idfTable = new axIDFTable();
+			axIDFTable idfTable = new axIDFTable(prMap);
 			idfTable.ParentsTable = prMap.CreateParentTable();
 
 			// Input roots run in map order, and all of them write into the same table.
@@ -35,7 +39,7 @@ namespace axTrans.Core
 
 					axInputBuilder inBuilder = currRoot.CreateInputBuilder(prInput, prMap);
 
-					axTranslator translator = currRoot.CreateTranslator(m_plEngine);
+					axTranslator translator = currRoot.CreateTranslator(prInput, m_plEngine, m_scEngine);
 					AddExceptions(inBuilder.Read(currRoot, translator, idfTable));
 				} 
 			}
@@ -47,6 +51,8 @@ namespace axTrans.Core
 		{
 
 			m_plEngine.PluginDir = prMap.GetFullPluginDir();
+			if (m_scEngine == null)
+				m_scEngine = new viScriptEngine(prMap.Scripts);
 
 			foreach( axMapRoot currRoot in prMap )
 			{
@@ -56,7 +62,7 @@ namespace axTrans.Core
 						currRoot.CreateOutputBuilder(prInput, prMap);
 
 					axTranslator translator = 
-						currRoot.CreateTranslator(m_plEngine);
+						currRoot.CreateTranslator(prInput, m_plEngine, m_scEngine);
 
 					AddExceptions(outBuilder.Write(currRoot, translator, idfTable));
 				}

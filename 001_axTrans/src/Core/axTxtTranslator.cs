@@ -35,6 +35,9 @@ namespace axTrans.Core
         {
         }
 
+        public axTxtTranslator(axInputParams prInput, axMapRoot mapRoot, axPluginEngine plEngine, viScriptEngine scriptEngine)
+            : base(prInput, mapRoot, plEngine, scriptEngine) { }
+
         #endregion
 
         public override void Write(axWriter outWriter, axIDFTable idfTable, axExpList expList)
@@ -60,6 +63,8 @@ namespace axTrans.Core
             axFileReader inFile = (axFileReader)inReader;
             // The buffer has to be loaded before Length and Buffer are used.
             inFile.Read();
+            // Each input unit fills its own frame, which Write turns into one output.
+            axIDFFrame idf = idfTable.CreateFrame(m_mapRoot);
             m_nOffset = 0;
             // The first window covers the whole buffer.
             m_nBoundary = inFile.Length;
@@ -94,7 +99,7 @@ namespace axTrans.Core
                 if (bEOF)
                     break;
 
-                axDataLocation location = ReadObject(inFile, mapObj, idfTable);
+                axDataLocation location = ReadObject(inFile, mapObj, idfTable, idf);
 
                 if (location != null)
                 {
@@ -131,7 +136,7 @@ namespace axTrans.Core
         /// <param name="inFile">the input file reader</param>
         /// <param name="mapObj">the current map object</param>
         /// <returns>the data location of the current object</returns>
-        private axDataLocation ReadObject(axFileReader inFile, axMapObject mapObj, axIDFTable idfTable)
+        private axDataLocation ReadObject(axFileReader inFile, axMapObject mapObj, axIDFTable idfTable, axIDFFrame idf)
         {
             // Objects with no TextSearchable never read anything and count as no match.
             if (mapObj.TextSearchable != null)
@@ -140,7 +145,7 @@ namespace axTrans.Core
                 axDataLocation location = searchable.Read(inFile.Buffer, m_nOffset, m_nBoundary);
                 // Data is added only on a match. A null location returns null.
                 if (location != null)
-                    AddData(idfTable, mapObj, searchable.GetContent(inFile.Buffer, location));
+                    AddData(idfTable, idf, mapObj, searchable.GetContent(inFile.Buffer, location), location.Start);
                 return location;
             }
             return null;

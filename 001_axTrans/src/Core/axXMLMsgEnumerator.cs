@@ -59,14 +59,14 @@ namespace axTrans.Core
 
 	public class axXMLMsgEnumerator : IEnumerator
 	{
-		private XmlValidatingReader m_xmlReader = null;
+		private XmlReader m_xmlReader = null;
 		/// <summary>
 		/// One segment object is reused, so every MoveNext overwrites what an earlier Current
 		/// returned.
 		/// </summary>
 		private axXMLSegment m_currSegm = new axXMLSegment();
 
-		public axXMLMsgEnumerator( XmlValidatingReader xmlReader)
+		public axXMLMsgEnumerator( XmlReader xmlReader)
 		{
 			m_xmlReader = xmlReader;
 		}

@@ -24,6 +24,9 @@ namespace axTrans.Core
         {
         }
 
+        public axXMLTranslator(axInputParams prInput, axMapRoot mapRoot, axPluginEngine plEngine, viScriptEngine scriptEngine)
+            : base(prInput, mapRoot, plEngine, scriptEngine) { }
+
         #endregion
 
         /// <summary>
@@ -52,6 +55,8 @@ namespace axTrans.Core
             axFileReader inFile = (axFileReader)inReader;
             // The buffer has to be loaded before the XML reader is built on it.
             inFile.Read();
+            // Each input unit fills its own frame, which Write turns into one output.
+            axIDFFrame idf = idfTable.CreateFrame(m_mapRoot);
 
             XmlValidatingReader xmlReader = null;
             try
@@ -128,7 +133,7 @@ namespace axTrans.Core
                         // out-of-sequence recovery resumes.
                         if (current.SegmentName == curSeg.InternStartTag)
                         {
-                            AddData(idfTable, message, current.SegmentData);
+                            AddData(idfTable, idf, message, current.SegmentData, 0);
                             bSegRead = true;
                             bMove = true;
                             mapEnumerator.SetBookmark(false);
@@ -147,7 +152,7 @@ namespace axTrans.Core
                             // Clear the value so it is not added twice if this element comes round
                             // again.
                             current[mapElem.InternStartTag] = null;                                                
-                            AddData(idfTable, message, text);
+                            AddData(idfTable, idf, message, text, 0);
                         }
                         bMove = false;
                     }

@@ -78,6 +78,9 @@ namespace axTrans.Map
 
 		protected string			m_strDataPath;
 		protected string			m_strIniFile;
+		protected axTrimSpaces		m_enTrimSpaces = axTrimSpaces.None;
+		protected axChangeCase		m_enChangeCase = axChangeCase.None;
+		protected axNullValues		m_enNullValues = axNullValues.Ignore;
 
 		#endregion Private members
 
@@ -102,6 +105,25 @@ namespace axTrans.Map
 			m_enTransType = right.m_enTransType;
 			m_strDataPath = right.m_strDataPath;
 			m_strIniFile = right.m_strIniFile;
+			m_enTrimSpaces = right.m_enTrimSpaces;
+			m_enChangeCase = right.m_enChangeCase;
+			m_enNullValues = right.m_enNullValues;
+		}
+
+		/// <summary>
+		/// Copy constructor used by axMap; the map collects the mappings of the copied objects.
+		/// </summary>
+		public axMapRoot(axMap map, axMapRoot right, bool bKeepId)
+			:base(map, right, bKeepId)
+		{
+			m_enRootType = right.m_enRootType;
+			m_enSourceType = right.m_enSourceType;
+			m_enTransType = right.m_enTransType;
+			m_strDataPath = right.m_strDataPath;
+			m_strIniFile = right.m_strIniFile;
+			m_enTrimSpaces = right.m_enTrimSpaces;
+			m_enChangeCase = right.m_enChangeCase;
+			m_enNullValues = right.m_enNullValues;
 		}
 
 		protected axMapRoot(SerializationInfo info, StreamingContext context):
@@ -116,6 +138,24 @@ namespace axTrans.Map
 			m_enRootType = (axRootType)info.GetInt32("m_nRootType" +axMapFile.GetObjCount());
 			m_strDataPath = info.GetString("m_strDataPath" + axMapFile.GetObjCount());
 			m_strIniFile = info.GetString("m_strIniFile" +axMapFile.GetObjCount());
+			if (axMapFile.FileVersionInt >= 115)
+				m_enNullValues = (axNullValues)info.GetInt32("m_enNullValues" + axMapFile.GetObjCount());
+		}
+
+		/// <summary>
+		/// Reads the same keys, in the same order, as the SerializationInfo constructor.
+		/// </summary>
+		protected axMapRoot(axSerializationInfo info, bool bKeepId):
+			base(info, bKeepId)
+		{
+			axMapFile.IncObjCount();
+			m_enTransType = (axTransType)info.GetInt32("m_nTransType" +	axMapFile.GetObjCount());
+			m_enSourceType = (axSourceType)info.GetInt32("m_nSourceType" + axMapFile.GetObjCount());
+			m_enRootType = (axRootType)info.GetInt32("m_nRootType" +axMapFile.GetObjCount());
+			m_strDataPath = info.GetString("m_strDataPath" + axMapFile.GetObjCount());
+			m_strIniFile = info.GetString("m_strIniFile" +axMapFile.GetObjCount());
+			if (axMapFile.FileVersionInt >= 115)
+				m_enNullValues = (axNullValues)info.GetInt32("m_enNullValues" + axMapFile.GetObjCount());
 		}
 
 
@@ -165,6 +205,45 @@ namespace axTrans.Map
 			set		{m_strIniFile = value;}
 		}
 
+		[Description("Spaces trimmed from values"), Category("Processing")]
+		public axTrimSpaces TrimSpaces
+		{
+			get		{return m_enTrimSpaces;}
+			set		{m_enTrimSpaces = value;}
+		}
+
+		[Description("Case change applied to values"), Category("Processing")]
+		public axChangeCase ChangeCase
+		{
+			get		{return m_enChangeCase;}
+			set		{m_enChangeCase = value;}
+		}
+
+		[Description("Treatment of null and blank values"), Category("Processing")]
+		public axNullValues NullValues
+		{
+			get		{return m_enNullValues;}
+			set		{m_enNullValues = value;}
+		}
+
+		/// <summary>
+		/// Display name of a translation type.
+		/// </summary>
+		public static string ToString(axTransType enTransType)
+		{
+			switch (enTransType)
+			{
+				case axTransType.Txt:
+					return "Text";
+				case axTransType.Xml:
+					return "XML";
+				case axTransType.Edifact:
+					return "EDIFACT";
+				default:
+					return enTransType.ToString();
+			}
+		}
+
 		#endregion Properties
 
 
@@ -180,6 +259,19 @@ namespace axTrans.Map
 			info.AddValue("m_nRootType" + axMapFile.GetObjCount(), (int)m_enRootType);
 			info.AddValue("m_strDataPath" +axMapFile.GetObjCount(), m_strDataPath);
 			info.AddValue("m_strIniFile" + axMapFile.GetObjCount(), m_strIniFile);
+			info.AddValue("m_enNullValues" + axMapFile.GetObjCount(), (int)m_enNullValues);
+		}
+
+		public override void GetObject(axSerializationInfo info)
+		{
+			base.GetObject(info);
+			axMapFile.IncObjCount();
+			info.AddValue("m_nTransType" + axMapFile.GetObjCount(), (int)m_enTransType);
+			info.AddValue("m_nSourceType" + axMapFile.GetObjCount(), (int)m_enSourceType);
+			info.AddValue("m_nRootType" + axMapFile.GetObjCount(), (int)m_enRootType);
+			info.AddValue("m_strDataPath" +axMapFile.GetObjCount(), m_strDataPath);
+			info.AddValue("m_strIniFile" + axMapFile.GetObjCount(), m_strIniFile);
+			info.AddValue("m_enNullValues" + axMapFile.GetObjCount(), (int)m_enNullValues);
 		}
 
 
@@ -196,19 +288,22 @@ namespace axTrans.Map
 		#region Translator and builder factories
 
 		/// <summary>
-		/// X12 and EDIFACT share one translator. Any other value throws.
+		/// X12, EDIFACT and HL7 share one translator. Any other value throws.
 		/// </summary>
-		internal axTranslator CreateTranslator(axPluginEngine plEngine)
+		internal axTranslator CreateTranslator(axInputParams prInput, axPluginEngine plEngine, viScriptEngine scEngine)
 		{
 			switch (m_enTransType)
 			{
 				case axTransType.Txt:
-					return new axTxtTranslator(this, plEngine);
+					return new axTxtTranslator(prInput, this, plEngine, scEngine);
 				case axTransType.X12:
 				case axTransType.Edifact:
-					return new axEDITranslator(this, plEngine);
+				case axTransType.HL7:
+					return new axEDITranslator(prInput, this, plEngine, scEngine);
 				case axTransType.Xml:
-					return new axXMLTranslator(this, plEngine);
+					return new axXMLTranslator(prInput, this, plEngine, scEngine);
+				case axTransType.Database:
+					return new axDBTranslator(prInput, this, plEngine, scEngine);
 				default:
 					throw new axException("Translator type not set");
 			}
@@ -395,6 +490,58 @@ namespace axTrans.Map
 						{
 							if (mapEnum.m_nLoopId <= nMarkedLoopId)
 								break;
+						}
+					}
+				}
+				return false;
+			}
+
+			/// <summary>
+			/// DeepSearch on one frame: each loop passed becomes the frame's current loop before its
+			/// item is taken, so the frame can tell which loop pass the data belongs to.
+			/// </summary>
+			public bool DeepSearch(axIDFFrame idfFrame, axMapObject mapObj)
+			{
+				if (idfFrame.FirstLoop == null && mapObj is axMapLoop)
+					idfFrame.FirstLoop = mapObj;
+				return DeepSearch(idfFrame, mapObj, false);
+			}
+
+			/// <summary>
+			/// Like DeepSearch, but only looks at the frame's current items, changing no frame state.
+			/// </summary>
+			public bool DeepSearchStateless(axIDFFrame idfFrame, axMapObject mapObj)
+			{
+				return DeepSearch(idfFrame, mapObj, true);
+			}
+
+			private bool DeepSearch(axIDFFrame idfFrame, axMapObject mapObj, bool bStateless)
+			{
+				int nMarkedLoopId = GetLoopId(m_nCurrId);
+				bool bSearching = false;
+
+				foreach (axMapEnumeratorObj mapEnum in m_arrMapObjects)
+				{
+					if (mapEnum.m_mapObj.Id == mapObj.Id)
+						bSearching = true;
+
+					if (bSearching)
+					{
+						// The first entry outside mapObj's subtree ends the search unchecked.
+						if (mapEnum.m_mapObj.Id != mapObj.Id && mapEnum.m_nLoopId <= nMarkedLoopId)
+							break;
+
+						if (bStateless)
+						{
+							if (idfFrame.LookAhead(mapEnum.m_mapObj.Id) != null)
+								return true;
+						}
+						else
+						{
+							if (mapEnum.m_bLoop)
+								idfFrame.SaveLoopIdPoint(mapEnum.m_mapObj.Id);
+							if (idfFrame.GetItem(mapEnum.m_mapObj, mapEnum.m_bLoop) != null)
+								return true;
 						}
 					}
 				}
@@ -794,6 +941,12 @@ namespace axTrans.Map
 		private string		m_strFilter;
 		private bool		m_bAutoDetect = true;
 		private bool		m_bUseSep = false;
+		private string		m_strSubElementSep2;
+		private string		m_strRemove;
+		private string		m_strSubstitute;
+		private axEncoding	m_enEncoding = axEncoding.ASCII_7bit;
+		private axLoopingType	m_enLooping = axLoopingType.BasedOnParentOnly;
+		private string		m_strDetectedSubElementSep;
 
 		#endregion Private members
 
@@ -821,6 +974,32 @@ namespace axTrans.Map
 			m_strSubElementSep = right.m_strSubElementSep;
 			m_strEscapeChar = right.m_strEscapeChar;
 			m_strFilter = right.m_strFilter;
+			m_strSubElementSep2 = right.m_strSubElementSep2;
+			m_strRemove = right.m_strRemove;
+			m_strSubstitute = right.m_strSubstitute;
+			m_enEncoding = right.m_enEncoding;
+			m_enLooping = right.m_enLooping;
+		}
+
+		/// <summary>
+		/// Copy constructor used by axMap; the map collects the mappings of the copied objects.
+		/// </summary>
+		public axMapFileMsg(axMap map, axMapFileMsg right, bool bKeepId):
+			base(map, right, bKeepId)
+		{
+			m_bUseBuffer = right.m_bUseBuffer;
+			m_bAutoDetect = right.m_bAutoDetect;
+			m_bUseSep = right.m_bUseSep;
+			m_strSegmentSep = right.m_strSegmentSep;
+			m_strElementSep = right.m_strElementSep;
+			m_strSubElementSep = right.m_strSubElementSep;
+			m_strEscapeChar = right.m_strEscapeChar;
+			m_strFilter = right.m_strFilter;
+			m_strSubElementSep2 = right.m_strSubElementSep2;
+			m_strRemove = right.m_strRemove;
+			m_strSubstitute = right.m_strSubstitute;
+			m_enEncoding = right.m_enEncoding;
+			m_enLooping = right.m_enLooping;
 		}
 
 		public axMapFileMsg(SerializationInfo info, StreamingContext context):
@@ -837,11 +1016,44 @@ namespace axTrans.Map
 			m_strEscapeChar = info.GetString("m_strEscapeChar" + axMapFile.GetObjCount());
 			m_strFilter = info.GetString("m_strFilter" + axMapFile.GetObjCount());
 
-			// Older map files carry no "m_bUseSep" entry, so it is read only for file version 102.
-			// Otherwise UseSep keeps its default of false.
-			if (axMapFile.FileVersionInt == 102)
+			// Map files before version 102 carry no "m_bUseSep" entry, so UseSep keeps its default
+			// of false for them.
+			if (axMapFile.FileVersionInt >= 102)
 				m_bUseSep = info.GetBoolean("m_bUseSep" + axMapFile.GetObjCount());
+			if (axMapFile.FileVersionInt >= 115)
+			{
+				m_strSubElementSep2 = info.GetString("m_strSubElementSep2" + axMapFile.GetObjCount());
+				m_strRemove = info.GetString("m_strRemove" + axMapFile.GetObjCount());
+				m_strSubstitute = info.GetString("m_strSubstitute" + axMapFile.GetObjCount());
+				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
+				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
+			}
+		}
 
+		/// <summary>
+		/// Reads the same keys, in the same order, as the SerializationInfo constructor.
+		/// </summary>
+		public axMapFileMsg(axSerializationInfo info, bool bKeepId):
+			base(info, bKeepId)
+		{
+			axMapFile.IncObjCount();
+			m_bUseBuffer = info.GetBoolean("m_bUseBuffer" + axMapFile.GetObjCount());
+			m_bAutoDetect = info.GetBoolean("m_bAutoDetect" + axMapFile.GetObjCount());
+			m_strSegmentSep = info.GetString("m_strSegmentSep" + axMapFile.GetObjCount());
+			m_strElementSep = info.GetString("m_strElementSep" + axMapFile.GetObjCount());
+			m_strSubElementSep = info.GetString("m_strSubElementSep" + axMapFile.GetObjCount());
+			m_strEscapeChar = info.GetString("m_strEscapeChar" + axMapFile.GetObjCount());
+			m_strFilter = info.GetString("m_strFilter" + axMapFile.GetObjCount());
+			if (axMapFile.FileVersionInt >= 102)
+				m_bUseSep = info.GetBoolean("m_bUseSep" + axMapFile.GetObjCount());
+			if (axMapFile.FileVersionInt >= 115)
+			{
+				m_strSubElementSep2 = info.GetString("m_strSubElementSep2" + axMapFile.GetObjCount());
+				m_strRemove = info.GetString("m_strRemove" + axMapFile.GetObjCount());
+				m_strSubstitute = info.GetString("m_strSubstitute" + axMapFile.GetObjCount());
+				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
+				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
+			}
 		}
 
 		#endregion Construction/Destruction
@@ -875,6 +1087,86 @@ namespace axTrans.Map
 		{
 			get		{return m_strSubElementSep;}
 			set		{m_strSubElementSep = value;}
+		}
+
+		[Browsable(false)]
+		public string InternSubElementSep2
+		{
+			get		{return m_strSubElementSep2;}
+			set		{m_strSubElementSep2 = value;}
+		}
+
+		[Description("Second subelement separator"), Category("Separators")]
+		public string SubElementSep2
+		{
+			get		{return ToChar(m_strSubElementSep2);}
+			set		{m_strSubElementSep2 = ToCodes(value);}
+		}
+
+		/// <summary>
+		/// Subelement separator in use by the last EDI read: the detected one, or the map's own
+		/// SubElementSep until a read has set it. Not saved with the map.
+		/// </summary>
+		[Browsable(false)]
+		public string DetectedSubElementSep
+		{
+			get		{return m_strDetectedSubElementSep != null ? m_strDetectedSubElementSep : m_strSubElementSep;}
+			set		{m_strDetectedSubElementSep = value;}
+		}
+
+		/// <summary>
+		/// Regular expression; its matches are removed from input data.
+		/// </summary>
+		[Browsable(false)]
+		public string InternRemove
+		{
+			get		{return m_strRemove;}
+			set		{m_strRemove = value;}
+		}
+
+		[Browsable(false)]
+		public string InternSubstitute
+		{
+			get		{return m_strSubstitute;}
+			set		{m_strSubstitute = value;}
+		}
+
+		[Description("Comma separated list of character=text substitutions made in input data, e.g. #31=:"), Category("Tools")]
+		public string Substitute
+		{
+			get		{return ToChar(m_strSubstitute);}
+			set		{m_strSubstitute = ToCodes(value);}
+		}
+
+		[Description("Character encoding of data"), Category("Processing")]
+		public axEncoding Encoding
+		{
+			get		{return m_enEncoding;}
+			set		{m_enEncoding = value;}
+		}
+
+		[Description("Nested loop data belongs to the current pass of the parent loop only or of all parent loops"), Category("Processing")]
+		public axLoopingType Looping
+		{
+			get		{return m_enLooping;}
+			set		{m_enLooping = value;}
+		}
+
+		public bool isXML()
+		{
+			return m_enTransType == axTransType.Xml;
+		}
+
+		/// <summary>
+		/// True when an element of this message takes data out of loops (OutOfLoopData), so an
+		/// element is written whenever data for it is there.
+		/// </summary>
+		public bool HasElementAlways()
+		{
+			foreach (axMapObject mapObj in this)
+				if (mapObj is axMapElement && mapObj.SpecialInstruction == axSpecialInstruction.OutOfLoopData)
+					return true;
+			return false;
 		}
 
 		[Description("Read all data from data source and cache in memory"), Category("Processing"), ReadOnly(true)]
@@ -958,6 +1250,7 @@ namespace axTrans.Map
 				case axTransType.Txt:
 				case axTransType.X12:
 				case axTransType.Edifact:
+				case axTransType.HL7:
 				return mapSegm.InternStartTag;
 				case axTransType.Xml:
 					return "<" + mapSegm.InternStartTag;
@@ -977,6 +1270,7 @@ namespace axTrans.Map
 					return mapSegm.InternEndTag1;
 				case axTransType.X12:
 				case axTransType.Edifact:
+				case axTransType.HL7:
 					return m_strSegmentSep;
 				case axTransType.Xml:
 					return ">";
@@ -997,6 +1291,7 @@ namespace axTrans.Map
 					return mapSegm.InternEndTag2;
 				case axTransType.X12:
 				case axTransType.Edifact:
+				case axTransType.HL7:
 					return "";
 				case axTransType.Xml:
 					return "</" + mapSegm.InternStartTag + ">\r\n";
@@ -1021,6 +1316,7 @@ namespace axTrans.Map
 					return mapElem.InternStartTag + strData + mapElem.InternEndTag1 + mapElem.InternEndTag2;
 				case axTransType.X12:
 				case axTransType.Edifact:
+				case axTransType.HL7:
 					return m_strElementSep + strData;
 				case axTransType.Xml:
 					return " " + mapElem.InternStartTag + "='" + strData + "'";
@@ -1041,9 +1337,31 @@ namespace axTrans.Map
 			info.AddValue("m_strSubElementSep" + axMapFile.GetObjCount(), m_strSubElementSep);
 			info.AddValue("m_strEscapeChar" + axMapFile.GetObjCount(), m_strEscapeChar);
 			info.AddValue("m_strFilter" + axMapFile.GetObjCount(), m_strFilter);
-			// Always written, even though loading reads it back only for version 102 files.
 			info.AddValue("m_bUseSep" + axMapFile.GetObjCount(), m_bUseSep);
+			info.AddValue("m_strSubElementSep2" + axMapFile.GetObjCount(), m_strSubElementSep2);
+			info.AddValue("m_strRemove" + axMapFile.GetObjCount(), m_strRemove);
+			info.AddValue("m_strSubstitute" + axMapFile.GetObjCount(), m_strSubstitute);
+			info.AddValue("m_enEncoding" + axMapFile.GetObjCount(), (int)m_enEncoding);
+			info.AddValue("m_enLooping" + axMapFile.GetObjCount(), (int)m_enLooping);
+		}
 
+		public override void GetObject(axSerializationInfo info)
+		{
+			base.GetObject(info);
+			axMapFile.IncObjCount();
+			info.AddValue("m_bUseBuffer" + axMapFile.GetObjCount(), m_bUseBuffer);
+			info.AddValue("m_bAutoDetect" + axMapFile.GetObjCount(), m_bAutoDetect);
+			info.AddValue("m_strSegmentSep" + axMapFile.GetObjCount(), m_strSegmentSep);
+			info.AddValue("m_strElementSep" + axMapFile.GetObjCount(), m_strElementSep);
+			info.AddValue("m_strSubElementSep" + axMapFile.GetObjCount(), m_strSubElementSep);
+			info.AddValue("m_strEscapeChar" + axMapFile.GetObjCount(), m_strEscapeChar);
+			info.AddValue("m_strFilter" + axMapFile.GetObjCount(), m_strFilter);
+			info.AddValue("m_bUseSep" + axMapFile.GetObjCount(), m_bUseSep);
+			info.AddValue("m_strSubElementSep2" + axMapFile.GetObjCount(), m_strSubElementSep2);
+			info.AddValue("m_strRemove" + axMapFile.GetObjCount(), m_strRemove);
+			info.AddValue("m_strSubstitute" + axMapFile.GetObjCount(), m_strSubstitute);
+			info.AddValue("m_enEncoding" + axMapFile.GetObjCount(), (int)m_enEncoding);
+			info.AddValue("m_enLooping" + axMapFile.GetObjCount(), (int)m_enLooping);
 		}
 
 		public override string ToString()

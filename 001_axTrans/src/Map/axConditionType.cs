@@ -8,6 +8,11 @@ namespace axTrans.Map
 		None,
 		EqualsTo,
 		FirstNestedItemEqualsTo,
-		SecondNestedItemEqualsTo
+		SecondNestedItemEqualsTo,
+		// Added after the first four in the order 012's translator tests them; stored as numbers.
+		ThirdNestedItemEqualsTo, FourthNestedItemEqualsTo, FifthNestedItemEqualsTo, SixthNestedItemEqualsTo,
+		SeventhNestedItemEqualsTo, EighthNestedItemEqualsTo, NinthNestedItemEqualsTo,
+		FirstNestedItemStartsWith, FirstAndSecondNestedItemEqualsTo, FirstNestedItemContains,
+		TenthNestedItemEqualsTo, EleventhNestedItemEqualsTo, TwelfthNestedItemEqualsTo
 	}
 }

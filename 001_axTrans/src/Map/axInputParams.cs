@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.Text;
+using axTrans.Core;
+using bradato.epreport;
 
 using axTrans.Exceptions;
 
@@ -43,6 +46,53 @@ namespace axTrans.Map
 				return (String)this[strKey];
 			else
 				throw new axException("Data path " + strKey + " not specified");
+		}
+
+		/// <summary>
+		/// Run state shared by the readers, writers and translators of one run. A non-null
+		/// InputBuffer/OutputBuffer replaces the data path of the input/output roots.
+		/// </summary>
+		public axRuntimeMode RuntimeMode = axRuntimeMode.Batch;
+		public StringBuilder InputBuffer = null;
+		public StringBuilder OutputBuffer = null;
+		public string[] FileList = null;
+		public string CurrentInputFile = null;
+		public string CurrentOutputFile = null;
+		public viReportItem ReportItem = new viReportItem();
+		public axIDFTable IDFTable = null;
+		private int m_nFileCount = 0;
+
+		/// <summary>
+		/// Input file for the %Input% macro: the FileList entry of the current file count (outputs
+		/// take the inputs in turn), or the current input when there is no such entry.
+		/// </summary>
+		public string getFilePath()
+		{
+			if(FileList!=null && m_nFileCount<FileList.Length)
+				return FileList[m_nFileCount];
+			return CurrentInputFile;
+		}
+
+		/// <summary>
+		/// getFilePath without its folder, for the %InputFileName% macro.
+		/// </summary>
+		public string getFileNameOnly()
+		{
+			string strPath = getFilePath();
+			return strPath==null ? null : strPath.Substring(strPath.LastIndexOfAny(new char[]{'\\','/'})+1);
+		}
+
+		/// <summary>
+		/// Number of files used so far, for the %Count% macro.
+		/// </summary>
+		public string getFileCount()
+		{
+			return m_nFileCount.ToString();
+		}
+
+		public void IncrementFileCount()
+		{
+			m_nFileCount++;
 		}
 
 		/// <summary>

@@ -24,9 +24,9 @@ namespace axTrans.Map
 			// Only file-message and database roots are copied. Other root kinds are dropped.
 			foreach(axMapRoot mapObj in rhs)
 				if(mapObj is axMapFileMsg)
-					Add(new axMapFileMsg((axMapFileMsg)mapObj, bKeepId));
+					Add(new axMapFileMsg(this, (axMapFileMsg)mapObj, bKeepId));
 				else if(mapObj is axMapDatabase)
-					Add(new axMapDatabase((axMapDatabase)mapObj, bKeepId));
+					Add(new axMapDatabase(this, (axMapDatabase)mapObj, bKeepId));
 		}
 
 		/// <summary>

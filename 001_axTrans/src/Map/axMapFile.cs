@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -21,7 +22,7 @@ namespace axTrans.Map
 		{
 			get
 			{
-				return "1.04";
+				return "1.15";
 			}
 		}
 
@@ -48,6 +49,8 @@ namespace axTrans.Map
 							else
 								if (m_strFileVersion=="1.04")
 									m_nFileVersion = 104;
+								else
+									m_nFileVersion = (int)(decimal.Parse(m_strFileVersion, CultureInfo.InvariantCulture) * 100);
 			}
 		}
 
@@ -112,6 +115,34 @@ namespace axTrans.Map
 			}
 			
 			return map;
+		}
+
+		/// <summary>
+		/// Reads a map saved by axBinaryFormatter; a file not in that format is read by
+		/// Load(string). With bKeepId false the objects get fresh ids.
+		/// </summary>
+		public static axMap Load(string strFileName, bool bKeepId)
+		{
+			Stream f = null;
+			try
+			{
+				f = File.Open(strFileName, FileMode.Open, FileAccess.Read);
+				return new axMap(new axBinaryFormatter().Deserialize(f), bKeepId);
+			}
+			catch(axFormatterException exc)
+			{
+				if (!exc.WrongFormat)
+					throw new axMapException("Unable to load data. Unrecognized file format", exc);
+			}
+			catch(Exception exc)
+			{
+				throw new axMapException("Unable to load data. Unrecognized file format", exc);
+			}
+			finally
+			{
+				if (f!=null) f.Close();
+			}
+			return Load(strFileName);
 		}
 
 	}

@@ -389,7 +389,7 @@ namespace axTrans.Core
 
 				// Key and NotNull fields take the newly built record, while all other fields, and
 				// the key below, come from the previous record.
-				bool bNewRecordExists = mapField.FieldType == axFieldType.Key || mapField.FieldType == axFieldType.NotNull;
+				bool bNewRecordExists = mapField.FieldType == axFieldType.PrimaryKey || mapField.FieldType == axFieldType.NotNull;
 				if( bNewRecordExists )
 					strValue = dbRecord[mapField];
 				else

@@ -145,7 +145,7 @@ namespace axTrans.Core
                 if (mapFile.Encoding == axEncoding.European_8bit)
                 {
                     byte[] byteBuffer = Convert(m_strBuff);
-                    m_prInput.OutputBuffer.Append(byteBuffer);
+                    foreach (byte b in byteBuffer) m_prInput.OutputBuffer.Append((char)b);
                 }                    
                 else
                     m_prInput.OutputBuffer.Append(m_strBuff);

@@ -191,8 +191,9 @@ namespace axTrans.Core
 				}
 			}
 			int i=0;
-			foreach( axMapMapping mmptr in mapObj.GetMappedEnumerator() )
+			for( IEnumerator enMapping = mapObj.GetMappedEnumerator(); enMapping.MoveNext(); )
 			{
+				axMapMapping mmptr = (axMapMapping)enMapping.Current;
 				// For a FlatOutput item only the mapping at the current cursor position receives
 				// the value; every other item feeds all of its mappings.
 				if ( strData != null  && (!bFlatOut || bFlatOut && i == nFValue))

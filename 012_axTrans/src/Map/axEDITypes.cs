@@ -20,7 +20,7 @@ namespace axTrans.Map
     public enum axFieldType { Nullable, NotNull, PrimaryKey, ForeignKey, Optional }
     public enum axRootType { Input, Output }
     public enum axSQLType { Select, Insert, InsertOrUpdate, Update }
-    public enum axRuntimeMode { Batch, Manual }
+    public enum axRuntimeMode { Batch, Manual, Production }
     public enum axPadType {Left, Right }
     public enum axLoopingType { BasedOnParentOnly, BasedOnAllParents }
     public enum axTrimSpaces { None, Left, Right, LeftAndRight }

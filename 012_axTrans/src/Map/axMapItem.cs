@@ -21,6 +21,14 @@ namespace axTrans.Map
         {
         }
 
+        /// <summary>
+        /// Copy constructor without a map: mappings are copied as they are.
+        /// </summary>
+        public axMapItem(axMapItem right, bool bKeepId)
+            : base((axMapObject)right, bKeepId)
+        {
+        }
+
         protected axMapItem(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
             : base(info, context)
         {

@@ -29,6 +29,13 @@ namespace axTrans.Map
 		public axMapLoop(axMap map, axMapLoop right, bool bKeepId) : base(map, right, bKeepId)
 		{
 		}
+
+		/// <summary>
+		/// Copy constructor without a map: mappings are copied as they are
+		/// </summary>
+		public axMapLoop(axMapLoop right, bool bKeepId) : base(right, bKeepId)
+		{
+		}
 		#endregion
 		
 		/// <summary>

@@ -824,7 +824,11 @@ namespace axTrans.Map
 						strSequence += "#";
                         c = strInput[i];
 						if( !char.IsControl( c))
+						{
+							// Steps back so the outer loop copies this character too.
+							--i;
 							break;
+						}
 						int val = c;
 						strSequence += val.ToString();
 					}
