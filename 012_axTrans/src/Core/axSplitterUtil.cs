@@ -147,7 +147,7 @@ namespace axTrans.Core
 						{
 							nHeaderCount++;
 							header.Append(buffer);
-							if (header.Length-boundary.Length > 0)
+							if (header.Length-boundary.Length >= 0)
 								header.Remove(header.Length-boundary.Length, boundary.Length);
 						}
 						else
