@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace axTrans.Tests
 {
     // Shared by the tests: a fresh folder per test, and a program of the solution run under mono
