@@ -47,6 +47,7 @@ namespace axTrans.Map
 		/// </summary>
 		public void Copy(axMapObject mapObj)
 		{
+			m_arrCopyMappings.Clear();
 			m_mapCopyObj = DeepCopy(mapObj);
 		}
 
