@@ -119,9 +119,9 @@ namespace axTrans.Core
             // is null.
             if (n == -1)
                 return new axFormula(strFormula, null);
-            // This text is the part before ';' and the part after it becomes the Formula. For
-            // "=replace(a+;b)" Formula is "b" and Param is "a+", which is why Replace receives the
-            // regex as strParam.
+            // This text is the part before ';' and becomes the Formula; the part after it is the
+            // Param. For "=replace(a+;b)" Formula is "a+" and Param is "b", so Replace receives the
+            // regex as strFormula and the replacement as strParam.
             string strParamBoundary = strFormula.Substring(0, n);
             
             string strParam = null;            
@@ -129,7 +129,7 @@ namespace axTrans.Core
             // Unescaping happens only in the part after ';'; the part before it keeps any "\;" as
             // written.
             strParam = strParam.Replace("\\;",";");
-            return new axFormula(strParam, strParamBoundary);
+            return new axFormula(strParamBoundary, strParam);
             
         }
 
