@@ -75,11 +75,11 @@ namespace axTrans.Tests
         public void MissingPluginAssemblyClassOrMethodEndsInPluginRunException()
         {
             var cases = new[] {
-                new[] { "Nope:EDI.X12Util:SimpleCount", "", "Assembly Nope.dll is not found for item with Id={0}" },
-                new[] { "EDI:EDI.Nope:SimpleCount", "", "Type is null" },
-                new[] { "EDI:EDI.X12Util:Nope", "", "Plug-in method Nope not found for map object Id: [{0}]" },
+                new[] { "Nope:EDI.X12Util:SimpleCount", "Assembly Nope.dll is not found for item with Id={0}" },
+                new[] { "EDI:EDI.Nope:SimpleCount", "Type is null" },
+                new[] { "EDI:EDI.X12Util:Nope", "Plug-in method Nope not found for map object Id: [{0}]" },
                 // A plug-in's own failure is wrapped, its exception kept as the inner one.
-                new[] { "Extra:Extra.CountUtil:GetCount", "", "Plug-in method call [GetCount] map object Id: [{0}]" } };
+                new[] { "Extra:Extra.CountUtil:GetCount", "Plug-in method call [GetCount] map object Id: [{0}]" } };
             foreach (var c in cases)
             {
                 string dir = TestUtil.TempDir();
@@ -87,7 +87,7 @@ namespace axTrans.Tests
                 map.CurrentDirectory = TestUtil.BinDir.TrimEnd('/');
                 Field(map, 0, 0).ExternalFunction = c[0];
                 var ex = Assert.Throws<axPluginRunException>(() => RunJob(map, dir));
-                Assert.Equal(string.Format(c[2], Field(map, 0, 0).Id), ex.Message);
+                Assert.Equal(string.Format(c[1], Field(map, 0, 0).Id), ex.Message);
                 if (c[0].EndsWith("GetCount"))
                     Assert.Equal("Wrong parameter", ex.InnerException.InnerException.Message);
             }
