@@ -21,6 +21,13 @@ namespace axTrans.Core
 		override public bool Open(axInputParams prInput,axMap map)
 		{
 			base.Open(prInput, map);
+			// The connection is the only input unit: the builder's read loop gets it once, and
+			// the next Open closes it and ends the loop.
+			if (m_odbcConnection != null)
+			{
+				Close();
+				return false;
+			}
 			try
 			{
 				string strDataPath = DetermineDataPath(prInput, map, m_mapRoot);
