@@ -98,37 +98,77 @@ namespace axTrans.Tests
             Sql("CREATE TABLE " + lines + " (order_id integer, item varchar(20), qty integer)");
             Sql("INSERT INTO " + orders + " VALUES (?, ?), (?, ?)", 1, "Acme", 2, "Beta");
             Sql("INSERT INTO " + lines + " VALUES (?, ?, ?), (?, ?, ?), (?, ?, ?)", 1, "bolt", 5, 1, "nut", 7, 2, "washer", 1);
+            try
+            {
+                string dir = TestUtil.TempDir();
+                var map = new axMap();
+                var input = new axMapDatabase(axSourceType.Odbc, axTransType.Database);
+                input.RootType = axRootType.Input;
+                input.DataPath = Conn;
+                var master = Query(input, "orders", axSQLType.Select, "SELECT id, customer FROM " + orders + " ORDER BY id");
+                var id = Field(master, "id", axDataType.Integer, axFieldType.PrimaryKey);
+                var customer = Field(master, "customer", axDataType.String, axFieldType.NotNull);
+                var detail = Query(input, "lines", axSQLType.Select, "SELECT item, qty FROM " + lines + " WHERE order_id = @id ORDER BY item");
+                detail.MasterQuery = "orders";
+                var item = Field(detail, "item", axDataType.String, axFieldType.NotNull);
+                var qty = Field(detail, "qty", axDataType.Integer, axFieldType.NotNull);
+                map.Add(input);
 
-            string dir = TestUtil.TempDir();
+                var output = new axMapFileMsg(axSourceType.File, axTransType.Txt);
+                output.RootType = axRootType.Output;
+                output.DataPath = Path.Combine(dir, "orders.txt");
+                var h = Segment(output, "H");
+                id.AddMapping(Element(h, "id").Id);
+                customer.AddMapping(Element(h, "customer").Id);
+                var d = Segment(h, "D");
+                item.AddMapping(Element(d, "item").Id);
+                qty.AddMapping(Element(d, "qty").Id);
+                map.Add(output);
+                axMapFile.Save(Path.Combine(dir, "db2txt.xmp"), map);
+
+                string stdout;
+                TestUtil.Run("xtranrun.exe", dir, out stdout, "db2txt.xmp", "License=none");
+                Assert.Contains("License key is not valid", stdout);
+                Assert.Equal("H,1,Acme\nD,bolt,5\nD,nut,7\nH,2,Beta\nD,washer,1\n", File.ReadAllText(Path.Combine(dir, "orders.txt")));
+            }
+            finally
+            {
+                Sql("DROP TABLE " + orders + ", " + lines);
+            }
+        }
+
+        // The statement types and keys the translator refuses, run as xtranrun runs a job.
+        [Fact]
+        public void QueryChecksRefuseNonSelectInputAndOutputWithoutKey()
+        {
             var map = new axMap();
             var input = new axMapDatabase(axSourceType.Odbc, axTransType.Database);
             input.RootType = axRootType.Input;
             input.DataPath = Conn;
-            var master = Query(input, "orders", axSQLType.Select, "SELECT id, customer FROM " + orders + " ORDER BY id");
-            var id = Field(master, "id", axDataType.Integer, axFieldType.PrimaryKey);
-            var customer = Field(master, "customer", axDataType.String, axFieldType.NotNull);
-            var detail = Query(input, "lines", axSQLType.Select, "SELECT item, qty FROM " + lines + " WHERE order_id = @id ORDER BY item");
-            detail.MasterQuery = "orders";
-            var item = Field(detail, "item", axDataType.String, axFieldType.NotNull);
-            var qty = Field(detail, "qty", axDataType.Integer, axFieldType.NotNull);
+            var select = Query(input, "one", axSQLType.Update, "SELECT 1 AS id");
+            var id = Field(select, "id", axDataType.Integer, axFieldType.PrimaryKey);
             map.Add(input);
-
-            var output = new axMapFileMsg(axSourceType.File, axTransType.Txt);
+            var output = new axMapDatabase(axSourceType.Odbc, axTransType.Database);
             output.RootType = axRootType.Output;
-            output.DataPath = Path.Combine(dir, "orders.txt");
-            var h = Segment(output, "H");
-            id.AddMapping(Element(h, "id").Id);
-            customer.AddMapping(Element(h, "customer").Id);
-            var d = Segment(h, "D");
-            item.AddMapping(Element(d, "item").Id);
-            qty.AddMapping(Element(d, "qty").Id);
+            output.DataPath = Conn;
+            var insert = Query(output, "nokey", axSQLType.Insert, "");
+            id.AddMapping(Field(insert, "id", axDataType.Integer, axFieldType.NotNull).Id);
             map.Add(output);
-            axMapFile.Save(Path.Combine(dir, "db2txt.xmp"), map);
 
-            string stdout;
-            TestUtil.Run("xtranrun.exe", dir, out stdout, "db2txt.xmp", "License=none");
-            Assert.Contains("icense", stdout);
-            Assert.Equal("H,1,Acme\nD,bolt,5\nD,nut,7\nH,2,Beta\nD,washer,1\n", File.ReadAllText(Path.Combine(dir, "orders.txt")));
+            var prInput = new axInputParams();
+            prInput.RuntimeMode = axRuntimeMode.Production;
+            var ex = Assert.ThrowsAny<axException>(() => new axTranslatorJob().RunInput(prInput, map));
+            Assert.Equal("Table: one. SQLType=Select should be set on input side query.", ex.Message);
+
+            select.SQLType = axSQLType.Select;
+            var job = new axTranslatorJob();
+            var idfTable = job.RunInput(prInput, map);
+            ex = Assert.ThrowsAny<axException>(() => job.RunOutput(prInput, map, idfTable));
+            Assert.Equal("Table: [nokey] at least one field in the map needs to be with property FieldType=PrimaryKey", ex.Message);
+
+            insert.SQLType = axSQLType.Select;
+            ex = Assert.ThrowsAny<axException>(() => job.RunOutput(prInput, map, idfTable));
+            Assert.Equal("Table: nokey. SQLType=Select is not supported on output side tables.", ex.Message);
         }
 
         // Text lines "R,id,name,qty" into the table with the given statement type; the connection
@@ -174,18 +214,24 @@ namespace axTrans.Tests
         {
             string table = Table("cust");
             Sql("CREATE TABLE " + table + " (id integer primary key, name varchar(20), qty integer)");
+            try
+            {
+                string stdout = TextToTable(table, axSQLType.Insert, "R,1,Alice,10\nR,2,Bob,20\n");
+                Assert.Contains("License key is not valid", stdout);
+                Assert.Equal(new[] { "1,Alice,10", "2,Bob,20" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
 
-            string stdout = TextToTable(table, axSQLType.Insert, "R,1,Alice,10\nR,2,Bob,20\n");
-            Assert.Contains("License key is not valid", stdout);
-            Assert.Equal(new[] { "1,Alice,10", "2,Bob,20" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
+                TextToTable(table, axSQLType.Update, "R,2,Bobby,25\n");
+                Assert.Equal(new[] { "1,Alice,10", "2,Bobby,25" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
 
-            TextToTable(table, axSQLType.Update, "R,2,Bobby,25\n");
-            Assert.Equal(new[] { "1,Alice,10", "2,Bobby,25" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
-
-            // Key 1 exists and is updated, key 3 does not and is inserted.
-            stdout = TextToTable(table, axSQLType.InsertOrUpdate, "R,1,Ann,11\nR,3,Cy,30\n");
-            Assert.Contains("License key is not valid", stdout);
-            Assert.Equal(new[] { "1,Ann,11", "2,Bobby,25", "3,Cy,30" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
+                // Key 1 exists and is updated, key 3 does not and is inserted.
+                stdout = TextToTable(table, axSQLType.InsertOrUpdate, "R,1,Ann,11\nR,3,Cy,30\n");
+                Assert.Contains("License key is not valid", stdout);
+                Assert.Equal(new[] { "1,Ann,11", "2,Bobby,25", "3,Cy,30" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
+            }
+            finally
+            {
+                Sql("DROP TABLE " + table);
+            }
         }
     }
 }
