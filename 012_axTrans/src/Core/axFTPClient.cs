@@ -90,7 +90,8 @@ namespace axTrans.Core
 			Socket cSocket = CreateDataSocket();			
 			SendCommand("NLST " + mask);			
 			// 150 or 125 means the server opened or is using the data connection for the listing.
-			if(!(m_retValue == 150 || m_retValue == 125))
+			// A 226 read together with it ends the reply, as a short transfer can be done first.
+			if(!(m_retValue == 150 || m_retValue == 125 || m_retValue == 226))
 			{
 				throw new IOException(m_reply.Substring(4));
 			}			
@@ -105,11 +106,12 @@ namespace axTrans.Core
 					break;
 				}
 			}
-			char[] seperator ={'\n'};
-			string[] mess = m_mes.Split(seperator);			
+			// Names come one a line ending in CRLF; the line ends are not part of the names.
+			char[] seperator ={'\r', '\n'};
+			string[] mess = m_mes.Split(seperator, StringSplitOptions.RemoveEmptyEntries);			
             
 			cSocket.Close();
-			ReadReply();
+			if(m_retValue != 226) ReadReply();
             
 			// 226 confirms the transfer finished after the data socket is closed.
 			if(m_retValue != 226)
@@ -291,7 +293,8 @@ namespace axTrans.Core
                 SetBinaryMode(true);
             Socket cSocket = CreateDataSocket();            
             SendCommand("RETR " + remFileName);
-            if(!(m_retValue == 150 || m_retValue == 125))
+            // As in GetFileList, the 226 of a short transfer may come with the 150.
+            if(!(m_retValue == 150 || m_retValue == 125 || m_retValue == 226))
             {
                 throw new IOException(m_reply.Substring(4));
             }			
@@ -309,7 +312,7 @@ namespace axTrans.Core
             {
                 cSocket.Close();
             }			
-            ReadReply();
+            if(m_retValue != 226) ReadReply();
             if(!(m_retValue == 226 || m_retValue == 250))
             {
                 throw new IOException(m_reply.Substring(4));
