@@ -106,7 +106,7 @@ namespace axTrans.Core
 					break;
 				}
 			}
-			// Names come one a line ending in CRLF; the line ends are not part of the names.
+			// Names come one per line, each ending in CRLF; the line ends are not part of the names.
 			char[] seperator ={'\r', '\n'};
 			string[] mess = m_mes.Split(seperator, StringSplitOptions.RemoveEmptyEntries);			
             
