@@ -102,9 +102,13 @@ namespace axTrans.Core
 							m_currSegm.Clear();
 
 						// ReadString moves the reader past the element's text, so the next call
-						// lands on the following node.
+						// lands on the following node; it leaves an empty element where it is, so
+						// that one is stepped past here.
+						bool bEmpty = m_xmlReader.IsEmptyElement;
 						m_currSegm.SegmentData = m_xmlReader.ReadString();
 						m_currSegm.Depth = m_xmlReader.Depth;
+						if ( bEmpty )
+							m_xmlReader.Read();
 
 						bNotFound = false;
 						break;

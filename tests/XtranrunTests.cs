@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using axTrans.Map;
+using Xunit;
+
+namespace axTrans.Tests
+{
+    // xtranrun.exe as a user starts it: a map built with the library's API and saved with
+    // axMapFile.Save, an input file, the output file it writes, then the licence refusal.
+    public class XtranrunTests
+    {
+        const string NoLicence = "License= parameter is missing";
+        const int Failed = 255; // exit code -1 as the process exit status
+
+        static axMapFileMsg Root(axRootType rootType, axTransType transType, string dataPath, params axMapObject[] items)
+        {
+            axMapFileMsg root = new axMapFileMsg(axSourceType.File, transType);
+            root.Name = rootType + " " + transType;
+            root.RootType = rootType;
+            root.DataPath = dataPath;
+            foreach (axMapObject item in items)
+                root.Add(item);
+            return root;
+        }
+
+        static axMapSegment Seg(string tag, string endTag, params axMapObject[] items)
+        {
+            axMapSegment segment = new axMapSegment(tag, tag);
+            segment.EndTag = endTag;
+            foreach (axMapObject item in items)
+                segment.Add(item);
+            return segment;
+        }
+
+        static axMapElement Elem(string tag, string endTag)
+        {
+            axMapElement element = new axMapElement(tag);
+            element.StartTag = tag;
+            element.EndTag = endTag;
+            return element;
+        }
+
+        static axMapElement Fixed(int length)
+        {
+            axMapElement element = new axMapElement("Field" + length);
+            element.FixedLength = true;
+            element.Length = length;
+            return element;
+        }
+
+        static void Map(axMapObject from, axMapObject to)
+        {
+            from.AddMapping(to.Id);
+        }
+
+        // Saves the map as map.xmp in dir, writes the input file and runs xtranrun on the map.
+        static int Xtranrun(string dir, axMap map, string input, string inputText, out string stdout, params string[] args)
+        {
+            axMapFile.Save(Path.Combine(dir, "map.xmp"), map);
+            if (input != null)
+                File.WriteAllText(Path.Combine(dir, input), inputText);
+            string[] all = new string[args.Length + 1];
+            all[0] = "map.xmp";
+            args.CopyTo(all, 1);
+            return TestUtil.Run("xtranrun.exe", dir, out stdout, all);
+        }
+
+        static string Translate(axMapRoot input, axMapRoot output, string inputText)
+        {
+            axMap map = new axMap();
+            map.Add(input);
+            map.Add(output);
+            string dir = TestUtil.TempDir();
+            string stdout;
+            Assert.Equal(Failed, Xtranrun(dir, map, "in.dat", inputText, out stdout));
+            Assert.Contains(NoLicence, stdout);
+            return File.ReadAllText(Path.Combine(dir, "out.dat"));
+        }
+
+        [Fact]
+        public void DelimitedTextInAndOut()
+        {
+            axMapElement number = Elem("", ","), date = Elem("", ","), name = Elem("", "");
+            axMapElement outName = Elem("", ";"), outNumber = Elem("", ";"), outDate = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", Seg("", "#10", number, date, name));
+            axMapRoot output = Root(axRootType.Output, axTransType.Txt, @".\out.dat", Seg("", "#13#10", outName, outNumber, outDate));
+            Map(number, outNumber); Map(date, outDate); Map(name, outName);
+            Assert.Equal("ACME;1001;20240301\r\nGLOBEX;1002;20240302\r\n",
+                Translate(input, output, "1001,20240301,ACME\n1002,20240302,GLOBEX\n"));
+        }
+
+        [Fact]
+        public void FixedWidthTextInAndOut()
+        {
+            axMapElement number = Fixed(4), name = Fixed(6);
+            axMapElement outName = Fixed(8), outNumber = Fixed(6);
+            outName.PadType = axPadType.Right;
+            outNumber.PadCharacter = "0";
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", Seg("", "#10", number, name));
+            axMapRoot output = Root(axRootType.Output, axTransType.Txt, @".\out.dat", Seg("", "#10", outName, outNumber));
+            Map(number, outNumber); Map(name, outName);
+            Assert.Equal("ACME    001001\nGLOBEX  001002\n", Translate(input, output, "1001ACME  \n1002GLOBEX\n"));
+        }
+   
+        const string Isa = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240301*1200*U*00401*000000001*0*P*>~";
+
+        static axMapFileMsg Edi(axRootType rootType, axTransType transType, string dataPath, string segmentSep, string elementSep, params axMapObject[] items)
+        {
+            axMapFileMsg root = Root(rootType, transType, dataPath, items);
+            root.SegmentSep = segmentSep;
+            root.ElementSep = elementSep;
+            root.SubElementSep = ":";
+            return root;
+        }
+
+        [Fact]
+        public void X12InAndOut()
+        {
+            axMapElement purpose = Elem("", ""), number = Elem("", ""), code = Elem("", ""), name = Elem("", "");
+            axMapElement outNumber = Elem("", ""), outName = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.X12, @".\in.dat",
+                Seg("ISA", ""), Seg("BEG", "", purpose, number, Seg("N1", "", code, name)));
+            axMapRoot output = Edi(axRootType.Output, axTransType.X12, @".\out.dat", "~#10", "*", Seg("ORD", "", outNumber, outName));
+            Map(number, outNumber); Map(name, outName);
+            Assert.Equal("ORD*1001*ACME~\nORD*1002*GLOBEX~\n",
+                Translate(input, output, Isa + "BEG*00*1001~N1*BY*ACME~BEG*00*1002~N1*BY*GLOBEX~"));
+        }
+
+        [Fact]
+        public void EdifactInAndOutWithSubElements()
+        {
+            axMapElement docName = Elem("", ""), number = Elem("", ""), period = Elem("", "");
+            axMapElement outNumber = Elem("", ""), outDate = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.Edifact, @".\in.dat",
+                Seg("UNB", ""), Seg("UNH", ""), Seg("BGM", "", docName, number), Seg("DTM", "", period), Seg("UNT", ""), Seg("UNZ", ""));
+            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "+", Seg("ORD", "", outNumber, outDate));
+            Map(number, outNumber);
+            period.AddMapping(outDate.Id, 2, 0);
+            Assert.Equal("ORD+1001+20240301'",
+                Translate(input, output, "UNB+UNOA:1+SENDER+RECEIVER+240301:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+220+1001+9'DTM+137:20240301:102'UNT+4+1'UNZ+1+1'"));
+        }
+
+        [Fact]
+        public void HL7InAndOut()
+        {
+            axMapElement setId = Elem("", ""), patientId = Elem("", ""), altId = Elem("", ""), name = Elem("", "");
+            axMapElement outId = Elem("", ""), outName = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.HL7, @".\in.dat",
+                Seg("MSH", ""), Seg("PID", "", setId, patientId, altId, name));
+            axMapRoot output = Edi(axRootType.Output, axTransType.HL7, @".\out.dat", "#13", "|", Seg("PID", "", outId, outName));
+            Map(patientId, outId); Map(name, outName);
+            Assert.Equal("PID|12345|DOE^JOHN\r",
+                Translate(input, output, "MSH|^~\\&|SEND|FAC|RCV|FAC|20240301||ADT^A01|1|P|2.3\rPID|1|12345||DOE^JOHN\r"));
+        }
+
+        [Fact]
+        public void XmlInAndOut()
+        {
+            axMapElement number = Elem("number", ""), name = Elem("name", "");
+            axMapElement outId = Elem("id", ""), outCustomer = Elem("customer", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.Xml, @".\in.dat",
+                Seg("Orders", "", Seg("Order", "", number, name)));
+            axMapRoot output = Root(axRootType.Output, axTransType.Xml, @".\out.dat", Seg("Purchase", "", outId, outCustomer));
+            Map(number, outId); Map(name, outCustomer);
+            Assert.Equal("<Purchase id='1001' customer='A&amp;B'></Purchase>\r\n<Purchase id='1002' customer='GLOBEX'></Purchase>\r\n",
+                Translate(input, output, "<Orders><Order number='1001' name='A&amp;B'/><Order number='1002' name='GLOBEX'/></Orders>"));
+        }
+    }
+}
