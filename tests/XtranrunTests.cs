@@ -165,5 +165,89 @@ namespace axTrans.Tests
             Assert.Equal("<Purchase id='1001' customer='A&amp;B'></Purchase>\r\n<Purchase id='1002' customer='GLOBEX'></Purchase>\r\n",
                 Translate(input, output, "<Orders><Order number='1001' name='A&amp;B'/><Order number='1002' name='GLOBEX'/></Orders>"));
         }
+   
+        // The example's map: a delimited order file to X12, with a mapping per field.
+        static axMap OrdersToX12(string inputPath, string outputPath, out axMapElement outName)
+        {
+            axMapElement number = Elem("", ","), name = Elem("", "");
+            axMapElement outNumber = Elem("", "");
+            outName = Elem("", "");
+            axMap map = new axMap();
+            map.Add(Root(axRootType.Input, axTransType.Txt, inputPath, Seg("", "#10", number, name)));
+            map.Add(Edi(axRootType.Output, axTransType.X12, outputPath, "~", "*", Seg("BEG", "", outNumber, Seg("N1", "", outName))));
+            Map(number, outNumber); Map(name, outName);
+            return map;
+        }
+
+        const string Orders = "1001,ACME\n";
+        const string OrdersX12 = "BEG*1001~N1*ACME~";
+
+        [Fact]
+        public void LicenceIsRefusedAfterTheOutputIsWritten()
+        {
+            axMapElement outName;
+            axMap map = OrdersToX12(@".\in.dat", @".\out.dat", out outName);
+            foreach (string licence in new[] { null, "License=12345678" })
+            {
+                string dir = TestUtil.TempDir(), stdout;
+                int exit = licence == null ? Xtranrun(dir, map, "in.dat", Orders, out stdout) : Xtranrun(dir, map, "in.dat", Orders, out stdout, licence);
+                Assert.Equal(Failed, exit);
+                Assert.Contains(licence == null ? NoLicence : "Product is not licensed", stdout);
+                Assert.DoesNotContain("Completed", stdout);
+                Assert.Equal(OrdersX12, File.ReadAllText(Path.Combine(dir, "out.dat")));
+            }
+        }
+
+        [Fact]
+        public void InputAndOutputParametersOverrideDataPaths()
+        {
+            axMapElement outName;
+            axMap map = OrdersToX12("ORDERS", "PURCHASES", out outName);
+            string dir = TestUtil.TempDir(), stdout;
+            File.WriteAllText(Path.Combine(dir, "other.txt"), "1002,GLOBEX\n");
+            // A name used as a data path is replaced by the parameter of that name.
+            Assert.Equal(Failed, Xtranrun(dir, map, "orders.txt", Orders, out stdout, @"ORDERS=.\orders.txt", @"PURCHASES=.\orders.x12"));
+            Assert.Equal(OrdersX12, File.ReadAllText(Path.Combine(dir, "orders.x12")));
+            // Input= and Output= come before it.
+            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, @"ORDERS=.\orders.txt", @"Input=.\other.txt", @"Output=.\other.x12"));
+            Assert.Equal("BEG*1002~N1*GLOBEX~", File.ReadAllText(Path.Combine(dir, "other.x12")));
+        }
+
+        [Fact]
+        public void IdParameterSetsAPropertyOfAMapObject()
+        {
+            axMapElement outName;
+            axMap map = OrdersToX12(@".\in.dat", @".\out.dat", out outName);
+            string dir = TestUtil.TempDir(), stdout;
+            Assert.Equal(Failed, Xtranrun(dir, map, "in.dat", Orders, out stdout, "ID:" + outName.Id + ".Format==value(BUYER)"));
+            Assert.Contains(NoLicence, stdout);
+            Assert.Equal("BEG*1001~N1*BUYER~", File.ReadAllText(Path.Combine(dir, "out.dat")));
+
+            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, "ID:99999.Format=x"));
+            Assert.Contains("Unable to find object with Id = 99999", stdout);
+        }
+
+        [Fact]
+        public void RunFailsWithoutMapOrOnBadMapOrFailedValidation()
+        {
+            string dir = TestUtil.TempDir(), stdout;
+            Assert.Equal(Failed, TestUtil.Run("xtranrun.exe", dir, out stdout));
+            Assert.Contains("Parameter is missing. Map file should be the first parameter", stdout);
+
+            File.WriteAllText(Path.Combine(dir, "text.xmp"), "not a map");
+            foreach (string file in new[] { "text.xmp", "missing.xmp" })
+            {
+                Assert.Equal(Failed, TestUtil.Run("xtranrun.exe", dir, out stdout, file));
+                Assert.Contains("Error. Unable to load data. Unrecognized file format", stdout);
+            }
+
+            axMapSegment header = Seg("GS", "");
+            header.ValidationType = axValidationType.MustEqualTo;
+            header.Validation = "GS*PO";
+            axMap map = new axMap();
+            map.Add(Root(axRootType.Input, axTransType.X12, @".\in.dat", Seg("ISA", ""), header));
+            Assert.Equal(Failed, Xtranrun(dir, map, "in.dat", Isa + "GS*IN~", out stdout));
+            Assert.Contains("Error. Item: GS is equal to: GS*IN", stdout);
+        }
     }
 }
