@@ -96,10 +96,13 @@ namespace axTrans.Tests
             axMapElement outName = Fixed(8), outNumber = Fixed(6);
             outName.PadType = axPadType.Right;
             outNumber.PadCharacter = "0";
-            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", Seg("", "#10", number, name));
+            axMapSegment record = Seg("", "", number, name);
+            record.FixedLength = true;
+            record.Length = 10;
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", record);
             axMapRoot output = Root(axRootType.Output, axTransType.Txt, @".\out.dat", Seg("", "#10", outName, outNumber));
             Map(number, outNumber); Map(name, outName);
-            Assert.Equal("ACME    001001\nGLOBEX  001002\n", Translate(input, output, "1001ACME  \n1002GLOBEX\n"));
+            Assert.Equal("ACME    001001\nGLOBEX  001002\n", Translate(input, output, "1001ACME  1002GLOBEX"));
         }
    
         const string Isa = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240301*1200*U*00401*000000001*0*P*>~";

@@ -107,10 +107,11 @@ namespace axTrans.Core
                     // Keep the current boundary so it can be restored once this object's inner
                     // window is used up.
                     location.PrevBoundary = m_nBoundary;
-                    // Items move the offset past their end. Groups narrow the window to their data
-                    // range, so their children are searched only inside it.
+                    // Items move the offset past their end; a fixed-length End is already one past
+                    // its last character. Groups narrow the window to their data range, so their
+                    // children are searched only inside it.
                     if (mapObj is axMapItem)
-                        m_nOffset = location.End + 1;
+                        m_nOffset = mapObj.TextSearchable.IsFixedLen ? location.End : location.End + 1;
                     else
                     {
                         // An empty data range leaves the window used up at once. End is bumped so

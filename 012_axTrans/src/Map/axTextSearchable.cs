@@ -274,8 +274,7 @@ namespace axTrans.Map
 			//1. Compare start tag. If fail, return null
 			int i = 0;
 			// Fixed length ignores tags and is clipped to the boundary. With offset 10 and length
-			// 5, a boundary of 20 gives data 10..15 ending at 14, its last character, as a tag
-			// search ends at its tag's last character; a boundary of 13 or 15 gives 10..13 or
+			// 5, a boundary of 20 gives 10..15, while a boundary of 13 or 15 gives 10..13 or
 			// 10..15 via the clipped branch.
 			if(m_bFixedLen)
 			{
@@ -283,7 +282,7 @@ namespace axTrans.Map
 				if(i >= nBoundary)
 					return new axDataLocation(nOffset, nBoundary, nOffset, nBoundary);
 
-				return new axDataLocation(nOffset, i-1, nOffset, i);
+				return new axDataLocation(nOffset, i, nOffset, i);
 			}
 			// The start tag must match character by character at the offset and must end before
 			// the boundary, otherwise there is no match (null). An empty start tag always matches,
