@@ -104,7 +104,7 @@ namespace axTrans.Tests
             Map(number, outNumber); Map(name, outName);
             Assert.Equal("ACME    001001\nGLOBEX  001002\n", Translate(input, output, "1001ACME  1002GLOBEX"));
         }
-   
+
         const string Isa = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240301*1200*U*00401*000000001*0*P*>~";
 
         static axMapFileMsg Edi(axRootType rootType, axTransType transType, string dataPath, string segmentSep, string elementSep, params axMapObject[] items)
@@ -168,7 +168,7 @@ namespace axTrans.Tests
             Assert.Equal("<Purchase id='1001' customer='A&amp;B'></Purchase>\r\n<Purchase id='1002' customer='GLOBEX'></Purchase>\r\n",
                 Translate(input, output, "<Orders><Order number='1001' name='A&amp;B'/><Order number='1002' name='GLOBEX'/></Orders>"));
         }
-   
+
         // The example's map: a delimited order file to X12, with a mapping per field.
         static axMap OrdersToX12(string inputPath, string outputPath, out axMapElement outName)
         {
