@@ -235,8 +235,8 @@ namespace axTrans.Tests
             string dir = TestUtil.TempDir();
             File.WriteAllText(Path.Combine(dir, "in.txt"), "R|1|2\r\nR|3|4\r\n");
             string mapFile = Path.Combine(dir, "run.xmp");
-            axMap map = TwoRootMap(dir);
-            map.FileName = mapFile;   // set by the caller that opened the map
+            axMapFile.Save(mapFile, TwoRootMap(dir));
+            axMap map = axMapFile.Load(mapFile);
             var inputParams = new axInputParams();
             inputParams.RuntimeMode = axRuntimeMode.Production;
             var job = new axTranslatorJob();

@@ -104,6 +104,7 @@ namespace axTrans.Map
 				f = File.Open(strFileName, FileMode.Open);
 				IFormatter formatter= new BinaryFormatter();
 				map = (axMap)formatter.Deserialize(f);
+				map.FileName = strFileName;
 			}
 			catch(Exception exc)
 			{
@@ -127,7 +128,9 @@ namespace axTrans.Map
 			try
 			{
 				f = File.Open(strFileName, FileMode.Open, FileAccess.Read);
-				return new axMap(new axBinaryFormatter().Deserialize(f), bKeepId);
+				axMap map = new axMap(new axBinaryFormatter().Deserialize(f), bKeepId);
+				map.FileName = strFileName;
+				return map;
 			}
 			catch(axFormatterException exc)
 			{
