@@ -43,8 +43,9 @@ namespace axTrans.Tests
             {
                 string text = File.ReadAllText(Path.Combine(logDir, n + ".log"));
                 int type = text.IndexOf("EntryType: ");
-                int message = text.IndexOf('\n', text.IndexOf("ReplacementStrings: ")) + 1;
-                if (message == 0 || text.IndexOf('\0', message) < 0)
+                int strings = text.IndexOf("ReplacementStrings: ");
+                int message = strings < 0 ? 0 : text.IndexOf('\n', strings) + 1;
+                if (type < 0 || message == 0 || text.IndexOf('\0', message) < 0)
                     break;   // still being written
                 string entryType = text.Substring(type + 11, text.IndexOf('\n', type) - type - 11);
                 entries.Add(entryType + ": " + text.Substring(message).TrimEnd('\0', '\n', ' '));
