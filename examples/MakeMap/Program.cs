@@ -1,10 +1,13 @@
 using System;
+using System.IO;
 using axTrans.Map;
+using axTrans.Service;
 
 namespace MakeMap
 {
     // Builds one map through the library: orders.txt (one order a line: number,date,customer)
-    // to an X12 document, one BEG/N1 pair per order, and saves it as orders.xmp.
+    // to an X12 document, one BEG/N1 pair per order, and saves it as orders.xmp, with an xtran.xts
+    // that has the service run it every minute.
     public static class Program
     {
         public static axMap MakeMap()
@@ -65,6 +68,23 @@ namespace MakeMap
             string file = args.Length > 0 ? args[0] : "orders.xmp";
             axMapFile.Save(file, MakeMap());
             Console.WriteLine("Saved " + file);
+
+            // xtran.xts beside the map: the service (xtransvc) runs the map every minute.
+            axSvcTransJobConfig job = new axSvcTransJobConfig();
+            job.Name = "Orders to X12";
+            job.MapFile = Path.GetFileName(file);
+            axSvcScheduleConfig schedule = new axSvcScheduleConfig();
+            schedule.Name = "Every minute";
+            schedule.ScheduleType = axScheduleType.Interval;
+            schedule.Hours = 0;
+            schedule.Minutes = 1;
+            schedule.TriggerJob = job.Name;
+            axSvcConfig config = new axSvcConfig();
+            config.Add(job);
+            config.Add(schedule);
+            string xts = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), "xtran.xts");
+            axSvcConfigFile.Save(xts, config);
+            Console.WriteLine("Saved " + xts);
             return 0;
         }
     }
