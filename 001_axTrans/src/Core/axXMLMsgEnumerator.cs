@@ -102,9 +102,14 @@ namespace axTrans.Core
 							m_currSegm.Clear();
 
 						// ReadString moves the reader past the element's text, so the next call
-						// lands on the following node.
-						m_currSegm.SegmentData = m_xmlReader.ReadString();
+						// lands on the following node; the depth is the element's own, taken
+						// before that, and an empty element, which ReadString does not leave, is
+						// stepped over.
 						m_currSegm.Depth = m_xmlReader.Depth;
+						bool bEmpty = m_xmlReader.IsEmptyElement;
+						m_currSegm.SegmentData = m_xmlReader.ReadString();
+						if (bEmpty)
+							m_xmlReader.Read();
 
 						bNotFound = false;
 						break;

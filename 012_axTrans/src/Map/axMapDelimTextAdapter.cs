@@ -45,9 +45,9 @@ namespace axTrans.Map
 			{
 
 				
-				// The test is strictly less than, so a separator ending exactly at the end of the
-				// buffer is not matched.
-				if(i < m_strBuff.Length - nSep2Len && param.Sep2 == m_strBuff.Substring(i, nSep2Len))
+				// A separator ending exactly at the end of the buffer is matched too, so a sample of
+				// one record keeps its last field.
+				if(i <= m_strBuff.Length - nSep2Len && param.Sep2 == m_strBuff.Substring(i, nSep2Len))
 				{
 					axMapElement	element = new axMapElement();
 					string			s = m_strBuff.Substring(nStart, i - nStart);
@@ -75,7 +75,7 @@ namespace axTrans.Map
 						break;
 					}
 				} 
-				else if(i < m_strBuff.Length - nSep1Len && param.Sep1 == m_strBuff.Substring(i, nSep1Len))
+				else if(i <= m_strBuff.Length - nSep1Len && param.Sep1 == m_strBuff.Substring(i, nSep1Len))
 				{
 					axMapElement	element = new axMapElement();
 					string			s = m_strBuff.Substring(nStart, i - nStart);
