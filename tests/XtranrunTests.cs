@@ -90,6 +90,20 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void CrLfRecordsReadWithoutStrayCharactersOrExtraRecords()
+        {
+            // The record itself is mapped, so its value starts each output record and an extra
+            // (empty) record would be written too.
+            axMapElement number = Elem("", ","), name = Elem("", "");
+            axMapElement outName = Elem("|", ";"), outNumber = Elem("", "");
+            axMapSegment record = Seg("", "#13#10", number, name), outRecord = Seg("", "#10", outName, outNumber);
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", record);
+            axMapRoot output = Root(axRootType.Output, axTransType.Txt, @".\out.dat", outRecord);
+            Map(record, outRecord); Map(number, outNumber); Map(name, outName);
+            Assert.Equal("1001,ACME|ACME;1001\n1002,GLOBEX|GLOBEX;1002\n", Translate(input, output, "1001,ACME\r\n1002,GLOBEX\r\n"));
+        }
+
+        [Fact]
         public void FixedWidthTextInAndOut()
         {
             axMapElement number = Fixed(4), name = Fixed(6);

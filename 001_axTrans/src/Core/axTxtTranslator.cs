@@ -114,9 +114,10 @@ namespace axTrans.Core
                         m_nOffset = mapObj.TextSearchable.IsFixedLen ? location.End : location.End + 1;
                     else
                     {
-                        // An empty data range leaves the window used up at once. End is bumped so
-                        // that the offset later restored from it lands one position further on.
-                        if (location.DataStart == location.DataEnd)
+                        // A tagged group's End is its end tag's last character, and an empty data
+                        // range leaves the window used up at once: End is bumped so that the offset
+                        // later restored from it lands past the group, as an item's offset does.
+                        if (!mapObj.TextSearchable.IsFixedLen || location.DataStart == location.DataEnd)
                             location.End += 1;
                         SetOffset(location.DataStart, location.DataEnd);
                     }
