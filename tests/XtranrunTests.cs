@@ -104,6 +104,19 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void RecordWithoutFieldsIsWrittenTagValueTerminator()
+        {
+            // The whole input record goes to an output record without fields; the next record must
+            // not close it a second time.
+            axMapElement number = Elem("", ","), name = Elem("", ""), outName = Elem("", "");
+            axMapSegment record = Seg("", "#10", number, name), outRecord = Seg("R:", "#10");
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", record);
+            axMapRoot output = Root(axRootType.Output, axTransType.Txt, @".\out.dat", outRecord, Seg("T:", "#10", outName));
+            Map(record, outRecord); Map(name, outName);
+            Assert.Equal("R:1001,ACME\nT:ACME\n", Translate(input, output, "1001,ACME\n"));
+        }
+
+        [Fact]
         public void FixedWidthTextInAndOut()
         {
             axMapElement number = Fixed(4), name = Fixed(6);

@@ -497,7 +497,8 @@ namespace axTrans.Core
 							}
 							prevSegment = mapSegment;
 							// A segment without items is written complete in one step, start tag,
-							// value and end tag, and only when it has data.
+							// value and end tag, and only when it has data. Only XML closes its
+							// start tag (">") before the value; other types end with the terminator.
 							if ( mapSegment.ItemsCount == 0 && bSearchData )
 							{
 								String strSegData = idfFrame.Next( mapSegment, mapSegment.Id, fileMsgMap.SubElementSep, _escapeCharacter, true );
@@ -505,13 +506,16 @@ namespace axTrans.Core
 								if ( strSegData != null )
 								{
 									sbFileData.Append( fileMsgMap.GetSegmStartTag(mapSegment) );
+									if (!fileMsgMap.isXML())
+										sbFileData.Append(AddEscape(strSegData));
 									sbFileData.Append( fileMsgMap.GetSegmEndTag1( prevSegment) );
 									if (fileMsgMap.isXML() && xmlValues.ContainsKey(mapSegment.Id))
 										sbFileData.Append(AddEscape((String)xmlValues[mapSegment.Id]));
 									AddForView(idfTable, mapSegment.Id, AddEscape(strSegData), idfFrame.GetProcSeq(),0);
-									if (strSegData != null)
+									if (fileMsgMap.isXML())
 										sbFileData.Append(AddEscape(strSegData));
 									sbFileData.Append( fileMsgMap.GetSegmEndTag2( mapSegment ) );
+									enMap.Tagged = true;
 								}
 							}
 							else
