@@ -40,7 +40,7 @@ namespace axTrans.Core
 			}
 			catch (OdbcException oe)
 			{
-				new axOdbcWriter(m_mapRoot).Rethrow(oe);
+				axOdbcWriter.Rethrow(oe);
 			}
 			return true;
 		}
@@ -64,7 +64,7 @@ namespace axTrans.Core
 			}
 			catch (OdbcException oe)
 			{
-				new axOdbcWriter(m_mapRoot).Rethrow(oe);
+				axOdbcWriter.Rethrow(oe);
 			}
 		}
 

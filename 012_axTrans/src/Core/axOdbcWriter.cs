@@ -28,7 +28,7 @@ namespace axTrans.Core
 		/// Folds every ODBC error record into one message and always throws, so callers never
 		/// continue past it.
 		/// </summary>
-		public void Rethrow(OdbcException exp)
+		public static void Rethrow(OdbcException exp)
 		{
 			string strError = "";
 			for (int ii=0; ii<exp.Errors.Count; ii++)
