@@ -162,20 +162,19 @@ namespace axTrans.Tests
         }
 
         [Fact]
-        public void FtpInputReadsEveryFileWhoseNameHoldsThePattern()
+        public void FtpInputReadsEveryFileWhoseNameHoldsThePatternIntoItsOwnOutput()
         {
             string dir = TestUtil.TempDir();
             Directory.CreateDirectory(Path.Combine(m_ftp.Root, "in"));
             File.WriteAllText(Path.Combine(m_ftp.Root, "in", "ord1.dat"), "a1,b1\n");
             File.WriteAllText(Path.Combine(m_ftp.Root, "in", "ORD2.dat"), "a2,b2\n");
             File.WriteAllText(Path.Combine(m_ftp.Root, "in", "inv3.dat"), "a3,b3\n");
-            string output = Path.Combine(dir, "out.txt");
 
-            RunMap(SaveMap(dir, m_ftpUrl + "/in/ord", output, axSpecialInstruction.AppendToFile));
+            RunMap(SaveMap(dir, m_ftpUrl + "/in/ord", Path.Combine(dir, "%InputFileName%.out"), axSpecialInstruction.None));
 
-            string[] lines = File.ReadAllText(output).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            Array.Sort(lines, StringComparer.Ordinal);
-            Assert.Equal(new[] { "b1;a1", "b2;a2" }, lines);
+            Assert.Equal("b1;a1\n", File.ReadAllText(Path.Combine(dir, "ord1.dat.out")));
+            Assert.Equal("b2;a2\n", File.ReadAllText(Path.Combine(dir, "ORD2.dat.out")));
+            Assert.False(File.Exists(Path.Combine(dir, "inv3.dat.out")));
         }
 
         [Fact]

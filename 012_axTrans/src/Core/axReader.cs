@@ -115,6 +115,9 @@ namespace axTrans.Core
                         m_arrFiles[i] = (string)arrFlFilter[i];
                     }
 
+                    m_nFileCount = 0;
+                    m_bInit = true;
+                    prInput.FileList = m_arrFiles;
                 }
                 else throw new axDataPathException("Malformed connection string for FTP " + strPath, 0);
             }
@@ -128,7 +131,7 @@ namespace axTrans.Core
                 if (m_arrFiles.Length == 0 && prInput.RuntimeMode == axRuntimeMode.Manual) throw new axDataPathException("No files found in input check the DataPath property", 0);
 
                 m_nFileCount = 0;
-                // Only the file branch marks the list as built. The other branches rebuild it on
+                // The file and FTP branches mark the list as built. Buffer and HTTP rebuild it on
                 // each Open.
                 m_bInit = true;
 
