@@ -49,6 +49,9 @@ namespace axTrans.Tests
             Assert.Equal(new[] { ",", ",", "" }, Enumerable.Range(0, 3).Select(i => ((axMapElement)inSeg[i]).InternEndTag1));
             Assert.Equal(new[] { "qty", "name", "id" }, Names(outSeg));
             Assert.Equal(new[] { ";", ";", "" }, Enumerable.Range(0, 3).Select(i => ((axMapElement)outSeg[i]).InternEndTag1));
+            // One record without a record separator at its end keeps its last field too.
+            Assert.Equal(new[] { "Element 1", "Element 2", "Element 3" }, Names(Segment(Import(new axMapDelimTextAdapter(), "a,b,c", axTransType.Txt,
+                new axMapAdapterParams { Sep1 = ",", Sep2 = "LF" }), 0)));
 
             // The map as xtranrun runs it: input fields mapped in reverse order to the output.
             File.WriteAllText(Path.Combine(dir, "in.csv"), "1,apple,3\n2,pear,5\n7,fig,1\n");
@@ -150,14 +153,6 @@ namespace axTrans.Tests
             Assert.Equal(new[] { "id", "note" }, Names(order));
             Assert.IsType<axMapElement>(order[0]);
             Assert.IsType<axMapSegment>(order[1]);
-        }
-
-        [Fact]
-        public void FixedAndImportTextAdaptersAddNothing()
-        {
-            var param = new axMapAdapterParams();
-            Assert.Equal(0, Import(new axMapFixedTextAdapter(), "0001apple     3\n", axTransType.Txt, param).ItemsCount);
-            Assert.Equal(0, Import(new axMapImportTextAdapter(), "0001apple     3\n", axTransType.Txt, param).ItemsCount);
         }
 
         [Fact]

@@ -82,6 +82,11 @@ namespace axTrans.Tests
             Assert.Contains("Name: OUT", doc);
             // all input roots come before the outputs
             Assert.True(doc.IndexOf("Root: In,") < doc.IndexOf("Root: Out,"));
+
+            // The XML documentation is one XML document; an error reaches the caller.
+            new axDocGenerator().Generate(map, new axDocXMLFormatter(), Path.Combine(dir, "map.xml"));
+            Assert.Equal("Map", System.Xml.Linq.XDocument.Load(Path.Combine(dir, "map.xml")).Root.Name.LocalName);
+            Assert.Throws<DirectoryNotFoundException>(() => new axDocGenerator().Generate(map, new axDocTextFormatter(), Path.Combine(dir, "none", "map.txt")));
         }
 
         [Fact]

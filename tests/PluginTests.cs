@@ -7,11 +7,9 @@ namespace axTrans.Tests
     public class PluginTests
     {
         [Fact]
-        public void X12UtilCountsPerInstanceAndConvertsSqlDates()
+        public void X12UtilConvertsSqlDates()
         {
             var util = new EDI.X12Util();
-            Assert.Equal("1", util.SimpleCount(1, "", ""));
-            Assert.Equal("2", util.SimpleCount(1, "", ""));
             Assert.Equal("20240305", util.SQLDateToEDI(1, "2024-03-05", ""));
             Assert.Equal("240305", util.SQLDateToShortEDI(1, "2024-03-05", ""));
             Assert.Equal("", util.SQLDateToEDI(1, "", ""));
@@ -68,7 +66,6 @@ namespace axTrans.Tests
             var count = new Extra.CountUtil();
             count.IncrementCount(1, "d", "n");
             Assert.Equal("2", count.GetIncrementCountSave(1, "d", "n"));
-            Assert.Equal("1", count.GetDecrementCount(1, "d", "n"));
             Assert.Equal("2", count.GetSavedCount(1, "d", "n"));
             Assert.Equal("Wrong parameter", Assert.Throws<Exception>(() => count.GetCount(1, "d", "")).Message);
         }

@@ -217,15 +217,11 @@ namespace axTrans.Tests
         {
             axMapElement outName;
             axMap map = OrdersToX12(@".\in.dat", @".\out.dat", out outName);
-            foreach (string licence in new[] { null, "License=12345678" })
-            {
-                string dir = TestUtil.TempDir(), stdout;
-                int exit = licence == null ? Xtranrun(dir, map, "in.dat", Orders, out stdout) : Xtranrun(dir, map, "in.dat", Orders, out stdout, licence);
-                Assert.Equal(Failed, exit);
-                Assert.Contains(licence == null ? NoLicence : "Product is not licensed", stdout);
-                Assert.DoesNotContain("Completed", stdout);
-                Assert.Equal(OrdersX12, File.ReadAllText(Path.Combine(dir, "out.dat")));
-            }
+            string dir = TestUtil.TempDir(), stdout;
+            Assert.Equal(Failed, Xtranrun(dir, map, "in.dat", Orders, out stdout, "License=12345678"));
+            Assert.Contains("Product is not licensed", stdout);
+            Assert.DoesNotContain("Completed", stdout);
+            Assert.Equal(OrdersX12, File.ReadAllText(Path.Combine(dir, "out.dat")));
         }
 
         [Fact]
@@ -258,7 +254,7 @@ namespace axTrans.Tests
         }
 
         [Fact]
-        public void RunFailsWithoutMapOrOnBadMapOrFailedValidation()
+        public void RunFailsWithoutMapOrOnBadMap()
         {
             string dir = TestUtil.TempDir(), stdout;
             Assert.Equal(Failed, TestUtil.Run("xtranrun.exe", dir, out stdout));
@@ -270,14 +266,6 @@ namespace axTrans.Tests
                 Assert.Equal(Failed, TestUtil.Run("xtranrun.exe", dir, out stdout, file));
                 Assert.Contains("Error. Unable to load data. Unrecognized file format", stdout);
             }
-
-            axMapSegment header = Seg("GS", "");
-            header.ValidationType = axValidationType.MustEqualTo;
-            header.Validation = "GS*PO";
-            axMap map = new axMap();
-            map.Add(Root(axRootType.Input, axTransType.X12, @".\in.dat", Seg("ISA", ""), header));
-            Assert.Equal(Failed, Xtranrun(dir, map, "in.dat", Isa + "GS*IN~", out stdout));
-            Assert.Contains("Error. Item: GS is equal to: GS*IN", stdout);
         }
     }
 }

@@ -4,7 +4,7 @@ using axTrans.Map;
 namespace axTrans.Core
 {
 	/// <summary>
-	/// Input builder for ODBC sources. Only Create does anything; Open always returns false.
+	/// Input builder for ODBC sources: Create makes the reader, Open opens it on the connection.
 	/// </summary>
 	public partial class axOdbcInputBuilder
 	{

@@ -105,9 +105,6 @@ namespace axTrans.Map
 			m_enTransType = right.m_enTransType;
 			m_strDataPath = right.m_strDataPath;
 			m_strIniFile = right.m_strIniFile;
-			m_enTrimSpaces = right.m_enTrimSpaces;
-			m_enChangeCase = right.m_enChangeCase;
-			m_enNullValues = right.m_enNullValues;
 		}
 
 		/// <summary>
@@ -974,11 +971,6 @@ namespace axTrans.Map
 			m_strSubElementSep = right.m_strSubElementSep;
 			m_strEscapeChar = right.m_strEscapeChar;
 			m_strFilter = right.m_strFilter;
-			m_strSubElementSep2 = right.m_strSubElementSep2;
-			m_strRemove = right.m_strRemove;
-			m_strSubstitute = right.m_strSubstitute;
-			m_enEncoding = right.m_enEncoding;
-			m_enLooping = right.m_enLooping;
 		}
 
 		/// <summary>

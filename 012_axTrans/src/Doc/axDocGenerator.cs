@@ -158,13 +158,13 @@ namespace axTrans.Doc
 
 				formatter.End();
 
-				// The writer is closed only on success; after an exception it stays open and only
-				// a debugger break follows.
+				// The writer is closed only on success; an exception goes on to the caller.
 				writer.Close();
 			}
 			catch(Exception)
 			{
 				System.Diagnostics.Debugger.Break();
+				throw;
 			}
 		}
 	}
@@ -373,12 +373,12 @@ namespace axTrans.Doc
 		public override void Start(string strHeader)
 		{
 			m_writer.Write("<?xml version=\"1.0\"?>\r\n");
-			m_writer.Write("<Header>"+strHeader+"</Header>\r\n<Loop>\r\n");
+			m_writer.Write("<Map>\r\n<Header>"+strHeader+"</Header>\r\n<Loop>\r\n");
 		}
 
 		public override void End()
 		{
-			m_writer.Write("</Loop>\r\n");
+			m_writer.Write("</Loop>\r\n</Map>\r\n");
 		}
 
 		public override void StartBlock(ArrayList arrColumns)

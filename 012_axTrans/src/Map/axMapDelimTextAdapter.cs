@@ -41,13 +41,13 @@ namespace axTrans.Map
 			axMapSegment		segment = new axMapSegment();
 			// Only the first record is used for the layout; the scan stops once a second record
 			// separator is seen.
-			for(int nElements=1, nStart=0, nRecords=1, i=0; i<m_strBuff.Length; i++)
+			for(int nElements=1, nStart=0, nRecords=1, i=0; i<=m_strBuff.Length; i++)
 			{
 
 				
-				// A separator ending exactly at the end of the buffer is matched too, so a sample of
-				// one record keeps its last field.
-				if(i <= m_strBuff.Length - nSep2Len && param.Sep2 == m_strBuff.Substring(i, nSep2Len))
+				// The end of the buffer ends a record as its separator does, so a sample of one
+				// record keeps its last field with or without a separator at its end.
+				if(i == m_strBuff.Length || i <= m_strBuff.Length - nSep2Len && param.Sep2 == m_strBuff.Substring(i, nSep2Len))
 				{
 					axMapElement	element = new axMapElement();
 					string			s = m_strBuff.Substring(nStart, i - nStart);
