@@ -238,9 +238,9 @@ namespace axTrans.Tests
             // A name used as a data path is replaced by the parameter of that name.
             Assert.Equal(Failed, Xtranrun(dir, map, "orders.txt", Orders, out stdout, @"ORDERS=.\orders.txt", @"PURCHASES=.\orders.x12"));
             Assert.Equal(OrdersX12, File.ReadAllText(Path.Combine(dir, "orders.x12")));
-            // Input= and Output= come before it.
-            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, @"ORDERS=.\orders.txt", @"Input=.\other.txt", @"Output=.\other.x12"));
-            Assert.Equal("BEG*1002~N1*GLOBEX~", File.ReadAllText(Path.Combine(dir, "other.x12")));
+            // Input= and Output= come before it; %#n% in a path is the first value of map object n.
+            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, @"ORDERS=.\orders.txt", @"Input=.\other.txt", @"Output=.\other_%#" + map[0][0][0].Id + "%.x12"));
+            Assert.Equal("BEG*1002~N1*GLOBEX~", File.ReadAllText(Path.Combine(dir, "other_1002.x12")));
         }
 
         [Fact]

@@ -29,6 +29,7 @@ namespace axTrans.Core
 
 			axIDFTable idfTable = new axIDFTable(prMap);
 			idfTable.ParentsTable = prMap.CreateParentTable();
+			prInput.IDFTable = idfTable;
 
 			// Input roots run in map order, and all of them write into the same table.
 			for(int i = 0; i < prMap.Count; i++) 
