@@ -160,13 +160,16 @@ namespace axTrans.Tests
         public void EdifactInAndOutWithSubElements()
         {
             axMapElement docName = Elem("", ""), number = Elem("", ""), period = Elem("", "");
-            axMapElement outNumber = Elem("", ""), outDate = Elem("", "");
+            axMapElement outNumber = Elem("", ""), outDate = Elem("", ""), outParts = Elem("", "");
             axMapRoot input = Root(axRootType.Input, axTransType.Edifact, @".\in.dat",
                 Seg("UNB", ""), Seg("UNH", ""), Seg("BGM", "", docName, number), Seg("DTM", "", period), Seg("UNT", ""), Seg("UNZ", ""));
-            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "+", Seg("ORD", "", outNumber, outDate));
+            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "+", Seg("ORD", "", outNumber, outDate, outParts));
             Map(number, outNumber);
             period.AddMapping(outDate.Id, 2, 0);
-            Assert.Equal("ORD+1001+20240301'",
+            // Parts 1 and 3 of a composite: separators only between parts, part 2 kept empty.
+            number.AddMapping(outParts.Id, 0, 1);
+            period.AddMapping(outParts.Id, 2, 3);
+            Assert.Equal("ORD+1001+20240301+1001::20240301'",
                 Translate(input, output, "UNB+UNOA:1+SENDER+RECEIVER+240301:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+220+1001+9'DTM+137:20240301:102'UNT+4+1'UNZ+1+1'"));
         }
 

@@ -73,8 +73,8 @@ namespace axTrans.Core
 				strSubElementSep = ":";
 
 			string strData = "";
-			// Index 0 is skipped for multi-part items and each part is prefixed with the
-			// separator. For example, [null,"A",null,"B"] gives ":A::B".
+			// Index 0 is skipped for multi-part items; each part is prefixed with the separator and
+			// the first one is dropped, so [null,"A",null,"B"] gives "A::B".
 			if(m_arrData.Count > 1)
 			{
 				for(int i=1; i<m_arrData.Count; i++)
@@ -86,7 +86,7 @@ namespace axTrans.Core
 			else
 				return m_arrData[0] != null ? m_arrData[0].ToString() : null;
 
-			return strData;
+			return strData.Substring(1);
 		}
 
 		/// <summary>
