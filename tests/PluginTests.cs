@@ -14,6 +14,7 @@ namespace axTrans.Tests
             Assert.Equal("2", util.SimpleCount(1, "", ""));
             Assert.Equal("20240305", util.SQLDateToEDI(1, "2024-03-05", ""));
             Assert.Equal("240305", util.SQLDateToShortEDI(1, "2024-03-05", ""));
+            Assert.Equal("990102", util.SQLDateToShortEDI(1, "1999-01-02", ""));
             Assert.Equal("", util.SQLDateToEDI(1, "", ""));
         }
 

@@ -28,11 +28,8 @@ public class X12Util {
 		String sYear = nYear.ToString();
 
 		if(!fullYear) {
-			// Two-digit year is the offset from 2000, e.g. 2007 -> "07", 2024 -> "24".
-			nYear	-= 2000;
-			// Years before 2000 give a negative offset; flipping the sign keeps a minus out of the
-			// text, so 1998 becomes "02", not "98".
-			if(nYear < 0) nYear *= -1;
+			// Two-digit year is the year's last two digits, e.g. 1999 -> "99", 2007 -> "07".
+			nYear	%= 100;
 			if(nYear < 10) sYear = "0" + nYear.ToString();
 			else sYear = nYear.ToString();
 		}
