@@ -258,6 +258,20 @@ namespace axTrans.Tests
 
             Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, "ID:99999.Format=x"));
             Assert.Contains("Unable to find object with Id = 99999", stdout);
+
+            // Both map formats keep the ids and the input root's trim and case.
+            map[0].TrimSpaces = axTrimSpaces.LeftAndRight;
+            map[0].ChangeCase = axChangeCase.AllUpperCase;
+            axMapFile.Save(Path.Combine(dir, "map.xmp"), map);
+            using (var f = File.Create(Path.Combine(dir, "custom.xmp")))
+                new axBinaryFormatter().Serialize(f, map);
+            File.WriteAllText(Path.Combine(dir, "in.dat"), "1001, acme \n");
+            foreach (string file in new[] { "map.xmp", "custom.xmp" })
+            {
+                File.Delete(Path.Combine(dir, "out.dat"));
+                Assert.Equal(Failed, TestUtil.Run("xtranrun.exe", dir, out stdout, file, "ID:" + outName.Id + ".Format==replace(M;m)"));
+                Assert.Equal("BEG*1001~N1*ACmE~", File.ReadAllText(Path.Combine(dir, "out.dat")));
+            }
         }
 
         [Fact]

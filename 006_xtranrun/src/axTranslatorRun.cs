@@ -73,7 +73,7 @@ namespace xtranrun
             axMap map = null;
             try
             {
-                map = axMapFile.Load(file);
+                map = axMapFile.Load(file, true);
 
                 axCommandLineParser cmdLineParser = new axCommandLineParser();
 

@@ -1028,6 +1028,11 @@ namespace axTrans.Map
 				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
 				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
 			}
+			if (axMapFile.FileVersionInt >= 116)
+			{
+				m_enTrimSpaces = (axTrimSpaces)info.GetInt32("m_enTrimSpaces" + axMapFile.GetObjCount());
+				m_enChangeCase = (axChangeCase)info.GetInt32("m_enChangeCase" + axMapFile.GetObjCount());
+			}
 		}
 
 		/// <summary>
@@ -1053,6 +1058,11 @@ namespace axTrans.Map
 				m_strSubstitute = info.GetString("m_strSubstitute" + axMapFile.GetObjCount());
 				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
 				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
+			}
+			if (axMapFile.FileVersionInt >= 116)
+			{
+				m_enTrimSpaces = (axTrimSpaces)info.GetInt32("m_enTrimSpaces" + axMapFile.GetObjCount());
+				m_enChangeCase = (axChangeCase)info.GetInt32("m_enChangeCase" + axMapFile.GetObjCount());
 			}
 		}
 
@@ -1343,6 +1353,8 @@ namespace axTrans.Map
 			info.AddValue("m_strSubstitute" + axMapFile.GetObjCount(), m_strSubstitute);
 			info.AddValue("m_enEncoding" + axMapFile.GetObjCount(), (int)m_enEncoding);
 			info.AddValue("m_enLooping" + axMapFile.GetObjCount(), (int)m_enLooping);
+			info.AddValue("m_enTrimSpaces" + axMapFile.GetObjCount(), (int)m_enTrimSpaces);
+			info.AddValue("m_enChangeCase" + axMapFile.GetObjCount(), (int)m_enChangeCase);
 		}
 
 		public override void GetObject(axSerializationInfo info)
@@ -1362,6 +1374,8 @@ namespace axTrans.Map
 			info.AddValue("m_strSubstitute" + axMapFile.GetObjCount(), m_strSubstitute);
 			info.AddValue("m_enEncoding" + axMapFile.GetObjCount(), (int)m_enEncoding);
 			info.AddValue("m_enLooping" + axMapFile.GetObjCount(), (int)m_enLooping);
+			info.AddValue("m_enTrimSpaces" + axMapFile.GetObjCount(), (int)m_enTrimSpaces);
+			info.AddValue("m_enChangeCase" + axMapFile.GetObjCount(), (int)m_enChangeCase);
 		}
 
 		public override string ToString()
