@@ -160,13 +160,16 @@ namespace axTrans.Tests
         public void EdifactInAndOutWithSubElements()
         {
             axMapElement docName = Elem("", ""), number = Elem("", ""), period = Elem("", "");
-            axMapElement outNumber = Elem("", ""), outDate = Elem("", "");
+            axMapElement outNumber = Elem("", ""), outDate = Elem("", ""), outParts = Elem("", "");
             axMapRoot input = Root(axRootType.Input, axTransType.Edifact, @".\in.dat",
                 Seg("UNB", ""), Seg("UNH", ""), Seg("BGM", "", docName, number), Seg("DTM", "", period), Seg("UNT", ""), Seg("UNZ", ""));
-            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "+", Seg("ORD", "", outNumber, outDate));
+            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "+", Seg("ORD", "", outNumber, outDate, outParts));
             Map(number, outNumber);
             period.AddMapping(outDate.Id, 2, 0);
-            Assert.Equal("ORD+1001+20240301'",
+            // Parts 1 and 3 of a composite: separators only between parts, part 2 kept empty.
+            number.AddMapping(outParts.Id, 0, 1);
+            period.AddMapping(outParts.Id, 2, 3);
+            Assert.Equal("ORD+1001+20240301+1001::20240301'",
                 Translate(input, output, "UNB+UNOA:1+SENDER+RECEIVER+240301:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+220+1001+9'DTM+137:20240301:102'UNT+4+1'UNZ+1+1'"));
         }
 
@@ -234,9 +237,9 @@ namespace axTrans.Tests
             // A name used as a data path is replaced by the parameter of that name.
             Assert.Equal(Failed, Xtranrun(dir, map, "orders.txt", Orders, out stdout, @"ORDERS=.\orders.txt", @"PURCHASES=.\orders.x12"));
             Assert.Equal(OrdersX12, File.ReadAllText(Path.Combine(dir, "orders.x12")));
-            // Input= and Output= come before it.
-            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, @"ORDERS=.\orders.txt", @"Input=.\other.txt", @"Output=.\other.x12"));
-            Assert.Equal("BEG*1002~N1*GLOBEX~", File.ReadAllText(Path.Combine(dir, "other.x12")));
+            // Input= and Output= come before it; %#n% in a path is the first value of map object n.
+            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, @"ORDERS=.\orders.txt", @"Input=.\other.txt", @"Output=.\other_%#" + map[0][0][0].Id + "%.x12"));
+            Assert.Equal("BEG*1002~N1*GLOBEX~", File.ReadAllText(Path.Combine(dir, "other_1002.x12")));
         }
 
         [Fact]
@@ -251,6 +254,20 @@ namespace axTrans.Tests
 
             Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, "ID:99999.Format=x"));
             Assert.Contains("Unable to find object with Id = 99999", stdout);
+
+            // Both map formats keep the ids and the input root's trim and case.
+            map[0].TrimSpaces = axTrimSpaces.LeftAndRight;
+            map[0].ChangeCase = axChangeCase.AllUpperCase;
+            axMapFile.Save(Path.Combine(dir, "map.xmp"), map);
+            using (var f = File.Create(Path.Combine(dir, "custom.xmp")))
+                new axBinaryFormatter().Serialize(f, map);
+            File.WriteAllText(Path.Combine(dir, "in.dat"), "1001, acme \n");
+            foreach (string file in new[] { "map.xmp", "custom.xmp" })
+            {
+                File.Delete(Path.Combine(dir, "out.dat"));
+                Assert.Equal(Failed, TestUtil.Run("xtranrun.exe", dir, out stdout, file, "ID:" + outName.Id + ".Format==replace(M;m)"));
+                Assert.Equal("BEG*1001~N1*ACmE~", File.ReadAllText(Path.Combine(dir, "out.dat")));
+            }
         }
 
         [Fact]

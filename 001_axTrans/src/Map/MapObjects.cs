@@ -1020,6 +1020,11 @@ namespace axTrans.Map
 				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
 				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
 			}
+			if (axMapFile.FileVersionInt >= 116)
+			{
+				m_enTrimSpaces = (axTrimSpaces)info.GetInt32("m_enTrimSpaces" + axMapFile.GetObjCount());
+				m_enChangeCase = (axChangeCase)info.GetInt32("m_enChangeCase" + axMapFile.GetObjCount());
+			}
 		}
 
 		/// <summary>
@@ -1045,6 +1050,11 @@ namespace axTrans.Map
 				m_strSubstitute = info.GetString("m_strSubstitute" + axMapFile.GetObjCount());
 				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
 				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
+			}
+			if (axMapFile.FileVersionInt >= 116)
+			{
+				m_enTrimSpaces = (axTrimSpaces)info.GetInt32("m_enTrimSpaces" + axMapFile.GetObjCount());
+				m_enChangeCase = (axChangeCase)info.GetInt32("m_enChangeCase" + axMapFile.GetObjCount());
 			}
 		}
 
@@ -1335,6 +1345,8 @@ namespace axTrans.Map
 			info.AddValue("m_strSubstitute" + axMapFile.GetObjCount(), m_strSubstitute);
 			info.AddValue("m_enEncoding" + axMapFile.GetObjCount(), (int)m_enEncoding);
 			info.AddValue("m_enLooping" + axMapFile.GetObjCount(), (int)m_enLooping);
+			info.AddValue("m_enTrimSpaces" + axMapFile.GetObjCount(), (int)m_enTrimSpaces);
+			info.AddValue("m_enChangeCase" + axMapFile.GetObjCount(), (int)m_enChangeCase);
 		}
 
 		public override void GetObject(axSerializationInfo info)
@@ -1354,6 +1366,8 @@ namespace axTrans.Map
 			info.AddValue("m_strSubstitute" + axMapFile.GetObjCount(), m_strSubstitute);
 			info.AddValue("m_enEncoding" + axMapFile.GetObjCount(), (int)m_enEncoding);
 			info.AddValue("m_enLooping" + axMapFile.GetObjCount(), (int)m_enLooping);
+			info.AddValue("m_enTrimSpaces" + axMapFile.GetObjCount(), (int)m_enTrimSpaces);
+			info.AddValue("m_enChangeCase" + axMapFile.GetObjCount(), (int)m_enChangeCase);
 		}
 
 		public override string ToString()
