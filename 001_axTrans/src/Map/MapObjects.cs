@@ -1020,7 +1020,7 @@ namespace axTrans.Map
 				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
 				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
 			}
-			if (axMapFile.FileVersionInt >= 116)
+			if (axMapFile.FileVersionInt >= 115)
 			{
 				m_enTrimSpaces = (axTrimSpaces)info.GetInt32("m_enTrimSpaces" + axMapFile.GetObjCount());
 				m_enChangeCase = (axChangeCase)info.GetInt32("m_enChangeCase" + axMapFile.GetObjCount());
@@ -1051,7 +1051,7 @@ namespace axTrans.Map
 				m_enEncoding = (axEncoding)info.GetInt32("m_enEncoding" + axMapFile.GetObjCount());
 				m_enLooping = (axLoopingType)info.GetInt32("m_enLooping" + axMapFile.GetObjCount());
 			}
-			if (axMapFile.FileVersionInt >= 116)
+			if (axMapFile.FileVersionInt >= 115)
 			{
 				m_enTrimSpaces = (axTrimSpaces)info.GetInt32("m_enTrimSpaces" + axMapFile.GetObjCount());
 				m_enChangeCase = (axChangeCase)info.GetInt32("m_enChangeCase" + axMapFile.GetObjCount());

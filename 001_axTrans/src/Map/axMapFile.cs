@@ -22,7 +22,7 @@ namespace axTrans.Map
 		{
 			get
 			{
-				return "1.16";
+				return "1.15";
 			}
 		}
 
