@@ -96,8 +96,9 @@ namespace axTrans.Tests
             string orders = Table("ord"), lines = Table("line");
             Sql("CREATE TABLE " + orders + " (id integer primary key, customer varchar(20))");
             Sql("CREATE TABLE " + lines + " (order_id integer, item varchar(20), qty integer)");
-            Sql("INSERT INTO " + orders + " VALUES (?, ?), (?, ?)", 1, "Acme", 2, "Beta");
-            Sql("INSERT INTO " + lines + " VALUES (?, ?, ?), (?, ?, ?), (?, ?, ?)", 1, "bolt", 5, 1, "nut", 7, 2, "washer", 1);
+            // NULL columns (order 1's customer, the nut's qty) stay empty in their own lines.
+            Sql("INSERT INTO " + orders + " VALUES (?, ?), (?, ?)", 1, DBNull.Value, 2, "Beta");
+            Sql("INSERT INTO " + lines + " VALUES (?, ?, ?), (?, ?, ?), (?, ?, ?)", 1, "bolt", 5, 1, "nut", DBNull.Value, 2, "washer", 1);
             try
             {
                 string dir = TestUtil.TempDir();
@@ -129,7 +130,7 @@ namespace axTrans.Tests
                 string stdout;
                 TestUtil.Run("xtranrun.exe", dir, out stdout, "db2txt.xmp", "License=none");
                 Assert.Contains("License key is not valid", stdout);
-                Assert.Equal("H,1,Acme\nD,bolt,5\nD,nut,7\nH,2,Beta\nD,washer,1\n", File.ReadAllText(Path.Combine(dir, "orders.txt")));
+                Assert.Equal("H,1,\nD,bolt,5\nD,nut,\nH,2,Beta\nD,washer,1\n", File.ReadAllText(Path.Combine(dir, "orders.txt")));
             }
             finally
             {

@@ -503,7 +503,9 @@ namespace axTrans.Core
 							axMapField mapField = (axMapField)enumFields.Current;
 								
 							string strValue = odbcReader.Retrieve(mapField);
-							AddData(idfTable, idfFrame, mapField, strValue, nLocalProcSeq, 0);
+							// A NULL column keeps its place in the row as an empty value, as an empty text
+							// field does; detail parameters below still get the NULL.
+							AddData(idfTable, idfFrame, mapField, strValue == null ? "" : strValue, nLocalProcSeq, 0);
 
 							for(int nParam =0; nParam < arrDetailByParamNames.Count; nParam++)
 							{
