@@ -138,7 +138,8 @@ namespace axTrans.Tests
             }
         }
 
-        // The statement types and keys the translator refuses, run as xtranrun runs a job.
+        // The statement types, keys and empty data path the translator refuses, run as xtranrun
+        // runs a job.
         [Fact]
         public void QueryChecksRefuseNonSelectInputAndOutputWithoutKey()
         {
@@ -170,6 +171,10 @@ namespace axTrans.Tests
             insert.SQLType = axSQLType.Select;
             ex = Assert.ThrowsAny<axException>(() => job.RunOutput(prInput, map, idfTable));
             Assert.Equal("Table: nokey. SQLType=Select is not supported on output side tables.", ex.Message);
+
+            output.DataPath = "";
+            ex = Assert.ThrowsAny<axException>(() => job.RunOutput(prInput, map, idfTable));
+            Assert.Equal("Data path not entered. Check DataPath property", ex.Message);
         }
 
         // Text lines "R,id,name,qty" into the table with the given statement type; the connection

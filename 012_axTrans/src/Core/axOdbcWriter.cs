@@ -103,7 +103,8 @@ namespace axTrans.Core
 
 		public override void Close()
 		{
-			m_odbcConnection.Close();
+			if (m_odbcConnection != null)
+				m_odbcConnection.Close();
 		}
 
 		public override void Prepare(string strStatement)
