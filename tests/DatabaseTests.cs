@@ -177,9 +177,9 @@ namespace axTrans.Tests
             Assert.Equal("Data path not entered. Check DataPath property", ex.Message);
         }
 
-        // Text lines "R,id,name,qty" into the table with the given statement type; the connection
-        // string comes from the command line's Output= parameter.
-        static string TextToTable(string table, axSQLType type, string text)
+        // Text lines "R,id,name,qty" (or "R,name,qty,id", keyLast) into the table with the given
+        // statement type, qty Nullable; the connection string comes from the command line's Output=.
+        static string TextToTable(string table, axSQLType type, string text, bool keyLast = false)
         {
             string dir = TestUtil.TempDir();
             File.WriteAllText(Path.Combine(dir, "in.txt"), text);
@@ -190,13 +190,13 @@ namespace axTrans.Tests
             var r = new axMapSegment("R", "R,");
             r.EndTag = "#10";
             input.Add(r);
-            var elements = new List<axMapElement>();
-            foreach (var name in new[] { "id", "name", "qty" })
+            var elements = new Dictionary<string, axMapElement>();
+            foreach (var name in keyLast ? new[] { "name", "qty", "id" } : new[] { "id", "name", "qty" })
             {
                 var element = new axMapElement(name);
                 element.EndTag = ",";
                 r.Add(element);
-                elements.Add(element);
+                elements[name] = element;
             }
             map.Add(input);
 
@@ -204,9 +204,9 @@ namespace axTrans.Tests
             output.RootType = axRootType.Output;
             output.DataPath = "Database";
             var query = Query(output, table, type, "");
-            elements[0].AddMapping(Field(query, "id", axDataType.Integer, axFieldType.PrimaryKey).Id);
-            elements[1].AddMapping(Field(query, "name", axDataType.String, axFieldType.NotNull).Id);
-            elements[2].AddMapping(Field(query, "qty", axDataType.Integer, axFieldType.NotNull).Id);
+            elements["id"].AddMapping(Field(query, "id", axDataType.Integer, axFieldType.PrimaryKey).Id);
+            elements["name"].AddMapping(Field(query, "name", axDataType.String, axFieldType.NotNull).Id);
+            elements["qty"].AddMapping(Field(query, "qty", axDataType.Integer, axFieldType.Nullable).Id);
             map.Add(output);
             axMapFile.Save(Path.Combine(dir, "txt2db.xmp"), map);
 
@@ -226,8 +226,8 @@ namespace axTrans.Tests
                 Assert.Contains("License key is not valid", stdout);
                 Assert.Equal(new[] { "1,Alice,10", "2,Bob,20" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
 
-                TextToTable(table, axSQLType.Update, "R,2,Bobby,25\n");
-                Assert.Equal(new[] { "1,Alice,10", "2,Bobby,25" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
+                TextToTable(table, axSQLType.Update, "R,Bobby,25,2\nR,Al,12,1\n", true);
+                Assert.Equal(new[] { "1,Al,12", "2,Bobby,25" }, Rows("SELECT id, name, qty FROM " + table + " ORDER BY id"));
 
                 // Key 1 exists and is updated, key 3 does not and is inserted.
                 stdout = TextToTable(table, axSQLType.InsertOrUpdate, "R,1,Ann,11\nR,3,Cy,30\n");

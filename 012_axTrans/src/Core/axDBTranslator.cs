@@ -15,9 +15,9 @@ namespace axTrans.Core
 	public class axDBTranslator : axTranslator
 	{
 		/// <summary>
-		/// Record built on the previous pass of the write loop; fields not of type Key or NotNull
-		/// are written from it, and a non-null value means at least one record was already
-		/// assembled for the current table.
+		/// Record built on the previous pass of the write loop; the key and the fields standing before
+		/// it in the input record are written from it, and a non-null value means at least one record
+		/// was already assembled for the current table.
 		/// </summary>
 		private axDBRecord m_dbPrevRecord = null;
         
@@ -161,7 +161,7 @@ namespace axTrans.Core
 						
 						// Do we have previous record?
 						if( m_dbPrevRecord != null )
-							WriteQuery(sqlQuery, dbNextRecord, idfTable, outWriter, mapKeyField);
+							WriteQuery(sqlQuery, dbNextRecord, idfTable, idfFrame, outWriter, mapKeyField);
 						
 						// Leaving only after the write above means the last record gathered is
 						// also written before the loop ends.
@@ -371,9 +371,10 @@ namespace axTrans.Core
 		/// <param name="query">Query.</param>
 		/// <param name="dbRecord">Current record.</param>
 		/// <param name="idfTable">IDF Table.</param>
+		/// <param name="idfFrame">IDF Frame the records were gathered from.</param>
 		/// <param name="outWriter">Output writer..</param>
 		/// <param name="mapKeyField">The key field of the destination table.</param>
-		public void WriteQuery(axMapSQLQuery query, axDBRecord dbRecord, axIDFTable idfTable,
+		public void WriteQuery(axMapSQLQuery query, axDBRecord dbRecord, axIDFTable idfTable, axIDFFrame idfFrame,
 			axWriter outWriter, axMapField mapKeyField)
 		{
 			string strValue;
@@ -387,9 +388,12 @@ namespace axTrans.Core
 				if( mapField.Id == mapKeyField.Id )
 					continue;
 
-				// Key and NotNull fields take the newly built record, while all other fields, and
-				// the key below, come from the previous record.
-				bool bNewRecordExists = mapField.FieldType == axFieldType.PrimaryKey || mapField.FieldType == axFieldType.NotNull;
+				// Each pass gathers the next key and the items before it, so a field standing after
+				// the key in the input record (its first item not before the key's) takes the newly
+				// built record, while a field standing before it, like the key below, takes the
+				// previous record.
+				axIDFGroup idfGroup = (axIDFGroup)idfFrame.m_tabItemGroups[mapField.Id];
+				bool bNewRecordExists = idfGroup != null && idfGroup[0].ProcSeq >= ((axIDFGroup)idfFrame.m_tabItemGroups[mapKeyField.Id])[0].ProcSeq;
 				if( bNewRecordExists )
 					strValue = dbRecord[mapField];
 				else
