@@ -76,7 +76,7 @@ namespace axTrans.Tests
     public class ServiceTests
     {
         [Fact]
-        public void IntervalScheduleRunsTheTranslatorJobThenTheLicenceRefusalDisablesIt()
+        public void IntervalSchedulesDueTogetherEachRunTheirEnabledTranslatorJobThenTheLicenceRefusalDisablesIt()
         {
             string dir = TestUtil.TempDir();
             File.WriteAllText(Path.Combine(dir, "in.txt"), "a,b\nc,d\n");
@@ -113,47 +113,85 @@ namespace axTrans.Tests
             first.AddMapping(outSecond.Id);
             axMapFile.Save(Path.Combine(dir, "map.xmp"), map);
 
-            axSvcTransJobConfig job = new axSvcTransJobConfig();
-            job.Name = "Swap fields";
-            job.MapFile = "map.xmp";
-            job.Input = @".\in.txt";
-            job.Output = "out.txt";
-            axSvcScheduleConfig schedule = new axSvcScheduleConfig();
-            schedule.Name = "Every minute";
-            schedule.ScheduleType = axScheduleType.Interval;
-            schedule.Hours = 0;
-            schedule.Minutes = 1;
-            schedule.TriggerJob = job.Name;
+            // Four schedules fire at the same moment, each triggering its own job on the same map;
+            // job 4 is disabled and must not run.
             axSvcConfig config = new axSvcConfig();
-            config.Add(job);
-            config.Add(schedule);
+            for (int n = 1; n <= 4; n++)
+            {
+                axSvcTransJobConfig job = new axSvcTransJobConfig();
+                job.Name = "Swap fields " + n;
+                job.MapFile = "map.xmp";
+                job.Input = @".\in.txt";
+                job.Output = "out" + n + ".txt";
+                job.Enabled = n < 4;
+                axSvcScheduleConfig schedule = new axSvcScheduleConfig();
+                schedule.Name = "Every minute " + n;
+                schedule.ScheduleType = axScheduleType.Interval;
+                schedule.Hours = 0;
+                schedule.Minutes = 1;
+                schedule.TriggerJob = job.Name;
+                config.Add(job);
+                config.Add(schedule);
+            }
             axSvcConfigFile.Save(Path.Combine(dir, "xtran.xts"), config);
 
             Process svc = ServiceHost.Start(dir);
             try
             {
-                Assert.True(ServiceHost.WaitFor(() => ServiceHost.Entries(dir).Count >= 4 || svc.HasExited, 150), "no job run logged");
-                Assert.Equal("b;a\nd;c\n", File.ReadAllText(Path.Combine(dir, "out.txt")));
+                Assert.True(ServiceHost.WaitFor(() => ServiceHost.Entries(dir).Count >= 11 || svc.HasExited, 150), "no job run logged");
+                for (int n = 1; n <= 3; n++)
+                    Assert.Equal("b;a\nd;c\n", File.ReadAllText(Path.Combine(dir, "out" + n + ".txt")));
+                Assert.False(File.Exists(Path.Combine(dir, "out4.txt")));
                 Assert.False(File.Exists(Path.Combine(dir, "map-out.txt")));
                 List<string> entries = ServiceHost.Entries(dir);
-                Assert.Equal(4, entries.Count);
+                Assert.Equal(11, entries.Count);
                 Assert.StartsWith("4: Loading configuration file ", entries[0]);
                 Assert.EndsWith("xtran.xts", entries[0]);
-                Assert.Equal("4: Every minute job has ran", entries[1]);
-                Assert.Equal("1: License= parameter is missing in command line", entries[2]);
-                Assert.Equal("2: Swap fields has been stopped", entries[3]);
+                // One job at a time: each run's entries stand together, in the order the timers fired.
+                for (int i = 1; i < entries.Count; i++)
+                {
+                    char n = entries[i][16];
+                    Assert.Equal("4: Every minute " + n + " job has ran", entries[i]);
+                    if (n != '4')
+                    {
+                        Assert.Equal(new[] { "1: License= parameter is missing in command line", "2: Swap fields " + n + " has been stopped" },
+                            entries.GetRange(i + 1, 2));
+                        i += 2;
+                    }
+                }
                 // A licence refusal disables the job but leaves the service running.
                 Thread.Sleep(2000);
                 Assert.False(svc.HasExited);
                 ServiceHost.Stop(svc);
                 Assert.True(svc.HasExited);
                 Assert.False(File.Exists(Path.Combine(dir, "svc.lock")));
-                Assert.Equal(4, ServiceHost.Entries(dir).Count);
+                Assert.Equal(11, ServiceHost.Entries(dir).Count);
             }
             finally
             {
                 ServiceHost.Stop(svc);
             }
+        }
+
+        // The run time Run schedules, computed for a given moment without waiting for it.
+        [Fact]
+        public void WeekdayScheduleRunsOnItsWeekdayAndDayOfMonthSkipsAMonthWithoutTheDay()
+        {
+            DateTime wednesday = new DateTime(2026, 12, 16, 10, 0, 0);
+            axSvcScheduleConfig schedule = new axSvcScheduleConfig();
+            schedule.ScheduleType = axScheduleType.SpecificDayOfWeek;
+            schedule.Hours = 12;
+            schedule.Minutes = 30;
+            schedule.Day = 7;
+            Assert.Equal(new DateTime(2026, 12, 20, 12, 30, 0), xtransvc.axKernelJob.RunTime(schedule, wednesday));
+            schedule.Day = 1;
+            Assert.Equal(new DateTime(2026, 12, 21, 12, 30, 0), xtransvc.axKernelJob.RunTime(schedule, wednesday));
+
+            // Day 31 in November: a time already passed, which Run skips.
+            schedule.ScheduleType = axScheduleType.SpecificDayOfMonth;
+            schedule.Day = 31;
+            DateTime november = new DateTime(2026, 11, 16, 10, 0, 0);
+            Assert.True(xtransvc.axKernelJob.RunTime(schedule, november) < november);
         }
 
         [Fact]

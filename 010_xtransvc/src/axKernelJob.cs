@@ -3,6 +3,9 @@ using axTrans;
 using axTrans.Service;
 using axTrans.Exceptions;
 
+// The tests check RunTime without waiting for a run.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace xtransvc
 {
 	/// <summary>
@@ -71,6 +74,9 @@ namespace xtransvc
 			return null;
 		}
 
+		// Synchronized: schedules due together run their jobs one at a time, since jobs running
+		// at once clash in the map loader.
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		private void ExecuteTimerJob(Object job)
 		{
 			axSvcScheduleConfig scheduleNow = (axSvcScheduleConfig) job;
@@ -81,7 +87,7 @@ namespace xtransvc
 				&& scheduleNow.TriggerJob.Length > 0)
 			{
 				axSvcJobConfig triggerJob = FindJobByName(scheduleNow.TriggerJob);
-				if(triggerJob != null)
+				if(triggerJob != null && triggerJob.Enabled)
 				{
 					try
 					{
@@ -94,7 +100,7 @@ namespace xtransvc
 						Log(triggerJob.Name + " has been stopped", true);
 						triggerJob.Enabled = false;
 						// Only disposes the timer and keeps the key, so this schedule is never
-						// rescheduled; the disabled job also stays skipped.
+						// rescheduled; other schedules that trigger the disabled job skip it.
 						RemoveTimer(scheduleNow, false);
 					}
 					catch(System.Exception exp)
@@ -112,6 +118,32 @@ namespace xtransvc
 			// Non-hourly timers are removed here so Run can schedule the next occurrence.
 			if(scheduleNow.ScheduleType != axScheduleType.Interval)
 				RemoveTimer(scheduleNow, true);
+		}
+
+		/// <summary>
+		/// Run time of a SpecificDayOfMonth or SpecificDayOfWeek schedule from dtNow's day on; Run
+		/// skips a time before dtNow.
+		/// </summary>
+		internal static System.DateTime RunTime(axSvcScheduleConfig scheduleNow, System.DateTime dtNow)
+		{
+			System.DateTime dtRun = dtNow;
+			switch(scheduleNow.ScheduleType)
+			{
+				case axScheduleType.SpecificDayOfMonth:
+					// A month without Day, e.g. Day 31 in April, is skipped.
+					if(scheduleNow.Day > System.DateTime.DaysInMonth(dtNow.Year, dtNow.Month))
+						return System.DateTime.MinValue;
+					dtRun = new System.DateTime(dtNow.Year, dtNow.Month, scheduleNow.Day, 
+						scheduleNow.Hours, scheduleNow.Minutes , 0);
+					break;
+			
+				case axScheduleType.SpecificDayOfWeek:
+					// Day % 7 is the DayOfWeek: 1 is Monday ... 6 Saturday, 7 Sunday.
+					dtRun = new System.DateTime(dtNow.Year, dtNow.Month, dtNow.Day, 
+						scheduleNow.Hours, scheduleNow.Minutes , 0).AddDays((scheduleNow.Day - (int)dtNow.DayOfWeek + 7) % 7);
+					break;
+			}
+			return dtRun;
 		}
 
 		private void RemoveTimer(axSvcScheduleConfig scheduleNow, bool bRemove)
@@ -192,15 +224,8 @@ namespace xtransvc
 								break;
 
 							case axScheduleType.SpecificDayOfMonth:
-								// Throws if Day does not exist in the current month, e.g. Day 31
-								// in April, which also stops the service.
-								dtRun = new System.DateTime(dtNow.Year, dtNow.Month, scheduleNow.Day, 
-									scheduleNow.Hours, scheduleNow.Minutes , 0);
-								break;
-						
 							case axScheduleType.SpecificDayOfWeek:
-								dtRun = new System.DateTime(dtNow.Year, dtNow.Month, scheduleNow.Day, 
-									scheduleNow.Hours, scheduleNow.Minutes , 0);
+								dtRun = RunTime(scheduleNow, dtNow);
 								break;
 						} //switch
 						
