@@ -34,7 +34,6 @@ namespace axTrans.Tests
         [Fact]
         public void DelimitedSamplesBuildAMapThatTranslatesThroughTheJob()
         {
-            string dir = TestUtil.TempDir();
             var input = Import(new axMapDelimTextAdapter(), "1,apple,3\n2,pear,5\n", axTransType.Txt,
                 new axMapAdapterParams { Sep1 = ",", Sep2 = "LF" });
             // A sample of the header row only: its names are used, and its last field is kept.
@@ -54,23 +53,70 @@ namespace axTrans.Tests
                 new axMapAdapterParams { Sep1 = ",", Sep2 = "LF" }), 0)));
 
             // The map as xtranrun runs it: input fields mapped in reverse order to the output.
-            File.WriteAllText(Path.Combine(dir, "in.csv"), "1,apple,3\n2,pear,5\n7,fig,1\n");
-            input.DataPath = Path.Combine(dir, "in.csv").Replace('/', '\\');
-            output.RootType = axRootType.Output;
-            output.DataPath = Path.Combine(dir, "out.txt").Replace('/', '\\');
             for (int i = 0; i < 3; i++)
                 inSeg[i].AddMapping(outSeg[2 - i].Id);
+            Assert.Equal("3;apple;1\n5;pear;2\n1;fig;7\n", Translate(TestUtil.TempDir(), "1,apple,3\n2,pear,5\n7,fig,1\n", input, output));
+        }
+
+        // Runs the map through the job as xtranrun does; the licence refusal ends the run after the output is written.
+        static string Translate(string dir, string data, axMapFileMsg input, axMapFileMsg output)
+        {
+            File.WriteAllText(Path.Combine(dir, "in.txt"), data);
+            input.DataPath = Path.Combine(dir, "in.txt").Replace('/', '\\');
+            output.RootType = axRootType.Output;
+            output.DataPath = Path.Combine(dir, "out.txt").Replace('/', '\\');
             var map = new axMap();
             map.Add(input);
             map.Add(output);
-
             var inputParams = new axInputParams();
             inputParams.RuntimeMode = axRuntimeMode.Production;
             var job = new axTranslatorJob();
             axIDFTable table = job.RunInput(inputParams, map);
-            var refusal = Assert.Throws<axLicenseException>(() => job.RunOutput(inputParams, map, table));
-            Assert.Contains("License=", refusal.Message);
-            Assert.Equal("3;apple;1\n5;pear;2\n1;fig;7\n", File.ReadAllText(Path.Combine(dir, "out.txt")));
+            Assert.Contains("License=", Assert.Throws<axLicenseException>(() => job.RunOutput(inputParams, map, table)).Message);
+            return File.ReadAllText(Path.Combine(dir, "out.txt"));
+        }
+
+        [Fact]
+        public void FixedWidthSampleGivesColumnsOfTheFirstRecordThatTranslate()
+        {
+            string data = "1001 ACME      20240301\n1002 GLOBEX    20240302\n";
+            var input = Import(new axMapFixedTextAdapter(), data, axTransType.Txt, new axMapAdapterParams { Sep2 = "LF" });
+            var named = Import(new axMapFixedTextAdapter(), "ID   NAME      DATE\n" + data, axTransType.Txt, new axMapAdapterParams { Sep2 = "LF", ColumnRow = true });
+
+            axMapSegment inSeg = Segment(input, 0);
+            Assert.Equal(new[] { "Text record", "\n" }, new[] { inSeg.Name, inSeg.InternEndTag1 });
+            Assert.Equal(new[] { "Element 1", "Element 2", "Element 3" }, Names(inSeg));
+            Assert.Equal(new[] { "ID", "NAME", "DATE" }, Names(Segment(named, 0)));
+            foreach (axMapSegment seg in new[] { inSeg, Segment(named, 0) })
+            {
+                Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => ((axMapElement)seg[i]).FixedLength));
+                Assert.Equal(new[] { 5, 10 }, Enumerable.Range(0, 2).Select(i => ((axMapElement)seg[i]).Length));
+            }
+
+            var output = Import(new axMapDelimTextAdapter(), "a,b,c\n", axTransType.Txt, new axMapAdapterParams { Sep1 = ",", Sep2 = "LF" });
+            for (int i = 0; i < 3; i++)
+                inSeg[i].AddMapping(output[0][i].Id);
+            Assert.Equal("1001 ,ACME      ,20240301\n1002 ,GLOBEX    ,20240302\n", Translate(TestUtil.TempDir(), data, input, output));
+        }
+
+        [Fact]
+        public void ImportTextSampleGivesOneSegmentPerTagThatTranslates()
+        {
+            string data = "HDR,1001,ACME\nDTL,A1,5\nDTL,B2,7\n";
+            var input = Import(new axMapImportTextAdapter(), data, axTransType.Txt, new axMapAdapterParams { Sep1 = ",", Sep2 = "LF", RemoveDuplicates = true });
+            Assert.Equal(new[] { "HDR", "DTL", "DTL" }, Names(Import(new axMapImportTextAdapter(), data, axTransType.Txt, new axMapAdapterParams { Sep1 = ",", Sep2 = "LF" })));
+
+            Assert.Equal(new[] { "HDR", "DTL" }, Names(input));
+            axMapSegment dtl = Segment(input, 1);
+            Assert.Equal(new[] { "DTL,", "\n" }, new[] { dtl.InternStartTag, dtl.InternEndTag1 });
+            Assert.Equal(new[] { "Element 1", "Element 2" }, Names(dtl));
+            Assert.Equal(new[] { ",", "" }, Enumerable.Range(0, 2).Select(i => ((axMapElement)dtl[i]).InternEndTag1));
+
+            var output = Import(new axMapImportTextAdapter(), "H;x;y\nD;x;y\n", axTransType.Txt, new axMapAdapterParams { Sep1 = ";", Sep2 = "LF" });
+            for (int s = 0; s < 2; s++)
+                for (int i = 0; i < 2; i++)
+                    input[s][i].AddMapping(output[s][i].Id);
+            Assert.Equal("H;1001;ACME\nD;A1;5\nD;B2;7\n", Translate(TestUtil.TempDir(), data, input, output));
         }
 
         [Fact]

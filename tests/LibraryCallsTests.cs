@@ -195,6 +195,36 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void MovedObjectsKeepTheirPlaceAndMappingsInTheSavedMap()
+        {
+            string dir = TestUtil.TempDir();
+            File.WriteAllText(Path.Combine(dir, "in.txt"), "R|1|2\r\n");
+            axMap map = TwoRootMap(dir);
+            axMapObject outSeg = Find(map, "OUT"), x = Find(map, "ItemCode");
+            ((axMapElement)Find(map, "Quantity")).EndTag = ",";
+            map.MoveUp(x, outSeg);      // first place: stays
+            map.MoveDown(x, outSeg);
+            map.MoveDown(x, outSeg);    // last place: stays
+            map.MoveUp(map[1], null);
+            map.MoveUp(map[0], null);
+
+            string mapFile = Path.Combine(dir, "moved.xmp");
+            axMapFile.Save(mapFile, map);
+            map = axMapFile.Load(mapFile);
+            Assert.Equal("Out", map[0].Name);
+            Assert.Equal("In", map[1].Name);
+            Assert.Equal(new[] { "Quantity", "ItemCode" }, new[] { map[0][0][0].Name, map[0][0][1].Name });
+            Assert.True(map[1][0][0].IsMappedTo(map[0][0][1].Id));
+
+            var inputParams = new axInputParams();
+            inputParams.RuntimeMode = axRuntimeMode.Production;
+            var job = new axTranslatorJob();
+            axIDFTable table = job.RunInput(inputParams, map);
+            Assert.Throws<axLicenseException>(() => job.RunOutput(inputParams, map, table));
+            Assert.Equal("O:2,1;\r\n", File.ReadAllText(Path.Combine(dir, "out.txt")));
+        }
+
+        [Fact]
         public void OptionsFileSavesAndLoadsListsAndTemplates()
         {
             string file = Path.Combine(TestUtil.TempDir(), "options.dat");

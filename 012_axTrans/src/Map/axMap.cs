@@ -694,13 +694,36 @@ namespace axTrans.Map
 			return mapNewObj;
 		}
 		/// <summary>
-		/// MoveUp and MoveDown do nothing.
+		/// Moves mapCurrObj one place up (down) among the items of mapObj, the object that holds
+		/// it, or among the map's roots when mapObj is null. At the first (last) place it stays.
 		/// </summary>
 		public void MoveUp(axMapObject mapCurrObj, axMapObject mapObj)
 		{
+			Move(mapCurrObj, mapObj, -1);
 		}
 		public void MoveDown(axMapObject mapCurrObj, axMapObject mapObj)
 		{
+			Move(mapCurrObj, mapObj, 1);
+		}
+		private void Move(axMapObject mapCurrObj, axMapObject mapObj, int nStep)
+		{
+			int nCount = mapObj == null ? m_arrMapRoots.Count : mapObj.ItemsCount;
+			for (int i = 0; i < nCount; i++)
+			{
+				if ((mapObj == null ? m_arrMapRoots[i] : mapObj[i]) != mapCurrObj || i + nStep < 0 || i + nStep >= nCount)
+					continue;
+				if (mapObj == null)
+				{
+					m_arrMapRoots.RemoveAt(i);
+					m_arrMapRoots.Insert(i + nStep, mapCurrObj);
+				}
+				else
+				{
+					mapObj.RemoveItem(i);
+					mapObj.Insert(mapCurrObj, i + nStep);
+				}
+				return;
+			}
 		}
 		/// <summary>
 		/// Toggles one link from left to right. Returns true if the link now exists and false if it

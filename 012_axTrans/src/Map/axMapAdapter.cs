@@ -49,6 +49,15 @@ namespace axTrans.Map
 			m_srRead.Close();
 		}
 
+		/// <summary>
+		/// The words CR, LF and TAB are turned into their control characters, so "CRLF" becomes
+		/// the two-character "\r\n".
+		/// </summary>
+		protected static string	ControlChars(string strSep)
+		{
+			return strSep.Replace("CR", "\r").Replace("LF", "\n").Replace("TAB", "\t");
+		}
+
 		public string 			Buffer
 		{
 			get
