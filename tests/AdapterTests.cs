@@ -58,7 +58,7 @@ namespace axTrans.Tests
             Assert.Equal("3;apple;1\n5;pear;2\n1;fig;7\n", Translate(TestUtil.TempDir(), "1,apple,3\n2,pear,5\n7,fig,1\n", input, output));
         }
 
-        // Runs the map through the job as xtranrun does; the licence refusal ends the run after the output is written.
+        // Maps input to output and runs them through the job; returns the output file's text.
         static string Translate(string dir, string data, axMapFileMsg input, axMapFileMsg output)
         {
             File.WriteAllText(Path.Combine(dir, "in.txt"), data);
@@ -68,11 +68,7 @@ namespace axTrans.Tests
             var map = new axMap();
             map.Add(input);
             map.Add(output);
-            var inputParams = new axInputParams();
-            inputParams.RuntimeMode = axRuntimeMode.Production;
-            var job = new axTranslatorJob();
-            axIDFTable table = job.RunInput(inputParams, map);
-            Assert.Contains("License=", Assert.Throws<axLicenseException>(() => job.RunOutput(inputParams, map, table)).Message);
+            TestUtil.RunJob(map);
             return File.ReadAllText(Path.Combine(dir, "out.txt"));
         }
 

@@ -216,11 +216,7 @@ namespace axTrans.Tests
             Assert.Equal(new[] { "Quantity", "ItemCode" }, new[] { map[0][0][0].Name, map[0][0][1].Name });
             Assert.True(map[1][0][0].IsMappedTo(map[0][0][1].Id));
 
-            var inputParams = new axInputParams();
-            inputParams.RuntimeMode = axRuntimeMode.Production;
-            var job = new axTranslatorJob();
-            axIDFTable table = job.RunInput(inputParams, map);
-            Assert.Throws<axLicenseException>(() => job.RunOutput(inputParams, map, table));
+            TestUtil.RunJob(map);
             Assert.Equal("O:2,1;\r\n", File.ReadAllText(Path.Combine(dir, "out.txt")));
         }
 
@@ -271,12 +267,7 @@ namespace axTrans.Tests
             File.WriteAllText(Path.Combine(dir, "in.txt"), "R|1|2\r\nR|3|4\r\n");
             string mapFile = Path.Combine(dir, "run.xmp");
             axMapFile.Save(mapFile, TwoRootMap(dir));
-            axMap map = axMapFile.Load(mapFile);
-            var inputParams = new axInputParams();
-            inputParams.RuntimeMode = axRuntimeMode.Production;
-            var job = new axTranslatorJob();
-            axIDFTable table = job.RunInput(inputParams, map);
-            Assert.Throws<axLicenseException>(() => job.RunOutput(inputParams, map, table));
+            axInputParams inputParams = TestUtil.RunJob(axMapFile.Load(mapFile));
             Assert.Equal("O:1;2\r\nO:3;4\r\n", File.ReadAllText(Path.Combine(dir, "out.txt")));
 
             viReportItem item = inputParams.ReportItem;

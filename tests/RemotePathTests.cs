@@ -146,12 +146,7 @@ namespace axTrans.Tests
         // As xtranrun runs a map: load, input stage, output stage, then the licence refusal.
         static void RunMap(string mapFile)
         {
-            var prInput = new axInputParams();
-            prInput.RuntimeMode = axRuntimeMode.Production;
-            axMap map = axMapFile.Load(mapFile);
-            var job = new axTranslatorJob();
-            axIDFTable table = job.RunInput(prInput, map);
-            Assert.Throws<axLicenseException>(() => job.RunOutput(prInput, map, table));
+            TestUtil.RunJob(axMapFile.Load(mapFile));
         }
 
         // The file branch of axFileReader splits the local path at backslashes.

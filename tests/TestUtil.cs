@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using axTrans.Core;
+using axTrans.Exceptions;
+using axTrans.Map;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -20,6 +24,18 @@ namespace axTrans.Tests
             string dir = Path.Combine(Path.GetTempPath(), "axtests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>Runs the map through the job as xtranrun does (no License= given): the input stage, the
+        /// output stage, then the licence refusal after the output is written. Returns the run's parameters.</summary>
+        public static axInputParams RunJob(axMap map)
+        {
+            var prInput = new axInputParams();
+            prInput.RuntimeMode = axRuntimeMode.Production;
+            var job = new axTranslatorJob();
+            axIDFTable table = job.RunInput(prInput, map);
+            Assert.Contains("License=", Assert.Throws<axLicenseException>(() => job.RunOutput(prInput, map, table)).Message);
+            return prInput;
         }
 
         /// <summary>Runs BinDir/exe with the arguments in workDir; returns the exit code, output in stdout.</summary>
