@@ -65,6 +65,20 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void IdfFrameGivesItsItemsAgainAfterReset()
+        {
+            var frame = new axIDFFrame(new axMapFileMsg(axSourceType.File, axTransType.Txt));
+            var elem = new axMapElement("E");
+            frame.Add(elem.Id, "a", 0, 0);
+            frame.Add(elem.Id, "b", 1, 0);
+            Assert.Equal("a", frame.Next(elem, elem.Id, false));
+            Assert.Equal("b", frame.Next(elem, elem.Id, false));
+            Assert.Null(frame.Next(elem, elem.Id, false));
+            frame.Reset();
+            Assert.Equal("a", frame.Next(elem, elem.Id, false));
+        }
+
+        [Fact]
         public void DocumentationNamesRootsObjectsAndMappings()
         {
             string dir = TestUtil.TempDir();

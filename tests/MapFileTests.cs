@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using axTrans.Exceptions;
 using axTrans.Map;
@@ -112,6 +114,12 @@ namespace axTrans.Tests
             string broken = Path.Combine(dir, "broken.xmp");
             File.WriteAllBytes(broken, new byte[] { 100, 0, 9, 0, (byte)'m' });
             Assert.Throws<axMapException>(() => axMapFile.Load(broken, true));
+
+            // A BinaryFormatter file holding something other than a map: refused before it is built.
+            string other = Path.Combine(dir, "other.xmp");
+            using (var f = File.Create(other))
+                new BinaryFormatter().Serialize(f, new ArrayList { "not a map" });
+            Assert.IsType<SerializationException>(Assert.Throws<axMapException>(() => axMapFile.Load(other)).InnerException);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace axTrans.Tests
@@ -36,6 +37,17 @@ namespace axTrans.Tests
             Assert.Equal("prev", format.UsePreviousIfNull(7, "prev", ""));
             Assert.Equal("prev", format.UsePreviousIfNull(7, "", ""));
             Assert.Equal("Parameter is missing", Assert.Throws<Exception>(() => format.GetVariable(1, "x", "")).Message);
+        }
+
+        [Fact]
+        public void FormatUtilSequenceRewritesItsCounterFile()
+        {
+            string file = Path.Combine(TestUtil.TempDir(), "seq.ini");
+            File.WriteAllText(file, "# order numbers\nORDER=41\n");
+            var format = new Extra.FormatUtil();
+            Assert.Equal("42", format.GenerateSequenceIfEquals(1, "x", file + ",ORDER,x"));
+            // The line without '=' is dropped and nothing of the longer old text stays behind.
+            Assert.Equal("ORDER=42" + Environment.NewLine, File.ReadAllText(file));
         }
 
         [Fact]

@@ -63,5 +63,20 @@ namespace axTrans.Tests
             // Split itself refuses such a pattern too.
             Assert.Throws<axException>(() => axSplitterUtil.Split(Path.Combine(dir, "in.txt"), "~", Path.Combine(dir, "out.txt"), true));
         }
+
+        [Fact]
+        public void SplitNamesPiecesByNumberOrByAFragmentOfTheirText()
+        {
+            string dir = TestUtil.TempDir();
+            string file = Path.Combine(dir, "in.txt");
+            File.WriteAllText(file, "ST*850*0001~ST*850*0002~");
+            // Numbered names need no fragment markers.
+            axSplitterUtil.Split(file, "ST", Path.Combine(dir, "p*.txt"), null, null, 0, true);
+            Assert.Equal("ST*850*0001~", File.ReadAllText(Path.Combine(dir, "p1.txt")));
+            Assert.Equal("ST*850*0002~", File.ReadAllText(Path.Combine(dir, "p2.txt")));
+            // The name runs from the second '*' to the '~' that ends the piece.
+            axSplitterUtil.Split(file, "ST", Path.Combine(dir, "n*.txt"), "*", "~", 2, false);
+            Assert.Equal("ST*850*0001~", File.ReadAllText(Path.Combine(dir, "n0001.txt")));
+        }
     }
 }

@@ -355,7 +355,7 @@ namespace Extra
 			System.IO.FileStream fStream;
 			System.IO.StreamWriter sw;
             
-			fStream = new System.IO.FileStream(strFileName, System.IO.FileMode.OpenOrCreate,System.IO.FileAccess.Write, System.IO.FileShare.None);
+			fStream = new System.IO.FileStream(strFileName, System.IO.FileMode.Create,System.IO.FileAccess.Write, System.IO.FileShare.None);
 			sw = new System.IO.StreamWriter(fStream, System.Text.Encoding.ASCII);
 			
 			System.Collections.IDictionaryEnumerator en = this.GetEnumerator();

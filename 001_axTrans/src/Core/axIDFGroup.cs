@@ -32,9 +32,8 @@ namespace axTrans.Core
 		/// </summary>
 		public void Reset()
 		{
-			// Set to -1 so that the first MoveNext lands on index 0. Before any Reset the index
-			// starts at 0.
-			m_nCurrItem = -1;
+			// Back to index 0, where a new group starts: Current is the first item again.
+			m_nCurrItem = 0;
 		}
 
 		/// <summary>

@@ -185,8 +185,8 @@ namespace axTrans.Core
 		}
 
 		/// <summary>
-		/// Only the processing groups are reset, not the view groups. Current then stays null until
-		/// MoveNext.
+		/// Only the processing groups are reset, not the view groups. Each group's Current is its
+		/// first item again.
 		/// </summary>
 		public void Reset()
 		{

@@ -9,12 +9,12 @@ namespace axTrans.Core
 	{
 		/// <summary>
 		/// Returns the position where strFragStart occurs for the nFragCount-th time at or after
-		/// nInitPos, or -1 if it does not. A match ending at the last character is not checked.
+		/// nInitPos, or -1 if it does not.
 		/// </summary>
 		private static int FindFragment(String strNewOutput,String strFragStart,int nFragCount,int nInitPos)
 		{
 			int nFoundCount = 0;
-			for(int n1=nInitPos;n1<(strNewOutput.Length-strFragStart.Length);n1++)
+			for(int n1=nInitPos;n1<=(strNewOutput.Length-strFragStart.Length);n1++)
 			{
 				char cur = strNewOutput[n1];
 				if(cur==strFragStart[0])
@@ -95,9 +95,9 @@ namespace axTrans.Core
 							// prepare output file
 							//		
 							String strOutFile;
-							if(strFragStart==null || strFragStart.Length==0)
+							if(!bNumerate && (strFragStart==null || strFragStart.Length==0))
 								throw new axException("Error in split. Fragment start for output file name must be provided");
-							if(strFragEnd==null || strFragEnd.Length==0)
+							if(!bNumerate && (strFragEnd==null || strFragEnd.Length==0))
 								throw new axException("Error in split. Fragment end for output file name must be provided");
 
 							if(bNumerate)

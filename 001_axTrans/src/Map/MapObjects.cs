@@ -61,7 +61,7 @@ namespace axTrans.Map
 		public axMapStorProc(axMapStorProc right, bool bKeepId):
 			base((axMapLoop)right, bKeepId)
 		{
-			m_enItemType = axItemType.Table;
+			m_enItemType = axItemType.StoredProcedure;
 		}
 		#endregion Construction/Destruction
 

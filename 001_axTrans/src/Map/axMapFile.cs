@@ -12,8 +12,22 @@ namespace axTrans.Map
 
 		private static int		m_nObjCount		= 0;
 		private static string	m_strFileVersion= "1.04";
-		private static int		m_nFileVersion	= 100;
+		private static int		m_nFileVersion	= 104;
 		
+		/// <summary>
+		/// Lets only the map's own types, those of this library, be read from a map file.
+		/// </summary>
+		private sealed class axMapBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = typeof(axMap).Assembly.GetType(typeName);
+				if (type == null)
+					throw new SerializationException("Unexpected type in map file: " + typeName);
+				return type;
+			}
+		}
+
 		public axMapFile()
 		{
 		}
@@ -103,6 +117,7 @@ namespace axTrans.Map
 			{
 				f = File.Open(strFileName, FileMode.Open);
 				IFormatter formatter= new BinaryFormatter();
+				formatter.Binder = new axMapBinder();
 				map = (axMap)formatter.Deserialize(f);
 				map.FileName = strFileName;
 			}
