@@ -207,6 +207,7 @@ namespace axTrans.Tests
             daily.Minutes = 59;
             daily.TriggerJob = "Second";
             daily.Enabled = false;
+            daily.Id += 1000;   // as a file saved in an earlier run may hold: above this run's ids
             config.Add(daily);
             foreach (string name in new[] { "First", "Second" })
             {
@@ -236,6 +237,16 @@ namespace axTrans.Tests
                 Assert.Equal(new object[] { name, axJobType.Translator, name + ".xmp", name + ".in", name + ".out", name + "-key", i == 2, true },
                     new object[] { job.Name, job.JobType, job.MapFile, job.Input, job.Output, job.LicenseKey, job.SuppressErrors, job.Enabled });
             }
+            // A job made after loading gets an id none of the loaded jobs has.
+            Assert.True(new axSvcTransJobConfig().Id > daily.Id);
+
+            // A save that fails while serializing leaves the file saved before as it was.
+            config.Add(new UnsavableJob());
+            Assert.Throws<axTrans.Exceptions.axSvcException>(() => axSvcConfigFile.Save(file, config));
+            jobs.Clear();
+            foreach (axSvcJobConfig job in axSvcConfigFile.Load(file))
+                jobs.Add(job);
+            Assert.Equal(3, jobs.Count);
 
             // The loader only reads the configuration's own types and plain values.
             string foreign = Path.Combine(dir, "foreign.xts");
@@ -244,6 +255,17 @@ namespace axTrans.Tests
             var exp = Assert.Throws<axTrans.Exceptions.axSvcException>(() => axSvcConfigFile.Load(foreign));
             Assert.Equal("Unable to load data. Unrecognized file format", exp.Message);
             Assert.Contains("not allowed", exp.InnerException.Message);
+        }
+
+        // A job type holding a value the formatter cannot write.
+        class UnsavableJob : axSvcJobConfig
+        {
+            public override void Execute() { }
+            public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            {
+                base.GetObjectData(info, context);
+                info.AddValue("m_watch", new Stopwatch());
+            }
         }
     }
 

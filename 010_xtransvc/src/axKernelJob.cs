@@ -239,7 +239,7 @@ namespace xtransvc
 
 						//this object implements a timer class
 						System.Threading.Timer tmrOut1 = new System.Threading.Timer(cbExc, scheduleNow , 
-							tsRemain , new TimeSpan(32L * 24 * 3600 * 1000));
+							tsRemain , TimeSpan.FromMilliseconds(32L * 24 * 3600 * 1000));
 
 						lock(m_tabTimers)
 						{

@@ -65,6 +65,9 @@ namespace xtransvc
 		/// </summary>
 		protected override void OnStart(string[] args)
 		{
+			// The service's own folder, not the system folder a service starts in: the install
+			// folder, or under mono-service the -d: folder; the jobs' relative paths need it too.
+			Directory.SetCurrentDirectory(System.AppDomain.CurrentDomain.BaseDirectory);
 			// The configuration file is resolved from the process current directory at start.
 			axKernelJob objKernelJob = new axKernelJob();
 			objKernelJob.LocalDir = Directory.GetCurrentDirectory();

@@ -37,12 +37,13 @@ namespace axTrans.Service
 			}
 			set
 			{
-				// Only "1.01" is mapped; any other value keeps the version number last set, 100 at
-				// start.
+				// Only "1.01" is mapped; any other value gives 100.
 				m_strFileVersion = value;
 				//Deal with versions
 				if (m_strFileVersion == "1.01")
 					m_nFileVersion = 101;
+				else
+					m_nFileVersion = 100;
 			}
 		}
 
@@ -138,13 +139,13 @@ namespace axTrans.Service
 			Stream stream = null;
 			try
 			{
-				// Create truncates an existing file, so a failed save can leave it empty.
-				stream = File.Open(strFileName,
-					FileMode.Create);
+				// Serialized into memory first, so a failed save leaves an existing file as it was.
+				stream = new MemoryStream();
       
 				BinaryFormatter binaryFormatter = new BinaryFormatter();
 
 				binaryFormatter.Serialize(stream, config);
+				File.WriteAllBytes(strFileName, ((MemoryStream)stream).ToArray());
 				// FileName is set only after a successful write.
 				config.FileName = strFileName;
 			}

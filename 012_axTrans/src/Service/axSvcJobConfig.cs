@@ -35,7 +35,7 @@ namespace axTrans.Service
 		public axSvcJobConfig()
 		{
 			// Ids come from a static counter for the process and start again at 1 on each run;
-			// loading does not move it, so new jobs can repeat loaded ids.
+			// loading moves it past the loaded ids, so new jobs do not repeat them.
 			m_nId = ++m_nMaxId;
 		}
 
@@ -48,6 +48,8 @@ namespace axTrans.Service
 		{
 			// Reads with the current counter, then steps it once, the same as GetObjectData does.
 			m_nId = info.GetInt32("m_nId" + axSvcConfigFile.GetObjCount());
+			if (m_nId > m_nMaxId)
+				m_nMaxId = m_nId;
 			m_strName = info.GetString("m_strName" + axSvcConfigFile.GetObjCount());
 			m_enJobType = (axJobType)info.GetInt32("m_enJobType" + axSvcConfigFile.GetObjCount());
 			m_bEnabled = info.GetBoolean("m_bEnabled" + axSvcConfigFile.GetObjCount());
