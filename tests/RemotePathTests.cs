@@ -193,7 +193,67 @@ namespace axTrans.Tests
             var client = new axFTPClient(m_ftpUrl + "/missing.dat");
             var ex = Assert.Throws<IOException>(() => client.DownloadData(client.GetRemoteFile()));
             Assert.Contains("No such file", ex.Message);
+            // A refused download leaves its local file free.
+            string local = Path.Combine(TestUtil.TempDir(), "missing.dat");
+            Assert.Contains("No such file", Assert.Throws<IOException>(() => client.Download("missing.dat", local)).Message);
+            new FileStream(local, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
             client.Close();
+        }
+
+        [Fact]
+        public void FtpClientDownloadsUploadsAndMakesFolders()
+        {
+            string dir = TestUtil.TempDir();
+            File.WriteAllText(Path.Combine(m_ftp.Root, "short.dat"), "abc");
+            File.WriteAllText(Path.Combine(dir, "short.dat"), "0123456789");
+            File.WriteAllBytes(Path.Combine(dir, "bin.dat"), new byte[] { 1, 13, 10, 2 });
+            var client = new axFTPClient(m_ftpUrl + "/x");
+            client.Upload(Path.Combine(dir, "bin.dat"), false);
+            client.Download("short.dat", Path.Combine(dir, "short.dat"));
+            client.Mkdir("made");
+            client.Close();
+            Assert.Equal("abc", File.ReadAllText(Path.Combine(dir, "short.dat")));
+            Assert.Equal(new byte[] { 1, 13, 10, 2 }, File.ReadAllBytes(Path.Combine(m_ftp.Root, "bin.dat")));
+            Assert.True(Directory.Exists(Path.Combine(m_ftp.Root, "made")));
+        }
+
+        // A server on another loopback port whose listing comes in two parts.
+        [Fact]
+        public void FtpListingInPartsIsReadWhole()
+        {
+            var control = new TcpListener(IPAddress.Loopback, 0);
+            var data = new TcpListener(IPAddress.Loopback, 0);
+            control.Start(); data.Start();
+            int dataPort = ((IPEndPoint)data.LocalEndpoint).Port;
+            new Thread(() =>
+            {
+                try
+                {
+                    using (Socket c = control.AcceptSocket())
+                    {
+                        var commands = new StreamReader(new NetworkStream(c), Encoding.ASCII);
+                        Action<string> reply = r => c.Send(Encoding.ASCII.GetBytes(r + "\r\n"));
+                        reply("220 ready");
+                        commands.ReadLine(); reply("230 logged in");
+                        commands.ReadLine(); reply("227 Entering Passive Mode (127,0,0,1," + (dataPort >> 8) + "," + (dataPort & 255) + ")");
+                        using (Socket d = data.AcceptSocket())
+                        {
+                            commands.ReadLine(); reply("150 listing");
+                            d.Send(Encoding.ASCII.GetBytes("a.dat\r\n"));
+                            Thread.Sleep(300);
+                            d.Send(Encoding.ASCII.GetBytes("b.dat\r\n"));
+                        }
+                        reply("226 done");
+                        commands.ReadLine(); reply("221 bye");
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            var client = new axFTPClient("ftp://127.0.0.1/x");
+            client.SetRemotePort(((IPEndPoint)control.LocalEndpoint).Port);
+            Assert.Equal(new[] { "a.dat", "b.dat" }, client.GetFileList(""));
+            client.Close();
+            control.Stop(); data.Stop();
         }
 
         [Fact]

@@ -100,8 +100,8 @@ namespace axTrans.Core
 			{
 				int bytes = cSocket.Receive(buffer, buffer.Length, 0);
 				m_mes += ASCII.GetString(buffer, 0, bytes);
-				// A receive shorter than the buffer is taken as the end of the listing.
-				if(bytes < buffer.Length)
+				// The listing ends when the server closes the data connection.
+				if(bytes <= 0)
 				{
 					break;
 				}
@@ -144,13 +144,13 @@ namespace axTrans.Core
 		public void Login()
 		{
 			// IPv4 only; a host made of digits and dots is parsed directly, any other name uses
-			// the first DNS address.
+			// its first IPv4 DNS address.
 			m_clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             IPAddress ipAddress;
             if (IsIPAddress())
                 ipAddress = IPAddress.Parse(m_remoteHost);
             else
-                ipAddress = Dns.GetHostEntry(m_remoteHost).AddressList[0];
+                ipAddress = Array.Find(Dns.GetHostEntry(m_remoteHost).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
 			IPEndPoint ep = new IPEndPoint(ipAddress, m_remotePort); 			
 			try
 			{
@@ -230,8 +230,8 @@ namespace axTrans.Core
 				Stream st = File.Create(locFileName);
 				st.Close();
 			}			
-			// The file is opened without truncation, so without resume a shorter download leaves
-			// the old tail in place.
+			// The file is opened without truncation so that a resume keeps what is there; once
+			// RETR is accepted it is cut to the offset the transfer starts from.
 			FileStream output = new FileStream(locFileName, FileMode.Open);			
             Socket cSocket = CreateDataSocket();
 			long offset = 0;			
@@ -253,26 +253,34 @@ namespace axTrans.Core
 					long pos = output.Seek(offset, SeekOrigin.Begin);
 				}
 			}
-			SendCommand("RETR " + remFileName);
-			if(!(m_retValue == 150 || m_retValue == 125))
+			try
 			{
-				throw new IOException(m_reply.Substring(4));
-			}			
-			while(true)
-			{
-				m_bytes = cSocket.Receive(buffer, buffer.Length, 0);				
-				output.Write(buffer, 0, m_bytes);				
-				if(m_bytes <= 0)
+				SendCommand("RETR " + remFileName);
+				// As in DownloadData, the 226 of a short transfer may come with the 150.
+				if(!(m_retValue == 150 || m_retValue == 125 || m_retValue == 226))
 				{
-					break;
+					throw new IOException(m_reply.Substring(4));
+				}			
+				output.SetLength(offset);
+				while(true)
+				{
+					m_bytes = cSocket.Receive(buffer, buffer.Length, 0);				
+					output.Write(buffer, 0, m_bytes);				
+					if(m_bytes <= 0)
+					{
+						break;
+					}
 				}
 			}
-			output.Close();
-			if(cSocket.Connected)
+			finally
 			{
-				cSocket.Close();
-			}			
-			ReadReply();
+				output.Close();
+				if(cSocket.Connected)
+				{
+					cSocket.Close();
+				}
+			}
+			if(m_retValue != 226) ReadReply();
 			if(!(m_retValue == 226 || m_retValue == 250))
 			{
 				throw new IOException(m_reply.Substring(4));
@@ -296,6 +304,7 @@ namespace axTrans.Core
             // As in GetFileList, the 226 of a short transfer may come with the 150.
             if(!(m_retValue == 150 || m_retValue == 125 || m_retValue == 226))
             {
+                cSocket.Close();
                 throw new IOException(m_reply.Substring(4));
             }			
             while(true)
@@ -382,6 +391,7 @@ namespace axTrans.Core
 			{
 				Login();
 			}
+			SetBinaryMode(true);
 			Socket cSocket = CreateDataSocket();			
 			long offset = 0;
 			if(resume)
@@ -471,7 +481,7 @@ namespace axTrans.Core
 				Login();
 			}
 			SendCommand("MKD " + dirName);
-			if(m_retValue != 250)
+			if(!(m_retValue == 257 || m_retValue == 250))
 			{
 				throw new IOException(m_reply.Substring(4));
 			}
@@ -639,7 +649,7 @@ namespace axTrans.Core
 			// The port is p1*256+p2; for p1=4 and p2=1 the port is 1025.
 			int port = (parts[4] << 8) + parts[5];							
             Socket ds = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);			
-			IPEndPoint ep = new IPEndPoint(Dns.GetHostEntry(ipAddress).AddressList[0], port);			
+			IPEndPoint ep = new IPEndPoint(IPAddress.Parse(ipAddress), port);			
             try
 			{
 				ds.Connect(ep);
