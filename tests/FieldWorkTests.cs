@@ -210,6 +210,13 @@ namespace axTrans.Tests
             Field(map, 0, 0).SpecialFunction = axSpecialFunction.DataTypeConversion;
             Field(map, 0, 0).DataType = axDataType.Integer;
             Assert.Equal("Item : " + Field(map, 0, 0).Name + ". Error in data type conversion", Assert.Throws<axException>(() => RunJob(map, dir)).Message);
+
+            // A mandatory field with no data in a record is written empty, not converted.
+            map = TextMap(dir, "7,1\n8\n");
+            Field(map, 1, 1).Mandatory = true;
+            Field(map, 1, 1).SpecialFunction = axSpecialFunction.DataTypeConversion;
+            Field(map, 1, 1).DataType = axDataType.Integer;
+            Assert.Equal("7,1\n8,\n", RunJob(map, dir));
         }
     }
 }

@@ -174,6 +174,46 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void EdifactReleaseCharacterKeepsSeparatorsAsData()
+        {
+            // "?+" in a middle element; "??" before a ':' in a composite, before a '+' and before the segment's end.
+            axMapElement docName = Elem("", ""), number = Elem("", ""), period = Elem("", ""), text = Elem("", ""), text2 = Elem("", "");
+            axMapElement outDoc = Elem("", ""), outNumber = Elem("", ""), outPart = Elem("", ""), outText = Elem("", ""), outText2 = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.Edifact, @".\in.dat",
+                Seg("UNB", ""), Seg("UNH", ""), Seg("BGM", "", docName, number), Seg("DTM", "", period), Seg("FTX", "", text, text2), Seg("UNT", ""), Seg("UNZ", ""));
+            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "|", Seg("ORD", "", outDoc, outNumber, outPart, outText, outText2));
+            Map(docName, outDoc); Map(number, outNumber);
+            period.AddMapping(outPart.Id, 2, 0);
+            text.AddMapping(outText.Id, 1, 0);
+            text2.AddMapping(outText2.Id, 1, 0);
+            Assert.Equal("ORD|2+20|1001|A?|OK?|WHY?'",
+                Translate(input, output, "UNB+UNOA:1+S+R+240301:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+2?+20+1001'DTM+137:A??:B:102'FTX+OK??+WHY??'UNT+5+1'UNZ+1+1'"));
+        }
+
+        [Fact]
+        public void TrailerCountsLeaveOutEnvelopesAndStartAgainForEachInputFile()
+        {
+            // A group per input file: UNG and UNE are envelopes, the UNT count takes in UNH and UNT.
+            axMapElement number = Elem("", ""), group = Elem("", ""), outNumber = Elem("", ""), count = Elem("", ""), groupEnd = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in*.dat", Seg("", "#10", number));
+            axMapRoot output = Edi(axRootType.Output, axTransType.Edifact, @".\out.dat", "'", "+",
+                Seg("UNG", "", group), Seg("UNH", "", outNumber), Seg("UNT", "", count), Seg("UNE", "", groupEnd));
+            Map(number, group); Map(number, outNumber); Map(number, count); Map(number, groupEnd);
+            count.SpecialFunction = axSpecialFunction.ProduceMultipleUNTCount;
+            output.SpecialInstruction = axSpecialInstruction.AppendToFile;
+            axMap map = new axMap();
+            map.Add(input);
+            map.Add(output);
+            string dir = TestUtil.TempDir(), stdout;
+            File.WriteAllText(Path.Combine(dir, "in2.dat"), "1002\n");
+            Assert.Equal(Failed, Xtranrun(dir, map, "in1.dat", "1001\n", out stdout));
+            string text = File.ReadAllText(Path.Combine(dir, "out.dat"));
+            Assert.Equal(66, text.Length);
+            Assert.Contains("UNG+1001'UNH+1001'UNT+2'UNE+1001'", text);
+            Assert.Contains("UNG+1002'UNH+1002'UNT+2'UNE+1002'", text);
+        }
+
+        [Fact]
         public void HL7InAndOut()
         {
             axMapElement setId = Elem("", ""), patientId = Elem("", ""), altId = Elem("", ""), name = Elem("", "");
@@ -197,6 +237,33 @@ namespace axTrans.Tests
             Map(number, outId); Map(name, outCustomer);
             Assert.Equal("<Purchase id='1001' customer='A&amp;B'></Purchase>\r\n<Purchase id='1002' customer='GLOBEX'></Purchase>\r\n",
                 Translate(input, output, "<Orders><Order number='1001' name='A&amp;B'/><Order number='1002' name='GLOBEX'/></Orders>"));
+        }
+
+        [Fact]
+        public void NestedSegmentsLoopBasedOnAllParents()
+        {
+            axMapElement number = Elem("", ""), name = Elem("", "");
+            axMapElement outNumber = Elem("", ""), outName = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.X12, @".\in.dat",
+                Seg("ISA", ""), Seg("BEG", "", number, Seg("N1", "", name)));
+            axMapFileMsg output = Edi(axRootType.Output, axTransType.X12, @".\out.dat", "~", "*", Seg("BEG", "", outNumber, Seg("N1", "", outName)));
+            output.Looping = axLoopingType.BasedOnAllParents;
+            Map(number, outNumber); Map(name, outName);
+            Assert.Equal("BEG*1001~N1*ACME~N1*ACME2~BEG*1002~N1*GLOBEX~",
+                Translate(input, output, Isa + "BEG*1001~N1*ACME~N1*ACME2~BEG*1002~N1*GLOBEX~"));
+        }
+
+        [Fact]
+        public void XmlSegmentTextIsWrittenOnlyWhereItIsGiven()
+        {
+            axMapElement number = Elem("", ","), note = Elem("", "");
+            axMapElement outId = Elem("id", "");
+            axMapSegment purchase = Seg("Purchase", "", outId);
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", Seg("", "#10", number, note));
+            axMapRoot output = Root(axRootType.Output, axTransType.Xml, @".\out.dat", purchase);
+            Map(number, outId); Map(note, purchase);
+            Assert.Equal("<Purchase id='1001'>NOTE</Purchase>\r\n<Purchase id='1002'></Purchase>\r\n",
+                Translate(input, output, "1001,NOTE\n1002\n"));
         }
 
         // The example's map: a delimited order file to X12, with a mapping per field.

@@ -552,6 +552,9 @@ namespace axTrans.Core
 						nProcSeq = nLocalProcSeq;
 						
 					}
+					// The next detail query of the same master row numbers its rows after these.
+					if( arrParams.Count > 0 )
+						((axSQLQueryParamsLine)enumSQLQueryParams.Current).ProcSeq = nLocalProcSeq;
 					
                 			
 					// If master has no rows then no need to deal with details ones

@@ -59,7 +59,7 @@ namespace axTrans.Core
                 // one selects the fixed EDIFACT defaults, and any separators declared in a UNA
                 // header are not read.
                 int nStartUNA = strBuffer.IndexOf("UNA", 0, 10);
-                int nStartUNB = strBuffer.IndexOf("UNB", 0, 20);
+                int nStartUNB = strBuffer.IndexOf("UNB", 0, Math.Min(20, strBuffer.Length));
                 if (nStartUNB >= 0 || nStartUNA >= 0) 
                 {
                     m_cSegmentSep = '\'';
@@ -237,7 +237,8 @@ namespace axTrans.Core
                             strBuffer=strBuffer.Remove(i-1,1);
                             i--;
                         }
-                        chrPrev = strBuffer[i];
+                        // An escaped escape character escapes nothing after it.
+                        chrPrev = (chrPrev == m_cEscapeChar && strBuffer[i] == m_cEscapeChar) ? '\t' : strBuffer[i];
                     }
                 }
             }
@@ -304,6 +305,7 @@ namespace axTrans.Core
             IEnumerator segmentEnum = ediMsg.GetEnumerator();
 
             IEnumerator elementEnum = null;
+            int nElemPosition = 0;
             if (segmentEnum.MoveNext() == false)
             {
                 expList.AddWarning("Unable to parse input data. Separators might be wrong.");
@@ -394,6 +396,7 @@ namespace axTrans.Core
                                 // map elements that follow pair with this segment's elements in
                                 // order.
                                 elementEnum = ediSegment.GetEnumerator();
+                                nElemPosition = ediSegment.Position;
                                 subElementEnum = mapSegment.GetEnumerator();
                                 if (segmentEnum.MoveNext() == false) bDone = true;
                                 bNext = true;
@@ -410,7 +413,7 @@ namespace axTrans.Core
                         // bNext=false stops filling elements for this segment.
                         if (elementEnum != null && subElementEnum.MoveNext() && elementEnum.MoveNext())
                         {
-                            AddData(idfTable, idf, mapObject, (string)elementEnum.Current, ediSegment.Position);
+                            AddData(idfTable, idf, mapObject, (string)elementEnum.Current, nElemPosition);
                             bNext = true;
                         }
                         else

@@ -94,7 +94,7 @@ namespace axTrans.Core
             {
                 if (strBuffer[i] == x12Msg.ElementSep && chrPrev != x12Msg.EscapeCharacter)
                 {
-                    if (nSegmElemCount > 0) m_arrElems.Add(strBuffer.Substring(nStart, i - nStart));
+                    if (nSegmElemCount > 0) m_arrElems.Add(strBuffer.Substring(nStart, i - nStart).Replace(x12Msg.EscapeCharacter.ToString() + x12Msg.ElementSep, x12Msg.ElementSep.ToString()));
                     else
                     {
                         m_strSegmName = strBuffer.Substring(nStart, i - nStart);
@@ -102,11 +102,13 @@ namespace axTrans.Core
                     }
                     nSegmElemCount++;
                     nStart = i + 1;
+                    removeSegs.Clear();
                 }
                 else if (strBuffer[i] == x12Msg.ElementSep  && chrPrev == x12Msg.EscapeCharacter)
                 {
                         // Escaped separators are not split on here. The escape characters are
-                        // recorded and removed after the loop.
+                        // dropped from each element as it is split; those of the last element
+                        // are recorded and removed after the loop.
                         removeSegs.Add(i - 1);
                 }
                 else if (nSegmElemCount == 0 && Char.IsLetterOrDigit(strBuffer[i]) == false)
@@ -121,7 +123,8 @@ namespace axTrans.Core
                         continue;
                     }
                 }
-                chrPrev = strBuffer[i];
+                // An escaped escape character escapes nothing after it.
+                chrPrev = (chrPrev == x12Msg.EscapeCharacter && strBuffer[i] == x12Msg.EscapeCharacter) ? '\t' : strBuffer[i];
             }
 
             // Removes from right to left so the earlier recorded indexes stay valid.

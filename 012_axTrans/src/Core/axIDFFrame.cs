@@ -115,7 +115,7 @@ namespace axTrans.Core
 		{
 			ArrayList arrProcSeqs = new ArrayList();
 
-			long nParentId = m_nCurrLoopId;
+			int nParentId = m_nCurrLoopId;
 
 			long nParentProcSeq;
 			if (m_tabProcLoops.ContainsKey(nParentId))

@@ -27,7 +27,7 @@ namespace axTrans.Core
 
 			// Envelope segments never count toward the segment totals used by the SE and UNT
 			// counts.
-			String[] a = { "ISA", "GS", "GE", "IEA", "UNA", "UNB", "UNZ" };
+			String[] a = { "ISA", "GS", "GE", "IEA", "UNA", "UNB", "UNG", "UNE", "UNZ" };
 			foreach (string seg in a)
 				ignorableTable.Add( seg, seg );
 		}
@@ -248,7 +248,7 @@ namespace axTrans.Core
 					// "B:C".
 					for (int i=0; i<strData.Length; i++)
 					{
-						if (esc == strData[i])
+						if (esc == strData[i] && !escaped)
 						{
 							escaped = true;
 							continue;
@@ -350,6 +350,8 @@ namespace axTrans.Core
 				{
 					try
 					{
+						// A missing value stays missing.
+						if (strData != null)
 						switch(mapObj.GetDataType())
 						{
 							case axDataType.Number:
@@ -457,6 +459,7 @@ namespace axTrans.Core
 				// The segment count starts again for each frame, so every frame's trailer counts
 				// only its own segments.
 				m_nSegmentCount = 0;
+				m_nLastSegmentOffset = 0;
 
 				Hashtable xmlValues = new Hashtable();
 				while (enMap.MoveCycle(bSearchData, false))
@@ -544,6 +547,8 @@ namespace axTrans.Core
 											xmlValues.Add(mapSegment.Id, strSegData);
 										}
 									}
+									else
+										xmlValues.Remove(mapSegment.Id);
 									enMap.Tagged = false;
 								}
 							}
