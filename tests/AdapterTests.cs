@@ -195,6 +195,15 @@ namespace axTrans.Tests
             Assert.Equal(new[] { "id", "note" }, Names(order));
             Assert.IsType<axMapElement>(order[0]);
             Assert.IsType<axMapSegment>(order[1]);
+
+            // A recursive type (a node holding nodes) is not expanded again inside itself.
+            string tree = "<?xml version=\"1.0\"?>\r\n<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n" +
+                " <xs:element name=\"tree\" type=\"node\"/>\r\n <xs:complexType name=\"node\"><xs:sequence>\r\n" +
+                "  <xs:element name=\"node\" type=\"node\" minOccurs=\"0\" maxOccurs=\"unbounded\"/>\r\n" +
+                " </xs:sequence><xs:attribute name=\"id\" type=\"xs:string\"/></xs:complexType>\r\n</xs:schema>\r\n";
+            axMapSegment treeSeg = Segment(Import(new axMapXSDAdapter(), tree, axTransType.Xml, new axMapAdapterParams()), 0);
+            Assert.Equal(new[] { "id", "node" }, Names(treeSeg));
+            Assert.Equal(new[] { "id" }, Names(treeSeg[1]));
         }
 
         [Fact]

@@ -131,6 +131,20 @@ namespace axTrans.Tests
                 TestUtil.Run("xtranrun.exe", dir, out stdout, "db2txt.xmp", "License=none");
                 Assert.Contains("License key is not valid", stdout);
                 Assert.Equal("H,1,\nD,bolt,5\nD,nut,\nH,2,Beta\nD,washer,1\n", File.ReadAllText(Path.Combine(dir, "orders.txt")));
+
+                // The parameter at the very end with a one-letter name, followed by a comma with no
+                // space after it, closed by a bracket, or ending a line.
+                master.SQL = "SELECT id AS i, customer FROM " + orders + " ORDER BY id";
+                id.Name = "i";
+                foreach (string where in new[] { "order_id=@i", "order_id=COALESCE(@i,0)", "order_id IN (@i)", "order_id=@i\nORDER BY item" })
+                {
+                    detail.SQL = "SELECT item, qty FROM " + lines + " WHERE " + where;
+                    axMapFile.Save(Path.Combine(dir, "db2txt.xmp"), map);
+                    File.Delete(Path.Combine(dir, "orders.txt"));
+                    TestUtil.Run("xtranrun.exe", dir, out stdout, "db2txt.xmp", "License=none");
+                    Assert.Contains("License key is not valid", stdout);
+                    Assert.Equal("H,1,\nD,bolt,5\nD,nut,\nH,2,Beta\nD,washer,1\n", File.ReadAllText(Path.Combine(dir, "orders.txt")));
+                }
             }
             finally
             {

@@ -92,11 +92,16 @@ namespace axTrans.Tests
             string dir = TestUtil.TempDir();
             axMap map = BuildMap();
             string expected = Describe(map);
+            // A script of about 30,000 characters is read back whole.
+            string code = string.Concat(System.Linq.Enumerable.Repeat("strData = strData.Replace(\"a\", \"b\");\n", 800)) + "return strData;";
+            map.Scripts.Add(new viScriptDef("Long", code));
 
             string file = Path.Combine(dir, "map.xmp");
             using (var f = File.Create(file))
                 new axBinaryFormatter().Serialize(f, map);
-            Assert.Equal(expected, Describe(axMapFile.Load(file, true)));
+            axMap loaded = axMapFile.Load(file, true);
+            Assert.Equal(expected, Describe(loaded));
+            Assert.Equal(code, ((viScriptDef)loaded.Scripts[0]).Code);
         }
 
         [Fact]

@@ -117,6 +117,20 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void TagsWithHashAndPartialEndTagsInText()
+        {
+            // "##" is a literal '#' and a lone '#' at the end of a tag is taken as it is; an end tag
+            // right after its own first character (a value ending in '<') is still found.
+            axMapElement number = Elem("", "##"), op = Elem("<op>", "</op>"), value = Elem("<v>", "#");
+            value.LoopEndTag = "</v>";
+            axMapElement outNumber = Elem("", ";"), outOp = Elem("", ";"), outValue = Elem("", "");
+            axMapRoot input = Root(axRootType.Input, axTransType.Txt, @".\in.dat", Seg("", "#10", number, op, value));
+            axMapRoot output = Root(axRootType.Output, axTransType.Txt, @".\out.dat", Seg("", "#10", outNumber, outOp, outValue));
+            Map(number, outNumber); Map(op, outOp); Map(value, outValue);
+            Assert.Equal("1001;<;5<\n", Translate(input, output, "1001#<op><</op><v>5<</v>\n"));
+        }
+
+        [Fact]
         public void FixedWidthTextInAndOut()
         {
             axMapElement number = Fixed(4), name = Fixed(6);

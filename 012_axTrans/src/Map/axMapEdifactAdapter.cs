@@ -23,9 +23,8 @@ namespace axTrans.Map
 			// Files shorter than 10 characters are rejected without an exception.
 			if(nLen < 10)
 				return false;
-			// The UNA or UNB tag must start within the first 50 characters, and the file must be
-			// long enough for that scan to read them.
-			for(int i = 0; i<50; i++)
+			// The UNA or UNB tag must start within the first 50 characters.
+			for(int i = 0; i<50 && i+2<nLen; i++)
 			{
 				if(m_strBuff[i] == 'U' && m_strBuff[i+1] == 'N' && m_strBuff[i+2] == 'A' ||
 					m_strBuff[i] == 'U' && m_strBuff[i+1] == 'N' && m_strBuff[i+2] == 'B')

@@ -23,7 +23,7 @@ namespace axTrans.Map
 			// At least 90 characters are required, and the MSH tag must start within them.
 			if(nLen < 90)
 				return false;
-			for(int i = 0; i<90; i++)
+			for(int i = 0; i<90 && i+2<nLen; i++)
 			{
 				if(m_strBuff[i] == 'M' && m_strBuff[i+1] == 'S' && m_strBuff[i+2] == 'H')
 				{
@@ -46,6 +46,12 @@ namespace axTrans.Map
 			msg.Filter = "#10";
 			char chElSep = m_strBuff[nStart+3];
 			char chSegSep = '\r';
+			// A last segment without its carriage return ends at the end of the file.
+			if(m_strBuff[nLen-1] != chSegSep && m_strBuff[nLen-1] != '\n')
+			{
+				m_strBuff += chSegSep;
+				nLen++;
+			}
 
 			nStart = 0;
 			for(int i = 0; i<nLen; i++)

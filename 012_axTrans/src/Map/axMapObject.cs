@@ -854,13 +854,17 @@ namespace axTrans.Map
 			for( int i = 0; i < strInput.Length; ++i)
 			{
 				c = strInput[i];
-				if( c == '#')
+				// A '#' that ends the text is kept as it is.
+				if( c == '#' && i + 1 < strInput.Length)
 				{
 					++i;
                     c = strInput[i];
 					// A doubled "##" gives a literal '#'.
 					if( c == '#')
+					{
 						strSequence += "#";
+						continue;
+					}
 					String strDecimCode = "";
 					for( ; i < strInput.Length; ++i)
 					{

@@ -8,6 +8,7 @@ namespace axTrans.Map
 	/// <summary>
 	/// axMapSQLQuery - represents SQL query object in map structure
 	/// </summary>
+	[Serializable]
 	public class axMapSQLQuery : axMapLoop
 	{
 		private string		m_strMasterQuery;
@@ -127,19 +128,24 @@ namespace axTrans.Map
 					nIndex++;
 					//'@seg.element' or '@seg.element1 + '
 					int nEnd = m_strSQL.IndexOf(" ", nIndex);
+					if(nEnd == -1) nEnd = m_strSQL.Length;
 					// A parameter name ends at the nearest space, comma, carriage return or quote.
 					// For example, "x = @seg.el, y" yields "seg.el".
 					int nEnd1 = m_strSQL.IndexOf(',', nIndex);
 					if(nEnd1 > -1 && nEnd1 < nEnd) nEnd = nEnd1;
 					int nEnd2 = m_strSQL.IndexOf("\r", nIndex);
 					if(nEnd2 > -1 && nEnd2 < nEnd) nEnd = nEnd2;
+					// A line feed or a closing bracket ends it too.
+					nEnd2 = m_strSQL.IndexOf("\n", nIndex);
+					if(nEnd2 > -1 && nEnd2 < nEnd) nEnd = nEnd2;
+					nEnd2 = m_strSQL.IndexOf(")", nIndex);
+					if(nEnd2 > -1 && nEnd2 < nEnd) nEnd = nEnd2;
 					// The quote search starts two characters past the name start, so a quote in
 					// the first two characters does not end the name.
-					int nEnd3 = m_strSQL.IndexOf("'", nIndex + 2);
+					int nEnd3 = m_strSQL.IndexOf("'", Math.Min(nIndex + 2, m_strSQL.Length));
 					if(nEnd3 > -1 && nEnd3 < nEnd) nEnd = nEnd3;
-					// When no space follows, nEnd stays -1, so the comma, return and quote checks
-					// cannot lower it. The rest of the string is then taken as the last name.
-					if(nEnd > 0)
+					// When none of these follows, the rest of the string is taken as the last name.
+					if(nEnd < m_strSQL.Length)
 					{
 						strRet = m_strSQL.Substring(nIndex, nEnd - nIndex);
 						arrRet.Add(strRet);

@@ -7,6 +7,7 @@ namespace axTrans.Map
 	/// <summary>
 	/// Represents segment object
 	/// </summary>
+	[Serializable]
 	public partial class axMapSegment : axMapLoop
 	{
 		#region Constructor/destructor

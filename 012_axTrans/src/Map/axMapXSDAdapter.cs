@@ -11,6 +11,7 @@ namespace axTrans.Map
     //Map File Adapter Class for XML Schema Adapter
     public class axMapXSDAdapter : axMapAdapter
     {
+        // The complex types being expanded, from the top element down to the current one.
         private ArrayList m_arrXsdTags = new ArrayList();
 
         //Default constructor for Map file XSD adapter
@@ -110,8 +111,13 @@ namespace axTrans.Map
                         segm.InternStartTag = name;
                         segmParent.Add(segm);
                         GetAttributes(schemaComplexType, segm);
-                        // Recursion has no depth guard, so a recursive schema type keeps nesting.
+                        // A type already being expanded above this element (a recursive type,
+                        // such as a node holding nodes) is not expanded again inside itself.
+                        if (m_arrXsdTags.Contains(schemaComplexType))
+                            return;
+                        m_arrXsdTags.Add(schemaComplexType);
                         TraverseParticle(schemaComplexType.ContentTypeParticle, segm);
+                        m_arrXsdTags.Remove(schemaComplexType);
                     }
                     else
                     {

@@ -30,8 +30,8 @@ namespace axTrans.Map
 	public class axBinaryFormatter
 	{
 		/// <summary>
-		/// One info object serves every call, so pairs from earlier Serialize or Deserialize calls
-		/// on the same formatter remain.
+		/// Each Serialize or Deserialize call starts a fresh info object, so pairs from an earlier
+		/// call on the same formatter are not carried over.
 		/// </summary>
 		private axSerializationInfo m_info = new axSerializationInfo();
 
@@ -41,12 +41,14 @@ namespace axTrans.Map
 
 		public void Serialize(Stream stream, IaxSerializable obj)
 		{
+			m_info = new axSerializationInfo();
 			obj.GetObject(m_info);
 			m_info.Serialize(stream);
 		}
 
 		public axSerializationInfo Deserialize(Stream stream)
 		{
+			m_info = new axSerializationInfo();
 			m_info.Deserialize(stream);
 			return m_info;
 		}
@@ -125,12 +127,11 @@ namespace axTrans.Map
 		{
 			try
 			{
-				if(nHigh>100)
+				if(nHigh>255)
 					throw new axFormatterException(false);
 				int nLow = stream.ReadByte();
 				// Length is stored in base 255. For example, 600 bytes is stored as high 2 and low
-				// 90 (2*255+90). A high byte over 100 is rejected, which limits loadable strings
-				// to 25754 bytes.
+				// 90 (2*255+90). The high byte goes up to 255, as SaveString writes it.
 				int nLen = nHigh*255 + nLow;
 				int nFlag = stream.ReadByte();
 				byte[] buf = new byte[nLen];

@@ -337,7 +337,13 @@ namespace axTrans.Map
 						}
 					}
 					else
+					{
+						// After a partial match the search goes on from the character after its
+						// start, so a tag that begins inside the partial match is still found.
+						if(bStart)
+							nIx = nStartIx;
 						bStart = false;
+					}
 				}
 			}
 			// Resets the match state before the second search starts again from just after the
@@ -366,7 +372,12 @@ namespace axTrans.Map
 						}
 					}
 					else
+					{
+						// As for EndTag1: go on from the character after the partial match's start.
+						if(bStart)
+							nIx = nStartIx;
 						bStart = false;
+					}
 				}
 			}
 
