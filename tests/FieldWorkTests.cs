@@ -72,6 +72,24 @@ namespace axTrans.Tests
         }
 
         [Fact]
+        public void SameClassInTwoPluginAssembliesRunsFromEach()
+        {
+            string dir = TestUtil.TempDir();
+            Directory.CreateDirectory(Path.Combine(dir, "plugins"));
+            foreach (string name in new[] { "One", "Two" })
+            {
+                var cp = new System.CodeDom.Compiler.CompilerParameters { OutputAssembly = Path.Combine(dir, "plugins", name + ".dll") };
+                Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(cp,
+                    "namespace P { public class U { public string F(int n, string s, string p) { return \"" + name + "\"; } } }").Errors.HasErrors);
+            }
+            var map = TextMap(dir, "a,b\n");
+            map.CurrentDirectory = dir;
+            Field(map, 0, 0).ExternalFunction = "One:P.U:F";
+            Field(map, 0, 1).ExternalFunction = "Two:P.U:F";
+            Assert.Equal("One,Two\n", RunJob(map, dir));
+        }
+
+        [Fact]
         public void MissingPluginAssemblyClassOrMethodEndsInPluginRunException()
         {
             var cases = new[] {
@@ -103,6 +121,10 @@ namespace axTrans.Tests
             for (int i = 0; i < formats.Length; i++)
                 Field(map, 0, i).Format = formats[i];
             Assert.Equal("c-a,12,a#b#,2,K,D,,\nz-x,,c#,0,K,e,N,\n", RunJob(map, dir));
+            // '_' after a position: the position first, then the whole data; a digit after '_' is text.
+            map = TextMap(dir, "ab\n");
+            Field(map, 0, 0).Format = "=form(@1_2@2)";
+            Assert.Equal("aab2b\n", RunJob(map, dir));
         }
 
         [Fact]
@@ -146,6 +168,11 @@ namespace axTrans.Tests
             var saved = new axIniFile(ini);
             Assert.Equal("43", saved["ORDER"]);
             Assert.Equal("2", saved["NEW"]);
+
+            // An ini file that cannot be read (a key twice) stops the run and keeps its numbers.
+            File.WriteAllText(ini, "ORDER=43\nORDER=43\nNEW=2\n");
+            Assert.Equal("Unable to read ini file " + ini, Assert.ThrowsAny<axException>(() => RunJob(map, dir)).Message);
+            Assert.Equal("ORDER=43\nORDER=43\nNEW=2\n", File.ReadAllText(ini));
         }
 
         [Fact]

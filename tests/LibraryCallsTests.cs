@@ -234,6 +234,7 @@ namespace axTrans.Tests
             options.AddRunsList("run.xmp");
             options.AddTemplList(new axTranTemplateOption { TemplateName = "T", TemplateFileName = "t.xmp", Page = 3, System = false });
             options.MainWndWidth = 999;
+            options.DragDrop = true;
 
             axTranOptionsFile.Save(file, options);
             axTranOptions loaded = axTranOptionsFile.Load(file);
@@ -249,6 +250,10 @@ namespace axTrans.Tests
             Assert.Equal(3, loaded.GetTemplate(0).Page);
             Assert.False(loaded.GetTemplate(0).System);
             Assert.Equal(999, loaded.MainWndWidth);
+            Assert.True(loaded.DragDrop);
+            // Loading only reads: it works while another reader has the file open.
+            using (File.OpenRead(file))
+                Assert.Equal("user", axTranOptionsFile.Load(file).User);
 
             File.WriteAllText(file, "not an options file");
             Assert.Throws<axException>(() => axTranOptionsFile.Load(file));

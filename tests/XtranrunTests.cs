@@ -254,6 +254,9 @@ namespace axTrans.Tests
 
             Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, "ID:99999.Format=x"));
             Assert.Contains("Unable to find object with Id = 99999", stdout);
+            // A property the object does not have is refused naming the Id.
+            Assert.Equal(Failed, Xtranrun(dir, map, null, null, out stdout, "ID:" + outName.Id + ".Formt=x"));
+            Assert.Contains("Error. Unable to accept parameter passed to Id = " + outName.Id, stdout);
 
             // Both map formats keep the ids and the input root's trim and case.
             map[0].TrimSpaces = axTrimSpaces.LeftAndRight;

@@ -157,6 +157,8 @@ namespace axTrans.Core
 			{
 				nIndex += 2;
 				int len = strDataPath.IndexOf("%",nIndex);
+				if(len<0)
+					throw new axTrans.Exceptions.axDataPathException("Invalid macro value in the DataPath property",0);
 				string id = strDataPath.Substring(nIndex, len-nIndex);
 				int nSeq=0;
 				try

@@ -73,6 +73,8 @@ namespace axTrans.Core
 					throw new axException("Unable to find object with Id = " + idObj.Id.ToString());
 				MethodInfo mi;
 				mi = mapObj.GetType().GetMethod("set_"+idObj.Property);
+				if(mi==null)
+					throw new axException("Unable to accept parameter passed to Id = " + idObj.Id);
 				Object[] parameters = new Object[1];
 				ParameterInfo[] aParams;
 				aParams = mi.GetParameters();

@@ -66,7 +66,8 @@ namespace axTrans.Core
 		/// </summary>
 		public static string CurrentDateTime()
 		{
-			return GetDate(true) + CurrentTime();
+			DateTime tmNow = DateTime.Now;
+			return FormatDate(tmNow, true) + tmNow.ToString("HHmm");
 		}
 
 		/// <summary>

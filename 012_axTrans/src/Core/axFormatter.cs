@@ -211,6 +211,8 @@ namespace axTrans.Core
                 {
                     // '_' inserts the whole data string. For "x_y" and data "12" the output is
                     // "x12y".
+                    bPosition = false;
+                    AddPosition(mapObj, ref strOutput, strData, ref strPos);
                     strOutput += strData;
                 }
                 else if (bPosition && Char.IsDigit(c))

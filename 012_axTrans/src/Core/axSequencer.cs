@@ -37,13 +37,13 @@ namespace axTrans.Core
 			axIniFile iniFile = new axIniFile();
 			try
 			{
-				// An unreadable or missing file is treated as empty, so the sequence starts again
-				// at 1.
+				// A missing file is created empty, so the sequence starts at 1; an unreadable one
+				// stops the run before the file is written.
 				iniFile.Read(mapRoot.IniFile);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-				//Ignore
+				throw new axException("Unable to read ini file " + mapRoot.IniFile, e);
 			}
 
 			string strRetVal="1";

@@ -128,9 +128,10 @@ namespace axTrans.Doc
 		/// </summary>
 		public void Generate(axMap map, axDocFormatter formatter, string strFileName)
 		{
+			StreamWriter writer = null;
 			try
 			{
-				StreamWriter writer = new StreamWriter(strFileName);
+				writer = new StreamWriter(strFileName);
 				formatter.Writer = writer;
 
 				formatter.Start("Extreme Translator map");
@@ -158,11 +159,13 @@ namespace axTrans.Doc
 
 				formatter.End();
 
-				// The writer is closed only on success; an exception goes on to the caller.
 				writer.Close();
 			}
 			catch(Exception)
 			{
+				// The writer is closed on failure too; the exception goes on to the caller.
+				if(writer != null)
+					writer.Close();
 				System.Diagnostics.Debugger.Break();
 				throw;
 			}

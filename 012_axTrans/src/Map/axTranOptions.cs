@@ -161,6 +161,7 @@ namespace axTrans.Map
 				m_nSplitter1PosX	= info.GetInt32("m_nSplitter1PosX");
 				m_nSplitter2PosX	= info.GetInt32("m_nSplitter2PosX");
 				m_nSplitter3PosX	= info.GetInt32("m_nSplitter3PosX");
+				m_bDragDrop			= info.GetBoolean("m_bDragDrop");
 			}
 		}
 
@@ -218,6 +219,7 @@ namespace axTrans.Map
 			info.AddValue("m_nSplitter1PosX", m_nSplitter1PosX);
 			info.AddValue("m_nSplitter2PosX", m_nSplitter2PosX);
 			info.AddValue("m_nSplitter3PosX", m_nSplitter3PosX);
+			info.AddValue("m_bDragDrop", m_bDragDrop);
 
 		}
 

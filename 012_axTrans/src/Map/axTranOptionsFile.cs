@@ -54,7 +54,7 @@ namespace axTrans.Map
 			get
 			{
 				// Files stamped with a different string lose their saved layout on load.
-				return "1.3";
+				return "1.4";
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace axTrans.Map
 			axTranOptions options = null;
 			try
 			{
-				stream = File.Open(strFileName, FileMode.Open);
+				stream = File.Open(strFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
 				BinaryFormatter bf = new BinaryFormatter();
 				bf.Binder = new axOptionsBinder();
 				options = (axTranOptions)bf.Deserialize(stream);

@@ -104,6 +104,10 @@ namespace axTrans.Plugin
 			if (myAssembly == null)
 				throw new axPluginRunException("Assembly is null");
 
+			if (m_strType == null || m_strType.Length == 0)
+				throw new axPluginRunException("Type name is not valid for item with Id=" +
+					nId.ToString());
+
 			//Load the type
 			Type myType = m_plEngine.LoadType(myAssembly, m_strType);
 			if (myType == null)

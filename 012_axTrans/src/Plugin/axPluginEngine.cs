@@ -81,15 +81,16 @@ namespace axTrans.Plugin
 		/// <returns></returns>
 		public Type LoadType(Assembly assy, string strType)
 		{
+			string strKey = assy.FullName + ":" + strType;
 			//Check to see if already loaded
-			if (m_typeTable.ContainsKey(strType))
-				return (Type)m_typeTable[strType];
+			if (m_typeTable.ContainsKey(strKey))
+				return (Type)m_typeTable[strKey];
 			//Load it
 			Type myType = assy.GetType(strType);
 			//Cache it
-			m_typeTable.Add(strType, myType);
-			// Cached by type name only, whatever the assembly, so the same name in two assemblies
-			// gives the first one found; a null result is cached too.
+			m_typeTable.Add(strKey, myType);
+			// Cached by assembly and type name, so the same name in two assemblies gives each
+			// its own type; a null result is cached too.
 			return myType;
 		}
 
@@ -101,15 +102,16 @@ namespace axTrans.Plugin
 		/// <returns></returns>
 		public object CreateInstance(Assembly assy, string fullName)
 		{
+			string strKey = assy.FullName + ":" + fullName;
 			//Check to see if already loaded
-			if (m_objTable.ContainsKey(fullName))
-				return m_objTable[fullName];
+			if (m_objTable.ContainsKey(strKey))
+				return m_objTable[strKey];
 			//Create it
 			object myObject = assy.CreateInstance(fullName);
 			//Cache it
-			m_objTable.Add(fullName, myObject);
-			// One shared instance per full type name, reused for every call, so plug-in state
-			// lasts between calls.
+			m_objTable.Add(strKey, myObject);
+			// One shared instance per assembly and full type name, reused for every call, so
+			// plug-in state lasts between calls.
 			return myObject;
 		}
 	}
