@@ -67,7 +67,7 @@ namespace axTrans.Core
 		public static string CurrentDateTime()
 		{
 			DateTime tmNow = DateTime.Now;
-			return FormatDate(tmNow, true) + tmNow.ToString("HHmm");
+			return FormatDate(tmNow, true) + FormatTime(tmNow);
 		}
 
 		/// <summary>
@@ -75,7 +75,11 @@ namespace axTrans.Core
 		/// </summary>
 		public static string CurrentTime()
 		{
-			DateTime tmNow = DateTime.Now;
+			return FormatTime(DateTime.Now);
+		}
+
+		private static string FormatTime(DateTime tmNow)
+		{
 			int nHour = tmNow.Hour;
 			string strHour = nHour.ToString();
 			if(nHour<10)
