@@ -4,7 +4,7 @@ using axTrans.Exceptions;
 namespace axTrans.Core
 {
 	/// <summary>
-	/// Summary description for axOdbcInputBuilder.
+	/// Input builder for ODBC sources: Create makes the reader, Open opens it on the connection.
 	/// </summary>
 	public partial class axOdbcInputBuilder : axInputBuilder
 	{

@@ -1,7 +1,7 @@
 namespace axTrans.Core
 {
 	/// <summary>
-	/// In message abstraction.
+	/// Incoming document being transformed.
 	/// </summary>
 	public partial class axInMessage : axMessage
 	{

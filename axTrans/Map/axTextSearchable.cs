@@ -3,7 +3,8 @@ using System.Runtime.Serialization;
 namespace axTrans.Map 
 {
 	/// <summary>
-	/// This is the base class for all Mapper searches on the original file.
+	/// Describes how to find a field in text: a start tag followed by one of two end tags, or a
+	/// fixed length.
 	/// </summary>
 	public partial class axTextSearchable : IaxSerializable
 	{

@@ -1,13 +1,18 @@
 using axTrans.Map;
 using axTrans.Exceptions;
-using axTrans;
 
 namespace axTrans.Core
 {
 	/// <summary>
 	/// An outgoing message. It adds nothing to axMessage.
 	/// </summary>
-	public partial class axOutMessage
+	public partial class axOutMessage : axMessage
 	{
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		public axOutMessage()
+		{
+		}
 	}
 }

@@ -1,7 +1,7 @@
 namespace axTrans.Core
 {
 	/// <summary>
-	/// Formula and optional parameter extracted from a format expression.
+	/// Holds a formula together with its parameter, extracted from a format expression.
 	/// </summary>
 	public partial class axFormula
 	{

@@ -8,11 +8,4 @@ namespace axTrans.Core
 		{
 		}
 	}
-	
-	/// <summary>
-	/// Incoming document being transformed.
-	/// </summary>
-	public partial class axInMessage
-	{
-	}
 }

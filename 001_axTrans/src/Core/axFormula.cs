@@ -1,9 +1,0 @@
-namespace axTrans.Core
-{
-	/// <summary>
-	/// Holds a formula together with its parameter.
-	/// </summary>
-	public partial class axFormula
-	{
-    }
-}

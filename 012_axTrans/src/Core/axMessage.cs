@@ -1,9 +1,0 @@
-namespace axTrans.Core
-{
-	/// <summary>
-	/// Common message.
-	/// </summary>
-	public partial class axMessage
-	{
-	}
-}
