@@ -234,30 +234,30 @@ namespace Extra
 
 				if(strData == strCheckedValue)
 				{
-					axIniFile iniFiile = new axIniFile();
+					axIniFile iniFile = new axIniFile();
 					try
 					{
 						// A missing or unreadable file counts as empty, so the key starts again at
 						// 1.
-						iniFiile.Read(strFile);
+						iniFile.Read(strFile);
 					}
 					catch(Exception){};
 
 					// A new key starts at 1. An existing key is read, increased by one and written
 					// back.
 					m_strSeqOutput = "1";
-					if(iniFiile.ContainsKey(strKey))
+					if(iniFile.ContainsKey(strKey))
 					{
-						m_strSeqOutput = (string)iniFiile[strKey];
+						m_strSeqOutput = (string)iniFile[strKey];
 						int i = int.Parse(m_strSeqOutput);
 						i ++;
 						m_strSeqOutput = i.ToString();
-						iniFiile[strKey] = m_strSeqOutput;
+						iniFile[strKey] = m_strSeqOutput;
 					}
 					else
-						iniFiile.Add(strKey, m_strSeqOutput);
+						iniFile.Add(strKey, m_strSeqOutput);
 
-					iniFiile.Write(strFile);
+					iniFile.Write(strFile);
 					return m_strSeqOutput;
 				}
 			}
