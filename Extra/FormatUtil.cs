@@ -143,14 +143,14 @@ namespace Extra
 				m_dSum = 0;
 
 				if(strData == null || strData.Length == 0)
-					return strValue.ToString();
+					return strValue;
         
 				// TOTAL inserts the sum into the data and does not overwrite it. With data "0000"
 				// and sum "15", it inserts at 4-2=2 and gives "001500". When the sum is as long as
 				// the data or longer, only the sum is returned.
-				int nValue = strData.Length - strValue.Length;
-				if(nValue > 0)
-					return strData.Insert(nValue, strValue);
+				int nInsertPos = strData.Length - strValue.Length;
+				if(nInsertPos > 0)
+					return strData.Insert(nInsertPos, strValue);
         
 				return strValue;
 			}
@@ -182,9 +182,9 @@ namespace Extra
         
 				// Same insertion rule as the decimal total, for example data "000" and sum "7"
 				// gives "0070".
-				int nValue = strData.Length - strValue.Length;
-				if(nValue > 0)
-					return strData.Insert(nValue, strValue);
+				int nInsertPos = strData.Length - strValue.Length;
+				if(nInsertPos > 0)
+					return strData.Insert(nInsertPos, strValue);
         
 				return strValue;
 			}
