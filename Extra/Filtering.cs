@@ -59,11 +59,11 @@ namespace Extra
                 return null;
 
             // Entries must match exactly, so a space after a comma stays part of the entry.
-            String[] astrFls = strParameters.Split(',');
+            String[] astrEntries = strParameters.Split(',');
 
-            for (int i = 0; i < astrFls.Length; ++i)
+            for (int i = 0; i < astrEntries.Length; ++i)
             {
-                if (astrFls[i] == strData)
+                if (astrEntries[i] == strData)
                 {
                     _keep = true;
                     return strData;
