@@ -34,7 +34,7 @@ namespace axTrans.Split
 			// Any fourth argument, whatever its text, turns header repetition off; only its
 			// presence is checked. With exactly three arguments the value is true and the header
 			// is kept in every piece.
-			bool bKeepHeaderFalse = args.Length <= 3;
+			bool bKeepHeader = args.Length <= 3;
 			if (splitBoundary == null || splitBoundary.Length == 0)
 			{
 				Console.Out.WriteLine("");
@@ -57,7 +57,7 @@ namespace axTrans.Split
 			}
 			try
 			{
-				axSplitterUtil.Split(fileToSplit, splitBoundary, outputFileNamePattern, bKeepHeaderFalse);
+				axSplitterUtil.Split(fileToSplit, splitBoundary, outputFileNamePattern, bKeepHeader);
 				Console.Out.WriteLine("Completed.");
 			}
 			catch( Exception exc )
