@@ -123,12 +123,12 @@ namespace xtranrun
         private static int Main(string[] args)
         {
             axTranslatorRun runProc = new axTranslatorRun();
-            int exc = runProc.Run(args);
+            int nExitCode = runProc.Run(args);
 
             // Sets the process exit code as well as returning it.
-            System.Environment.ExitCode = exc;
+            System.Environment.ExitCode = nExitCode;
 
-            return exc;
+            return nExitCode;
         }
     }
 }
