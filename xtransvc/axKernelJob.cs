@@ -77,9 +77,9 @@ namespace xtransvc
 		// Synchronized: schedules due together run their jobs one at a time, since jobs running
 		// at once clash in the map loader.
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-		private void ExecuteTimerJob(Object job)
+		private void ExecuteTimerJob(Object schedule)
 		{
-			axSvcScheduleConfig scheduleNow = (axSvcScheduleConfig) job;
+			axSvcScheduleConfig scheduleNow = (axSvcScheduleConfig) schedule;
 			Log(scheduleNow.Name + " job has ran" , false);
 
 			if(scheduleNow != null 
