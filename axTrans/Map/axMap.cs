@@ -21,7 +21,7 @@ namespace axTrans.Map
 		private String m_strPreParameters = null;
 		private String m_strPostExtFunction = null;
 		private String m_strPostParameters = null;
-		private bool m_mapCopySource = true;
+		private bool m_bCopySource = true;
 		private ArrayList m_arrCopyMappings = new ArrayList();
 		private class axMapPair
 		{
@@ -63,14 +63,14 @@ namespace axTrans.Map
 			// below and the nested readers depend on it.
 			axMapFile.FileVersion = info.GetString("m_strMapVersion");
 
-			int m_nMapRootsCount = info.GetInt32("m_nMapRootsCount");
+			int nMapRootsCount = info.GetInt32("m_nMapRootsCount");
 			axMapRoot el = null;
-			int m_nMapPluginCount = info.GetInt32("m_nMapPluginCount");
+			int nMapPluginCount = info.GetInt32("m_nMapPluginCount");
 			int nCount = info.GetInt32("m_nRuntimeParams");
 
 			// Roots must be read in saved order. Each one bumps the counter before it reads its
 			// own keys, so a root's key suffixes depend on how many objects came before it.
-			for (int i = 0; i < m_nMapRootsCount; i++)
+			for (int i = 0; i < nMapRootsCount; i++)
 			{
 				axMapFile.IncObjCount();
 				axTransType transType = (axTransType)info.GetInt32("m_nMapRootTransType" + axMapFile.GetObjCount());
@@ -148,12 +148,12 @@ namespace axTrans.Map
 			
 			axMapFile.FileVersion = info.GetString("m_strMapVersion");
 
-			int m_nMapRootsCount = info.GetInt32("m_nMapRootsCount");
+			int nMapRootsCount = info.GetInt32("m_nMapRootsCount");
 			axMapRoot el = null;
-			int m_nMapPluginCount = info.GetInt32("m_nMapPluginCount");
+			int nMapPluginCount = info.GetInt32("m_nMapPluginCount");
 			int nCount = info.GetInt32("m_nRuntimeParams");
 
-			for (int i = 0; i < m_nMapRootsCount; i++)
+			for (int i = 0; i < nMapRootsCount; i++)
 			{
 				axMapFile.IncObjCount();
 				axTransType transType = (axTransType)info.GetInt32("m_nMapRootTransType" + axMapFile.GetObjCount());
@@ -373,20 +373,20 @@ namespace axTrans.Map
 		/// <summary>
 		/// Root ids are checked before their children. The first object with a matching id wins.
 		/// </summary>
-		public axMapObject FindObj(int nIndex)
+		public axMapObject FindObj(int nId)
 		{
 			for (int i = 0; i < m_arrMapRoots.Count; i++)
 			{
 				axMapRoot mapRoot = (axMapRoot)m_arrMapRoots[i];
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
 
-				if (mapRoot.Id == nIndex) return mapRoot;
+				if (mapRoot.Id == nId) return mapRoot;
 
 				while (enumMapRoot.MoveNext())
 				{
 					axMapObject mapRootObj = (axMapObject)enumMapRoot.Current;
 
-					if (mapRootObj.Id == nIndex) return mapRootObj;
+					if (mapRootObj.Id == nId) return mapRootObj;
 				}
 			}
 
@@ -417,20 +417,20 @@ namespace axTrans.Map
 		/// <summary>
 		/// Like FindObj, but returns the root that contains the match rather than the match itself.
 		/// </summary>
-		public axMapObject FindObjRoot(int nIndex)
+		public axMapObject FindObjRoot(int nId)
 		{
 			for (int i = 0; i < m_arrMapRoots.Count; i++)
 			{
 				axMapRoot mapRoot = (axMapRoot)m_arrMapRoots[i];
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
 
-				if (mapRoot.Id == nIndex) return mapRoot;
+				if (mapRoot.Id == nId) return mapRoot;
 
 				while (enumMapRoot.MoveNext())
 				{
 					axMapObject mapRootObj = (axMapObject)enumMapRoot.Current;
 
-					if (mapRootObj.Id == nIndex) return mapRoot;
+					if (mapRootObj.Id == nId) return mapRoot;
 				}
 			}
 
@@ -740,23 +740,23 @@ namespace axTrans.Map
 			mapLeftObj.AddMapping(mapRightObj.Id);			// Add Mapping
 			return true;
 		}
-		public void Cut(axMapObject mapObj, bool m_bActiveTreeLeft)
+		public void Cut(axMapObject mapObj, bool bActiveTreeLeft)
 		{
 			if (mapObj == null) return;
 
 			// The copy buffer is cleared first so that Copy takes a fresh snapshot before the
 			// original is deleted.
 			m_mapCopyObj = null;
-			Copy(mapObj, m_bActiveTreeLeft);
+			Copy(mapObj, bActiveTreeLeft);
 			Delete(mapObj);
 		}
-		public void Copy(axMapObject mapObj, bool m_bActiveTreeLeft)
+		public void Copy(axMapObject mapObj, bool bActiveTreeLeft)
 		{
 			// Pending mapping pairs belong to the previous copy and are discarded.
 			m_arrCopyMappings.Clear();
 			m_mapCopyObj = DeepCopy(mapObj);
 			// Records which tree the copy came from; paste is refused into the other tree.
-			m_mapCopySource = m_bActiveTreeLeft;
+			m_bCopySource = bActiveTreeLeft;
 		}
 
 		/// <summary>
@@ -797,14 +797,14 @@ namespace axTrans.Map
 		{
 			// Pastes only when something is in the buffer and the target tree is the one it was
 			// copied from.
-			if (false == (m_mapCopyObj == null || m_mapCopySource != bActiveTreeLeft))
+			if (false == (m_mapCopyObj == null || m_bCopySource != bActiveTreeLeft))
 			{
 				AddInto(mapCurrObj, m_mapCopyObj, bRemoveMappings);
 			}
 		}
 		public void PasteInto(axMapObject mapCurrObj, int nOffset, bool bRemoveMappings, bool bActiveTreeLeft)
 		{
-			if (false == (m_mapCopyObj == null || m_mapCopySource != bActiveTreeLeft))
+			if (false == (m_mapCopyObj == null || m_bCopySource != bActiveTreeLeft))
 			{
 				AddInto(mapCurrObj, nOffset, m_mapCopyObj, bRemoveMappings);
 			}
@@ -988,7 +988,7 @@ namespace axTrans.Map
 		{
 			get
 			{
-				return m_mapCopySource;
+				return m_bCopySource;
 			}
 		}
 
