@@ -444,7 +444,7 @@ namespace axTrans.Map
 		private void Remove(axMapObject mapObj)
 		{
 			int nRootIndex = 0;
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				// Delete Root Node
@@ -471,7 +471,7 @@ namespace axTrans.Map
 
 			// The table is built after the removal, so it holds only surviving ids.
 			Hashtable tabMaps = CreateMapTable();
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
@@ -490,7 +490,7 @@ namespace axTrans.Map
 		private Hashtable CreateMapTable()
 		{
 			Hashtable tabMaps = new Hashtable();
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
@@ -510,7 +510,7 @@ namespace axTrans.Map
 		public Hashtable CreateParentTable()
 		{
 			Hashtable tabParents = new System.Collections.Hashtable();
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				for (int i = 0; i < mapRoot.ItemsCount; i++)
@@ -564,7 +564,7 @@ namespace axTrans.Map
 			// point the wrong way.
 			RemoveMappings();
 
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				// Root types other than Output become Input.
@@ -575,7 +575,7 @@ namespace axTrans.Map
 		public void RemoveMappings()
 		{
 			
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				mapRoot.RemoveAllMappings();
@@ -619,7 +619,7 @@ namespace axTrans.Map
 				}
 			}
 			if (bFound) return;
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
@@ -1003,7 +1003,7 @@ namespace axTrans.Map
 		/// </summary>
 		public void SetDataPath(axRootType rootType, string dataPath)
 		{
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				if (mapRoot.RootType == rootType)
@@ -1019,7 +1019,7 @@ namespace axTrans.Map
 		/// </summary>
 		public axTransType GetFirstTransType(axRootType rootType)
 		{
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				if (mapRoot.RootType == rootType)
