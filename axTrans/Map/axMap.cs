@@ -222,11 +222,9 @@ namespace axTrans.Map
 			int nCount = m_arrMapRoots.Count;
 			info.AddValue("m_strMapVersion", axMapFile.CurrentVersion);
 			info.AddValue("m_nMapRootsCount", nCount);
-			int nPluginCount = 0;
-            info.AddValue("m_nMapPluginCount", nPluginCount);
+            info.AddValue("m_nMapPluginCount", 0);
 
-			int nRuntimeCount = m_prInput.Count;
-			info.AddValue("m_nRuntimeParams", nRuntimeCount);
+			info.AddValue("m_nRuntimeParams", m_prInput.Count);
 			// Always written as true; neither constructor reads it back.
 			info.AddValue("m_bUseRuntimeParams", true);
 
@@ -275,11 +273,9 @@ namespace axTrans.Map
 			int nCount = m_arrMapRoots.Count;
 			info.AddValue("m_strMapVersion", axMapFile.CurrentVersion);
 			info.AddValue("m_nMapRootsCount", nCount);
-			int nPluginCount = 0;
-			info.AddValue("m_nMapPluginCount", nPluginCount);
+			info.AddValue("m_nMapPluginCount", 0);
 
-			int nRuntimeCount = m_prInput.Count;
-			info.AddValue("m_nRuntimeParams", nRuntimeCount);
+			info.AddValue("m_nRuntimeParams", m_prInput.Count);
 			info.AddValue("m_bUseRuntimeParams", true);
 
 			for (int i = 0; i < nCount; i++)

@@ -88,8 +88,7 @@ namespace axTrans.Map
 		{
 			// This returns a new empty procedure. No name, id or parameters are copied from this
 			// one.
-			axMapStorProc cl = new axMapStorProc();
-			return cl;
+			return new axMapStorProc();
 		}
 		
 		/// <summary>
