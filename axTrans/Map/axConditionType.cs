@@ -9,7 +9,7 @@ namespace axTrans.Map
 		EqualsTo,
 		FirstNestedItemEqualsTo,
 		SecondNestedItemEqualsTo,
-		// Added after the first four in the order 012's translator tests them; stored as numbers.
+		// Stored as numbers.
 		ThirdNestedItemEqualsTo, FourthNestedItemEqualsTo, FifthNestedItemEqualsTo, SixthNestedItemEqualsTo,
 		SeventhNestedItemEqualsTo, EighthNestedItemEqualsTo, NinthNestedItemEqualsTo,
 		FirstNestedItemStartsWith, FirstAndSecondNestedItemEqualsTo, FirstNestedItemContains,
