@@ -21,7 +21,7 @@ namespace axTrans.Map
 		private String m_strPreParameters = null;
 		private String m_strPostExtFunction = null;
 		private String m_strPostParameters = null;
-		private bool m_mapCopySource = true;
+		private bool m_bCopySource = true;
 		private ArrayList m_arrCopyMappings = new ArrayList();
 		private class axMapPair
 		{
@@ -63,14 +63,14 @@ namespace axTrans.Map
 			// below and the nested readers depend on it.
 			axMapFile.FileVersion = info.GetString("m_strMapVersion");
 
-			int m_nMapRootsCount = info.GetInt32("m_nMapRootsCount");
+			int nMapRootsCount = info.GetInt32("m_nMapRootsCount");
 			axMapRoot el = null;
-			int m_nMapPluginCount = info.GetInt32("m_nMapPluginCount");
+			int nMapPluginCount = info.GetInt32("m_nMapPluginCount");
 			int nCount = info.GetInt32("m_nRuntimeParams");
 
 			// Roots must be read in saved order. Each one bumps the counter before it reads its
 			// own keys, so a root's key suffixes depend on how many objects came before it.
-			for (int i = 0; i < m_nMapRootsCount; i++)
+			for (int i = 0; i < nMapRootsCount; i++)
 			{
 				axMapFile.IncObjCount();
 				axTransType transType = (axTransType)info.GetInt32("m_nMapRootTransType" + axMapFile.GetObjCount());
@@ -148,12 +148,12 @@ namespace axTrans.Map
 			
 			axMapFile.FileVersion = info.GetString("m_strMapVersion");
 
-			int m_nMapRootsCount = info.GetInt32("m_nMapRootsCount");
+			int nMapRootsCount = info.GetInt32("m_nMapRootsCount");
 			axMapRoot el = null;
-			int m_nMapPluginCount = info.GetInt32("m_nMapPluginCount");
+			int nMapPluginCount = info.GetInt32("m_nMapPluginCount");
 			int nCount = info.GetInt32("m_nRuntimeParams");
 
-			for (int i = 0; i < m_nMapRootsCount; i++)
+			for (int i = 0; i < nMapRootsCount; i++)
 			{
 				axMapFile.IncObjCount();
 				axTransType transType = (axTransType)info.GetInt32("m_nMapRootTransType" + axMapFile.GetObjCount());
@@ -222,11 +222,9 @@ namespace axTrans.Map
 			int nCount = m_arrMapRoots.Count;
 			info.AddValue("m_strMapVersion", axMapFile.CurrentVersion);
 			info.AddValue("m_nMapRootsCount", nCount);
-			int nPluginCount = 0;
-            info.AddValue("m_nMapPluginCount", nPluginCount);
+            info.AddValue("m_nMapPluginCount", 0);
 
-			int nRuntimeCount = m_prInput.Count;
-			info.AddValue("m_nRuntimeParams", nRuntimeCount);
+			info.AddValue("m_nRuntimeParams", m_prInput.Count);
 			// Always written as true; neither constructor reads it back.
 			info.AddValue("m_bUseRuntimeParams", true);
 
@@ -275,11 +273,9 @@ namespace axTrans.Map
 			int nCount = m_arrMapRoots.Count;
 			info.AddValue("m_strMapVersion", axMapFile.CurrentVersion);
 			info.AddValue("m_nMapRootsCount", nCount);
-			int nPluginCount = 0;
-			info.AddValue("m_nMapPluginCount", nPluginCount);
+			info.AddValue("m_nMapPluginCount", 0);
 
-			int nRuntimeCount = m_prInput.Count;
-			info.AddValue("m_nRuntimeParams", nRuntimeCount);
+			info.AddValue("m_nRuntimeParams", m_prInput.Count);
 			info.AddValue("m_bUseRuntimeParams", true);
 
 			for (int i = 0; i < nCount; i++)
@@ -373,20 +369,20 @@ namespace axTrans.Map
 		/// <summary>
 		/// Root ids are checked before their children. The first object with a matching id wins.
 		/// </summary>
-		public axMapObject FindObj(int nIndex)
+		public axMapObject FindObj(int nId)
 		{
 			for (int i = 0; i < m_arrMapRoots.Count; i++)
 			{
 				axMapRoot mapRoot = (axMapRoot)m_arrMapRoots[i];
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
 
-				if (mapRoot.Id == nIndex) return mapRoot;
+				if (mapRoot.Id == nId) return mapRoot;
 
 				while (enumMapRoot.MoveNext())
 				{
 					axMapObject mapRootObj = (axMapObject)enumMapRoot.Current;
 
-					if (mapRootObj.Id == nIndex) return mapRootObj;
+					if (mapRootObj.Id == nId) return mapRootObj;
 				}
 			}
 
@@ -417,20 +413,20 @@ namespace axTrans.Map
 		/// <summary>
 		/// Like FindObj, but returns the root that contains the match rather than the match itself.
 		/// </summary>
-		public axMapObject FindObjRoot(int nIndex)
+		public axMapObject FindObjRoot(int nId)
 		{
 			for (int i = 0; i < m_arrMapRoots.Count; i++)
 			{
 				axMapRoot mapRoot = (axMapRoot)m_arrMapRoots[i];
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
 
-				if (mapRoot.Id == nIndex) return mapRoot;
+				if (mapRoot.Id == nId) return mapRoot;
 
 				while (enumMapRoot.MoveNext())
 				{
 					axMapObject mapRootObj = (axMapObject)enumMapRoot.Current;
 
-					if (mapRootObj.Id == nIndex) return mapRoot;
+					if (mapRootObj.Id == nId) return mapRoot;
 				}
 			}
 
@@ -444,7 +440,7 @@ namespace axTrans.Map
 		private void Remove(axMapObject mapObj)
 		{
 			int nRootIndex = 0;
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				// Delete Root Node
@@ -471,7 +467,7 @@ namespace axTrans.Map
 
 			// The table is built after the removal, so it holds only surviving ids.
 			Hashtable tabMaps = CreateMapTable();
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
@@ -490,7 +486,7 @@ namespace axTrans.Map
 		private Hashtable CreateMapTable()
 		{
 			Hashtable tabMaps = new Hashtable();
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
@@ -510,7 +506,7 @@ namespace axTrans.Map
 		public Hashtable CreateParentTable()
 		{
 			Hashtable tabParents = new System.Collections.Hashtable();
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				for (int i = 0; i < mapRoot.ItemsCount; i++)
@@ -564,7 +560,7 @@ namespace axTrans.Map
 			// point the wrong way.
 			RemoveMappings();
 
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				// Root types other than Output become Input.
@@ -575,7 +571,7 @@ namespace axTrans.Map
 		public void RemoveMappings()
 		{
 			
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				mapRoot.RemoveAllMappings();
@@ -619,7 +615,7 @@ namespace axTrans.Map
 				}
 			}
 			if (bFound) return;
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				axMapRoot.axMapEnumerator enumMapRoot = (axMapRoot.axMapEnumerator)mapRoot.GetEnumerator();
@@ -740,23 +736,23 @@ namespace axTrans.Map
 			mapLeftObj.AddMapping(mapRightObj.Id);			// Add Mapping
 			return true;
 		}
-		public void Cut(axMapObject mapObj, bool m_bActiveTreeLeft)
+		public void Cut(axMapObject mapObj, bool bActiveTreeLeft)
 		{
 			if (mapObj == null) return;
 
 			// The copy buffer is cleared first so that Copy takes a fresh snapshot before the
 			// original is deleted.
 			m_mapCopyObj = null;
-			Copy(mapObj, m_bActiveTreeLeft);
+			Copy(mapObj, bActiveTreeLeft);
 			Delete(mapObj);
 		}
-		public void Copy(axMapObject mapObj, bool m_bActiveTreeLeft)
+		public void Copy(axMapObject mapObj, bool bActiveTreeLeft)
 		{
 			// Pending mapping pairs belong to the previous copy and are discarded.
 			m_arrCopyMappings.Clear();
 			m_mapCopyObj = DeepCopy(mapObj);
 			// Records which tree the copy came from; paste is refused into the other tree.
-			m_mapCopySource = m_bActiveTreeLeft;
+			m_bCopySource = bActiveTreeLeft;
 		}
 
 		/// <summary>
@@ -797,14 +793,14 @@ namespace axTrans.Map
 		{
 			// Pastes only when something is in the buffer and the target tree is the one it was
 			// copied from.
-			if (false == (m_mapCopyObj == null || m_mapCopySource != bActiveTreeLeft))
+			if (false == (m_mapCopyObj == null || m_bCopySource != bActiveTreeLeft))
 			{
 				AddInto(mapCurrObj, m_mapCopyObj, bRemoveMappings);
 			}
 		}
 		public void PasteInto(axMapObject mapCurrObj, int nOffset, bool bRemoveMappings, bool bActiveTreeLeft)
 		{
-			if (false == (m_mapCopyObj == null || m_mapCopySource != bActiveTreeLeft))
+			if (false == (m_mapCopyObj == null || m_bCopySource != bActiveTreeLeft))
 			{
 				AddInto(mapCurrObj, nOffset, m_mapCopyObj, bRemoveMappings);
 			}
@@ -988,7 +984,7 @@ namespace axTrans.Map
 		{
 			get
 			{
-				return m_mapCopySource;
+				return m_bCopySource;
 			}
 		}
 
@@ -1003,7 +999,7 @@ namespace axTrans.Map
 		/// </summary>
 		public void SetDataPath(axRootType rootType, string dataPath)
 		{
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				if (mapRoot.RootType == rootType)
@@ -1019,7 +1015,7 @@ namespace axTrans.Map
 		/// </summary>
 		public axTransType GetFirstTransType(axRootType rootType)
 		{
-			foreach (Object obj in (IEnumerable)this)
+			foreach (Object obj in this)
 			{
 				axMapRoot mapRoot = (axMapRoot)obj;
 				if (mapRoot.RootType == rootType)
