@@ -10,23 +10,23 @@ namespace axTrans.Detect
 		string m_strMessage;
 		string m_strMsgVersion;
 		bool	m_bByExample;
-		axTransType m_rootType;
+		axTransType m_transType;
 
 		/// <summary>
 		/// Initializes a new instance of the axDetectInfo class.
 		/// </summary>
-		/// <param name="rootType">Transaction type of detected file.</param>
+		/// <param name="transType">Transaction type of detected file.</param>
 		/// <param name="strMessage">Message type of detected file.</param>
-		public axDetectInfo (axTransType rootType, string strMessage, string strMsgVersion)
+		public axDetectInfo (axTransType transType, string strMessage, string strMsgVersion)
 		{
-			m_rootType = rootType;
+			m_transType = transType;
 			m_strMessage = strMessage;
 			m_strMsgVersion = strMsgVersion;
 		}
 
 		public axTransType TransType
 		{
-			get { return m_rootType; }
+			get { return m_transType; }
 		}
 
 
