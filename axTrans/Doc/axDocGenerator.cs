@@ -73,7 +73,7 @@ namespace axTrans.Doc
 
 		protected void GenerateRoot(axMap map, axDocFormatter formatter, axMapRoot root)
 		{
-			IEnumerator enumRoots = root.GetEnumerator();
+			IEnumerator enumObjects = root.GetEnumerator();
 
 			// First Section
 			formatter.StartBlock(formatter.CreateHeader());
@@ -87,13 +87,13 @@ namespace axTrans.Doc
 			formatter.StartBlock(formatter.CreateDetails(root.RootType));
 
 			// Second Section
-			while(enumRoots.MoveNext())
+			while(enumObjects.MoveNext())
 			{
 				formatter.StartLine();
 
 			// For an input root each entry lists the fields it maps to, and for an output root the
 			// fields it is mapped from.
-			axMapObject mapObj= (axMapObject)enumRoots.Current;
+			axMapObject mapObj= (axMapObject)enumObjects.Current;
 			formatter.Output(axDocTag.Index, mapObj.Id.ToString());
 			formatter.Output(axDocTag.Name, mapObj.Name);
 			if (root.RootType == axRootType.Input)
