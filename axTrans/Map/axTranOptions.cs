@@ -495,8 +495,7 @@ namespace axTrans.Map
         /// <returns></returns>
 		public axTranTemplateOption GetTemplate(int nindex)
 		{
-			axTranTemplateOption Templ = (axTranTemplateOption)m_arrTemplList[nindex];
-			return Templ;
+			return (axTranTemplateOption)m_arrTemplList[nindex];
 		}
 
         /// <summary>
