@@ -38,10 +38,9 @@ namespace axTrans.Map
         private void ReadXSD(axMapFileMsg msg, axMapAdapterParams param, string path)
         {
             XmlSchemaSet schemaSet = new XmlSchemaSet();
-            ValidationEventHandler eventHandle = new ValidationEventHandler(ValidationCallback);
             // The empty callback swallows schema warnings and errors raised through this handler,
             // so compilation carries on past them.
-            schemaSet.ValidationEventHandler += eventHandle;
+            schemaSet.ValidationEventHandler += new ValidationEventHandler(ValidationCallback);
 
             System.Xml.XmlReader myReader = null;
             try
@@ -61,12 +60,8 @@ namespace axTrans.Map
                 //Compile the schema
                 schemaSet.Compile();
 
-                XmlSchema schema = null;
-                //Declare a new schema object to store the schema from
-                foreach (XmlSchema xs in schemaSet.Schemas())
+                foreach (XmlSchema schema in schemaSet.Schemas())
                 {
-                    schema = xs;
-
                     //Recursively call method to gather member elements
                     foreach (XmlSchemaElement schemaElement in schema.Elements.Values)
                     {
