@@ -107,7 +107,7 @@ namespace axTrans.Map
 					}
 					nStart += i;
 
-					int nSubElem = 0;
+					int nElements = 0;
 					// Counts elements by looking at each element separator, plus the last
 					// character before the segment separator, so a segment like "N1*A*B~" gives 3
 					// elements.
@@ -116,9 +116,9 @@ namespace axTrans.Map
 						nStart++;
 						if (m_strBuff[nStart] == ElemSep || m_strBuff[nStart+1] == SegSep)
 						{
-							nSubElem++;
+							nElements++;
 							axMapElement newElem = new axMapElement();
-							newElem.Name = "Element " + nSubElem.ToString();
+							newElem.Name = "Element " + nElements.ToString();
 							newSegm.Add(newElem);
 						}
 					}
