@@ -18,7 +18,7 @@ namespace axTrans.Map
 			Element = 2,
 			Segment = 3,
 			SQLQuery = 4,
-			// 001's name for value 4 (the same stored number as SQLQuery).
+			// Second name for value 4 (the same stored number as SQLQuery).
 			Table = 4,
 			Field = 5,
             StoredProcedure = 6,
