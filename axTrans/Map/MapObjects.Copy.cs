@@ -47,8 +47,8 @@ namespace axTrans.Map
 			m_arrMappings.Clear();
 			for(int i=0; i<right.m_arrMappings.Count; i++)
 			{
-				axMapMapping map = (axMapMapping)right.m_arrMappings[i];
-				m_arrMappings.Add(new axMapMapping(map));
+				axMapMapping mapping = (axMapMapping)right.m_arrMappings[i];
+				m_arrMappings.Add(new axMapMapping(mapping));
 			}
 
 			//copy items

@@ -554,9 +554,9 @@ namespace axTrans.Map
 			/// </summary>
 			public bool MoveCycle(bool bHasData, bool bForcedOut)
 			{
-				const bool NEXT = false;
+				const bool END = false;
 				if (m_arrMapObjects.Count == 0)
-					return NEXT;
+					return END;
 				else
 				if (m_nCurrId == -1)
 				{
@@ -575,7 +575,7 @@ namespace axTrans.Map
 				if (bForcedOut)
 				{
 					if (nCurrLoopId == 0 && m_enLoopingStyle == axLoopingStyle.enDataTerminated)
-						return NEXT;
+						return END;
 					JumpOut(nCurrLoopId);
 				}
 				else
