@@ -74,7 +74,7 @@ namespace axTrans.Map
 	
 	public partial class  axMapElement
 	{
-		public axMapElement(axMapElement right, bool bKeepId):base((axMapItem)right, bKeepId)
+		public axMapElement(axMapElement right, bool bKeepId):base(right, bKeepId)
 		{
 			m_txtSearch = new axTextSearchable(right.m_txtSearch);
 		}

@@ -21,7 +21,7 @@ namespace axTrans.Map
 		/// <param name="right">Input</param>
 		/// <param name="bKeepId">True if mapping key should be kept</param>
 		public axMapSegment(axMapSegment right, bool bKeepId):
-			base((axMapLoop)right, bKeepId)
+			base(right, bKeepId)
 		{
 			m_txtSearch = new axTextSearchable(right.m_txtSearch);
 		}
@@ -59,7 +59,7 @@ namespace axTrans.Map
 		/// <param name="right">Input</param>
 		/// <param name="bKeepId">True if mapping key should be kept</param>
 		public axMapStorProc(axMapStorProc right, bool bKeepId):
-			base((axMapLoop)right, bKeepId)
+			base(right, bKeepId)
 		{
 			m_enItemType = axItemType.StoredProcedure;
 		}

@@ -17,7 +17,7 @@ namespace axTrans.Map
         /// taking fresh ones depending on bKeepId.
         /// </summary>
         public axMapItem(axMap map, axMapItem right, bool bKeepId)
-            : base(map, (axMapObject)right, bKeepId)
+            : base(map, right, bKeepId)
         {
         }
 
@@ -25,7 +25,7 @@ namespace axTrans.Map
         /// Copy constructor without a map: mappings are copied as they are.
         /// </summary>
         public axMapItem(axMapItem right, bool bKeepId)
-            : base((axMapObject)right, bKeepId)
+            : base(right, bKeepId)
         {
         }
 
