@@ -330,40 +330,40 @@ namespace axTrans.Map
 		public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 		{
             axMapFile.IncObjCount();
-            info.AddValue("m_nId" + axMapFile.GetObjCount(), (int)m_nId);
-            info.AddValue("m_strName" + axMapFile.GetObjCount(), (string)m_strName);
+            info.AddValue("m_nId" + axMapFile.GetObjCount(), m_nId);
+            info.AddValue("m_strName" + axMapFile.GetObjCount(), m_strName);
             info.AddValue("m_enItemType" + axMapFile.GetObjCount(), (int)m_enItemType);
-            info.AddValue("m_strFormat" + axMapFile.GetObjCount(), (string)m_strFormat);
-            info.AddValue("m_strSequence" + axMapFile.GetObjCount(), (string)m_strSequence);
-            info.AddValue("m_bRepeatPrevIfNull" + axMapFile.GetObjCount(), (bool)m_bRepeatPrevIfNull);
+            info.AddValue("m_strFormat" + axMapFile.GetObjCount(), m_strFormat);
+            info.AddValue("m_strSequence" + axMapFile.GetObjCount(), m_strSequence);
+            info.AddValue("m_bRepeatPrevIfNull" + axMapFile.GetObjCount(), m_bRepeatPrevIfNull);
             info.AddValue("m_enDataType" + axMapFile.GetObjCount(), (int)m_enDataType);
             info.AddValue("m_enSpecialFunction" + axMapFile.GetObjCount(), (int)m_enSpecialFunction);
             info.AddValue("m_enSpecialInstruction" + axMapFile.GetObjCount(), (int)m_enSpecialInstruction);
             info.AddValue("m_enConditionType" + axMapFile.GetObjCount(), (int)m_enConditionType);
-            info.AddValue("m_strCondition" + axMapFile.GetObjCount(), (string)m_strCondition);
-            info.AddValue("m_bDefault" + axMapFile.GetObjCount(), (bool)m_bDefault);
-            info.AddValue("m_bMandatory" + axMapFile.GetObjCount(), (bool)m_bMandatory);
-            info.AddValue("m_strExternalParam" + axMapFile.GetObjCount(), (string)m_strExternalParam);
-            info.AddValue("m_strValidation" + axMapFile.GetObjCount(), (string)m_strValidation);
+            info.AddValue("m_strCondition" + axMapFile.GetObjCount(), m_strCondition);
+            info.AddValue("m_bDefault" + axMapFile.GetObjCount(), m_bDefault);
+            info.AddValue("m_bMandatory" + axMapFile.GetObjCount(), m_bMandatory);
+            info.AddValue("m_strExternalParam" + axMapFile.GetObjCount(), m_strExternalParam);
+            info.AddValue("m_strValidation" + axMapFile.GetObjCount(), m_strValidation);
             info.AddValue("m_enValidationType" + axMapFile.GetObjCount(), (int)m_enValidationType);
             info.AddValue("m_enValidationResult" + axMapFile.GetObjCount(), (int)m_enValidationRes);
-            info.AddValue("m_strPluginName" + axMapFile.GetObjCount(), (string)m_strPluginName);
+            info.AddValue("m_strPluginName" + axMapFile.GetObjCount(), m_strPluginName);
 
             // Always written, even though readers only look for it when the file version is 114 or
             // higher.
-            info.AddValue("m_strScriptName" + axMapFile.GetObjCount(), (string)m_strScriptName);
+            info.AddValue("m_strScriptName" + axMapFile.GetObjCount(), m_strScriptName);
 
-            info.AddValue("m_arrMappingsCount" + axMapFile.GetObjCount(), (int)m_arrMappings.Count);
+            info.AddValue("m_arrMappingsCount" + axMapFile.GetObjCount(), m_arrMappings.Count);
             for(int i = 0; i < m_arrMappings.Count; i++)
             {
                 axMapMapping mapping = (axMapMapping)m_arrMappings[i];
                 
-                info.AddValue("m_nMappedId" + axMapFile.GetObjCount() +"_"+ i.ToString(), (int)mapping.Id);
-                info.AddValue("m_nPartFrom" + axMapFile.GetObjCount() + "_" + i.ToString(), (int)mapping.PartFrom);
-                info.AddValue("m_nPartTo" + axMapFile.GetObjCount() + "_" + i.ToString(), (int)mapping.PartTo);
+                info.AddValue("m_nMappedId" + axMapFile.GetObjCount() +"_"+ i.ToString(), mapping.Id);
+                info.AddValue("m_nPartFrom" + axMapFile.GetObjCount() + "_" + i.ToString(), mapping.PartFrom);
+                info.AddValue("m_nPartTo" + axMapFile.GetObjCount() + "_" + i.ToString(), mapping.PartTo);
             }
 
-            info.AddValue("m_arrItemsCount" + axMapFile.GetObjCount(), (int)m_arrItems.Count);
+            info.AddValue("m_arrItemsCount" + axMapFile.GetObjCount(), m_arrItems.Count);
             for(int i = 0; i < m_arrItems.Count; i++)
             {
                 axMapObject item = (axMapObject)m_arrItems[i];
@@ -376,7 +376,7 @@ namespace axTrans.Map
             }
 
             //ExtFunction
-            info.AddValue("m_arrExtFunctionsCount" + axMapFile.GetObjCount(), (int)m_arrExtFunctions.Count);
+            info.AddValue("m_arrExtFunctionsCount" + axMapFile.GetObjCount(), m_arrExtFunctions.Count);
             for(int i = 0; i < m_arrExtFunctions.Count; i++)
             {
                 axExtFunction extFunc = (axExtFunction)m_arrExtFunctions[i];
@@ -392,38 +392,38 @@ namespace axTrans.Map
         public virtual void GetObject( axSerializationInfo info)
         {
             axMapFile.IncObjCount();
-            info.AddValue("m_nId" + axMapFile.GetObjCount(),  (int)m_nId);
-            info.AddValue("m_strName" + axMapFile.GetObjCount(),  (string)m_strName);
+            info.AddValue("m_nId" + axMapFile.GetObjCount(),  m_nId);
+            info.AddValue("m_strName" + axMapFile.GetObjCount(),  m_strName);
             info.AddValue("m_enItemType" + axMapFile.GetObjCount(),  (int)m_enItemType);
-            info.AddValue("m_strFormat" + axMapFile.GetObjCount(),  (string)m_strFormat);
-            info.AddValue("m_strSequence" + axMapFile.GetObjCount(),  (string)m_strSequence);
-            info.AddValue("m_bRepeatPrevIfNull" + axMapFile.GetObjCount(),  (bool)m_bRepeatPrevIfNull);
+            info.AddValue("m_strFormat" + axMapFile.GetObjCount(),  m_strFormat);
+            info.AddValue("m_strSequence" + axMapFile.GetObjCount(),  m_strSequence);
+            info.AddValue("m_bRepeatPrevIfNull" + axMapFile.GetObjCount(),  m_bRepeatPrevIfNull);
             info.AddValue("m_enDataType" + axMapFile.GetObjCount(),  (int)m_enDataType);
             info.AddValue("m_enSpecialFunction" + axMapFile.GetObjCount(),  (int)m_enSpecialFunction);
             info.AddValue("m_enSpecialInstruction" + axMapFile.GetObjCount(),  (int)m_enSpecialInstruction);
             info.AddValue("m_enConditionType" + axMapFile.GetObjCount(),  (int)m_enConditionType);
-            info.AddValue("m_strCondition" + axMapFile.GetObjCount(),  (string)m_strCondition);
-            info.AddValue("m_bDefault" + axMapFile.GetObjCount(),  (bool)m_bDefault);
-            info.AddValue("m_bMandatory" + axMapFile.GetObjCount(),  (bool)m_bMandatory);
-            info.AddValue("m_strExternalParam" + axMapFile.GetObjCount(),  (string)m_strExternalParam);
-            info.AddValue("m_strValidation" + axMapFile.GetObjCount(),  (string)m_strValidation);
+            info.AddValue("m_strCondition" + axMapFile.GetObjCount(),  m_strCondition);
+            info.AddValue("m_bDefault" + axMapFile.GetObjCount(),  m_bDefault);
+            info.AddValue("m_bMandatory" + axMapFile.GetObjCount(),  m_bMandatory);
+            info.AddValue("m_strExternalParam" + axMapFile.GetObjCount(),  m_strExternalParam);
+            info.AddValue("m_strValidation" + axMapFile.GetObjCount(),  m_strValidation);
             info.AddValue("m_enValidationType" + axMapFile.GetObjCount(),  (int)m_enValidationType);
             info.AddValue("m_enValidationResult" + axMapFile.GetObjCount(),  (int)m_enValidationRes);
-            info.AddValue("m_strPluginName" + axMapFile.GetObjCount(),  (string)m_strPluginName);
+            info.AddValue("m_strPluginName" + axMapFile.GetObjCount(),  m_strPluginName);
 
-            info.AddValue("m_strScriptName" + axMapFile.GetObjCount(), (string)m_strScriptName);
+            info.AddValue("m_strScriptName" + axMapFile.GetObjCount(), m_strScriptName);
 
-            info.AddValue("m_arrMappingsCount" + axMapFile.GetObjCount(),  (int)m_arrMappings.Count);
+            info.AddValue("m_arrMappingsCount" + axMapFile.GetObjCount(),  m_arrMappings.Count);
             for(int i = 0; i < m_arrMappings.Count; i++)
             {
                 axMapMapping mapping = (axMapMapping)m_arrMappings[i];
                 
-                info.AddValue("m_nMappedId" + axMapFile.GetObjCount() +"_"+ i.ToString(),  (int)mapping.Id);
-                info.AddValue("m_nPartFrom" + axMapFile.GetObjCount() + "_" + i.ToString(), (int)mapping.PartFrom);
-                info.AddValue("m_nPartTo" + axMapFile.GetObjCount() + "_" + i.ToString(), (int)mapping.PartTo);
+                info.AddValue("m_nMappedId" + axMapFile.GetObjCount() +"_"+ i.ToString(),  mapping.Id);
+                info.AddValue("m_nPartFrom" + axMapFile.GetObjCount() + "_" + i.ToString(), mapping.PartFrom);
+                info.AddValue("m_nPartTo" + axMapFile.GetObjCount() + "_" + i.ToString(), mapping.PartTo);
             }
 
-            info.AddValue("m_arrItemsCount" + axMapFile.GetObjCount(),  (int)m_arrItems.Count);
+            info.AddValue("m_arrItemsCount" + axMapFile.GetObjCount(),  m_arrItems.Count);
             for(int i = 0; i < m_arrItems.Count; i++)
             {
                 axMapObject item = (axMapObject)m_arrItems[i];
@@ -434,7 +434,7 @@ namespace axTrans.Map
             }
 
             //ExtFunction
-            info.AddValue("m_arrExtFunctionsCount" + axMapFile.GetObjCount(),  (int)m_arrExtFunctions.Count);
+            info.AddValue("m_arrExtFunctionsCount" + axMapFile.GetObjCount(),  m_arrExtFunctions.Count);
             for(int i = 0; i < m_arrExtFunctions.Count; i++)
             {
                 axExtFunction extFunc = (axExtFunction)m_arrExtFunctions[i];
