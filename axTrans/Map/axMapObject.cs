@@ -788,8 +788,7 @@ namespace axTrans.Map
 
             for (int i = 0; i < mapObj.ItemsCount; i++)
             {
-                axMapObject item = mapObj[i];
-                RemoveAllMappingsInLoop(item);
+                RemoveAllMappingsInLoop(mapObj[i]);
             }
 
         }
