@@ -47,8 +47,8 @@ namespace axTrans.Map
 			m_arrMappings.Clear();
 			for(int i=0; i<right.m_arrMappings.Count; i++)
 			{
-				axMapMapping map = (axMapMapping)right.m_arrMappings[i];
-				m_arrMappings.Add(new axMapMapping(map));
+				axMapMapping mapping = (axMapMapping)right.m_arrMappings[i];
+				m_arrMappings.Add(new axMapMapping(mapping));
 			}
 
 			//copy items
@@ -74,7 +74,7 @@ namespace axTrans.Map
 	
 	public partial class  axMapElement
 	{
-		public axMapElement(axMapElement right, bool bKeepId):base((axMapItem)right, bKeepId)
+		public axMapElement(axMapElement right, bool bKeepId):base(right, bKeepId)
 		{
 			m_txtSearch = new axTextSearchable(right.m_txtSearch);
 		}
