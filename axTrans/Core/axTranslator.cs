@@ -226,7 +226,7 @@ namespace axTrans.Core
 			// Skip all elements until the specified element is found
 			if (m_mapRoot is axMapFileMsg)
 			{
-				axMapFileMsg fmap = (axMapFileMsg)(axMapRoot)m_mapRoot;
+				axMapFileMsg fmap = (axMapFileMsg)m_mapRoot;
 				String strSubElemSep = fmap.DetectedSubElementSep;
 				String strSubElemSep2 = fmap.SubElementSep2;
 				if (strSubElemSep != null || strSubElemSep2 != null)
