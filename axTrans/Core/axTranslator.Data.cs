@@ -42,9 +42,9 @@ namespace axTrans.Core
         /// </summary>
         public void AddData(axIDFTable idfTable, axMapObject mapObj, string strData)
         {
-            bool bPreLit = false;
-            bool bSubstract = false;
-            int nPreLitVal = 0;
+            bool bFlatOutput = false;
+            bool bFlatFound = false;
+            int nFlatIndex = 0;
 
             // Special functions, validation, sequence, format and plug-in run before storing. The
             // view and the mapped outputs both receive the transformed value.
@@ -58,18 +58,18 @@ namespace axTrans.Core
             // for each item id.
             if (mapObj.SpecialInstruction == axSpecialInstruction.FlatOutput)
             {
-                bPreLit = true;
+                bFlatOutput = true;
                 if (m_tabFlatOutput.ContainsKey(mapObj.Id))
                 {
-                    bSubstract = true;
-                    nPreLitVal = (int)m_tabFlatOutput[mapObj.Id];
+                    bFlatFound = true;
+                    nFlatIndex = (int)m_tabFlatOutput[mapObj.Id];
                 }
             }
 
             // this is the actual output to be used in the export operation
             int nCount = 0;
             for (System.Collections.IEnumerator enMapping = mapObj.GetMappedEnumerator(); enMapping.MoveNext(); nCount++)
-                if (!bPreLit || (bPreLit && nCount == nPreLitVal))
+                if (!bFlatOutput || (bFlatOutput && nCount == nFlatIndex))
                 {
                     axMapMapping mapping = (axMapMapping)enMapping.Current;
                     // PartFrom > 0 selects one sub-element of the value, counted from 1, instead
@@ -85,16 +85,16 @@ namespace axTrans.Core
 
             // Advance the rotation and wrap to 0 after the last mapping. With three mappings, the
             // indexes go 0, 1, 2, 0 and so on.
-            if (nPreLitVal == nCount-1)
-                nPreLitVal = 0;
+            if (nFlatIndex == nCount-1)
+                nFlatIndex = 0;
             else
-                nPreLitVal ++;
+                nFlatIndex ++;
 
-            if (bPreLit)
-                if (bSubstract)
-                    m_tabFlatOutput[mapObj.Id] = nPreLitVal;
+            if (bFlatOutput)
+                if (bFlatFound)
+                    m_tabFlatOutput[mapObj.Id] = nFlatIndex;
                 else
-                    m_tabFlatOutput.Add(mapObj.Id, nPreLitVal);
+                    m_tabFlatOutput.Add(mapObj.Id, nFlatIndex);
 
             // Each stored value gets its own processing sequence number, increasing across all
             // calls on this translator.
@@ -205,9 +205,9 @@ namespace axTrans.Core
             // call any external functions for manipulation of
             if (mapObj.GetExternalFunction() != null && mapObj.GetExternalFunction().Length > 0)
             {
-                axPluginCall ai_plFunc = new axPluginCall(m_plEngine,mapObj.GetExternalFunction());
+                axPluginCall pluginCall = new axPluginCall(m_plEngine,mapObj.GetExternalFunction());
 
-                strData = ai_plFunc.Execute(mapObj.Id,strData,mapObj.GetParameters());
+                strData = pluginCall.Execute(mapObj.Id,strData,mapObj.GetParameters());
             }
 
             return strData;

@@ -146,9 +146,9 @@ namespace axTrans.Core
 		}
 		private void AddDataToIDF(axIDFTable idfTable, axIDFFrame idfFrame, axMapObject mapObj, string strData, int nPosition )
 		{
-			bool bFlatOut = false;
-			bool bFFound = false;
-			int nFValue = 0;
+			bool bFlatOutput = false;
+			bool bFlatFound = false;
+			int nFlatIndex = 0;
 
 			if ( m_enTrimSpaces == axTrimSpaces.Left)
 				strData = strData.TrimStart(new Char[]{' '});
@@ -183,11 +183,11 @@ namespace axTrans.Core
 			}
 			if ( mapObj.SpecialInstruction == axSpecialInstruction.FlatOutput )
 			{
-				bFlatOut = true;
+				bFlatOutput = true;
 				if ( m_tabFlatOutput.ContainsKey(mapObj.Id) )
 				{
-					bFFound = true;
-					nFValue = (int)m_tabFlatOutput[mapObj.Id];
+					bFlatFound = true;
+					nFlatIndex = (int)m_tabFlatOutput[mapObj.Id];
 				}
 			}
 			int i=0;
@@ -196,7 +196,7 @@ namespace axTrans.Core
 				axMapMapping mmptr = (axMapMapping)enMapping.Current;
 				// For a FlatOutput item only the mapping at the current cursor position receives
 				// the value; every other item feeds all of its mappings.
-				if ( strData != null  && (!bFlatOut || bFlatOut && i == nFValue))
+				if ( strData != null  && (!bFlatOutput || bFlatOutput && i == nFlatIndex))
 					if ( mmptr.PartFrom > 0 )
 					{
 						String strElement = ExtractSubElement(strData, mmptr.PartFrom);
@@ -211,13 +211,13 @@ namespace axTrans.Core
 			// Round-robin position for FlatOutput items: each call advances to the next mapping
 			// and wraps to 0 after the last. With three mappings, successive values go to mapping
 			// 0, 1, 2, 0. The cursor is kept per item Id in m_tabFlatOutput.
-			if ( nFValue == i-1 ) nFValue = 0; else nFValue++;
-			if ( bFlatOut )
+			if ( nFlatIndex == i-1 ) nFlatIndex = 0; else nFlatIndex++;
+			if ( bFlatOutput )
 			{
-				if ( bFFound )
-					m_tabFlatOutput[mapObj.Id] = nFValue;
+				if ( bFlatFound )
+					m_tabFlatOutput[mapObj.Id] = nFlatIndex;
 				else
-					m_tabFlatOutput.Add(mapObj.Id, nFValue);
+					m_tabFlatOutput.Add(mapObj.Id, nFlatIndex);
 			}
 		}
 
