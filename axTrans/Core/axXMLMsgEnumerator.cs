@@ -136,7 +136,7 @@ namespace axTrans.Core
 		{
 			get
 			{
-				return (object)m_currSegm;
+				return m_currSegm;
 			}
 		}
 		
