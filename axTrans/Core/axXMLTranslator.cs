@@ -110,9 +110,9 @@ namespace axTrans.Core
                     }
                     if (!bEOF)
                         current = (axXMLSegment)xmlMsgEnum.Current;
-                    axMapObject message = (axMapObject)mapEnumerator.Current;
+                    axMapObject mapObj = (axMapObject)mapEnumerator.Current;
 
-                    if (message is axMapSegment)
+                    if (mapObj is axMapSegment)
                     {
                         // A matched segment is consumed only when the next map segment is reached,
                         // so the elements in between still read its values.
@@ -128,12 +128,12 @@ namespace axTrans.Core
                             break;
                         }
 
-                        axMapSegment curSeg = (axMapSegment)message;
+                        axMapSegment curSeg = (axMapSegment)mapObj;
                         // Segments match by tag name. The bookmark set here is where
                         // out-of-sequence recovery resumes.
                         if (current.SegmentName == curSeg.InternStartTag)
                         {
-                            AddData(idfTable, idf, message, current.SegmentData, 0);
+                            AddData(idfTable, idf, mapObj, current.SegmentData, 0);
                             bSegRead = true;
                             bMove = true;
                             mapEnumerator.SetBookmark(false);
@@ -142,9 +142,9 @@ namespace axTrans.Core
                             bMove = false;
                     }
 
-                    if (message is axMapElement)
+                    if (mapObj is axMapElement)
                     {
-                        axMapElement mapElem = (axMapElement)message;
+                        axMapElement mapElem = (axMapElement)mapObj;
                         // Null when the tag is absent or its value was already taken.
                         string text = (string)current[mapElem.InternStartTag];
                         if (text != null)
@@ -152,7 +152,7 @@ namespace axTrans.Core
                             // Clear the value so it is not added twice if this element comes round
                             // again.
                             current[mapElem.InternStartTag] = null;                                                
-                            AddData(idfTable, idf, message, text, 0);
+                            AddData(idfTable, idf, mapObj, text, 0);
                         }
                         bMove = false;
                     }
