@@ -265,9 +265,9 @@ namespace axTrans.Core
         /// </summary>
         public override void Read(axReader inReader, axIDFTable idfTable, axExpList expList)
         {
-            axFileReader x12File = (axFileReader)inReader;
+            axFileReader ediFile = (axFileReader)inReader;
 
-            x12File.Read();
+            ediFile.Read();
 
             axIDFFrame idf = idfTable.CreateFrame(m_mapRoot);
 
@@ -275,7 +275,7 @@ namespace axTrans.Core
             axEDIMessage ediMsg = new axEDIMessage();
             if (mapFile.AutoDetect == true)
             {
-                if (ediMsg.Detect(x12File.Buffer) == false)
+                if (ediMsg.Detect(ediFile.Buffer) == false)
                 {
                     // Stops this input with an exception rather than parsing with unset
                     // separators.
@@ -293,7 +293,7 @@ namespace axTrans.Core
                 if (mapFile.InternEscapeCharacter != null && mapFile.InternEscapeCharacter.Length > 0) ediMsg.EscapeCharacter = mapFile.InternEscapeCharacter[0];
 
             }
-            ediMsg.Read(x12File.Buffer, expList);
+            ediMsg.Read(ediFile.Buffer, expList);
 
             // Publishes the subelement separator actually in use, whether detected or configured.
             mapFile.DetectedSubElementSep = ediMsg.SubElementSep.ToString();
@@ -312,7 +312,7 @@ namespace axTrans.Core
             }
             else
             {
-                IEnumerator subElementEnum = null;
+                IEnumerator mapElementEnum = null;
 
                 bool bNext = true;
                 bool bDone = false;
@@ -340,7 +340,7 @@ namespace axTrans.Core
                         string strSegmData = ediSegment.SegmentBuffer;
                         // Caps the warning text at 80 characters plus "...".
                         if (strSegmData != null && strSegmData.Length > 80) strSegmData = strSegmData.Substring(0, 80) + "...";
-                        expList.AddWarning(ediSegment.SegmentName + " segment out of sequence or not defined. Data: [" + strSegmData + "] " + x12File.CurrFileName);
+                        expList.AddWarning(ediSegment.SegmentName + " segment out of sequence or not defined. Data: [" + strSegmData + "] " + ediFile.CurrFileName);
 
                         if (segmentEnum.MoveNext() == false) bDone = true;
                     }
@@ -358,8 +358,8 @@ namespace axTrans.Core
                         {
                             if (IsCondition(mapSegment) == true)
                             {
-                                IEnumerator arrMapCondElem = ediSegment.GetEnumerator();
-                                IEnumerator arrMapCondElem2 = mapSegment.GetEnumerator();
+                                IEnumerator condElementEnum = ediSegment.GetEnumerator();
+                                IEnumerator condMapElementEnum = mapSegment.GetEnumerator();
                                 int nCondCount = GetConditionByNumber (mapSegment);
                                 string strParent = "";
                                 // Steps both element lists together up to the condition's element
@@ -368,12 +368,12 @@ namespace axTrans.Core
                                 // it. Too few elements means the condition fails.
                                 for (int i = 0; i < nCondCount; i++)
                                 {
-                                    if (arrMapCondElem != null && arrMapCondElem2.MoveNext() && arrMapCondElem.MoveNext())
+                                    if (condElementEnum != null && condMapElementEnum.MoveNext() && condElementEnum.MoveNext())
                                     {
-                                        if (i == 0 && mapSegment.ConditionType == axConditionType.FirstAndSecondNestedItemEqualsTo) strParent = (string)arrMapCondElem.Current;
+                                        if (i == 0 && mapSegment.ConditionType == axConditionType.FirstAndSecondNestedItemEqualsTo) strParent = (string)condElementEnum.Current;
                                         if (nCondCount == i + 1)
                                         {
-                                            string strParam = (string)arrMapCondElem.Current;
+                                            string strParam = (string)condElementEnum.Current;
                                             if (mapSegment.ConditionType == axConditionType.FirstAndSecondNestedItemEqualsTo) strParam = strParent + strParam;
                                             bNext = CheckCondition(mapSegment, strParam);
 
@@ -397,7 +397,7 @@ namespace axTrans.Core
                                 // order.
                                 elementEnum = ediSegment.GetEnumerator();
                                 nElemPosition = ediSegment.Position;
-                                subElementEnum = mapSegment.GetEnumerator();
+                                mapElementEnum = mapSegment.GetEnumerator();
                                 if (segmentEnum.MoveNext() == false) bDone = true;
                                 bNext = true;
                                 // The bookmark marks the last matched segment as the point to
@@ -411,7 +411,7 @@ namespace axTrans.Core
                     {
                         // Map and data elements advance together. When either runs out,
                         // bNext=false stops filling elements for this segment.
-                        if (elementEnum != null && subElementEnum.MoveNext() && elementEnum.MoveNext())
+                        if (elementEnum != null && mapElementEnum.MoveNext() && elementEnum.MoveNext())
                         {
                             AddData(idfTable, idf, mapObject, (string)elementEnum.Current, nElemPosition);
                             bNext = true;
