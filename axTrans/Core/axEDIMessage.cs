@@ -185,7 +185,6 @@ namespace axTrans.Core
                                     // characters after j form the payload.
                                     string strLen = strBuffer.Substring(i + 1, j - i - 1);
                                     int nLen = int.Parse(strLen);
-                                    int nSegLen = nLen;
                                     int nPos = j + 1;
 
                                     axEDISegment seg=new axEDISegment ();
@@ -195,13 +194,13 @@ namespace axTrans.Core
                                     // A BIN segment stores the length text as its first element
                                     // and the raw payload as its second. SegmentData stays empty.
                                     seg.m_arrElems.Add(strLen);
-                                    seg.m_arrElems.Add(strBuffer.Substring(nPos, nSegLen));
+                                    seg.m_arrElems.Add(strBuffer.Substring(nPos, nLen));
 
                                     m_arrSegms.Add(seg);
                                     // Skips the payload plus the segment separator assumed to
                                     // follow it. Setting i to nStart+1 and the loop's i++ then
                                     // resume scanning two characters past nStart.
-                                    nStart = nPos + nSegLen + 1;
+                                    nStart = nPos + nLen + 1;
                                     i = nStart + 1;
 
                                 }
