@@ -13,7 +13,7 @@ namespace axTrans.Core
 
     public partial class axEDISegment
     {
-        public void Read(axEDIMessage x12Msg, string strBuffer, axExpList expList)
+        public void Read(axEDIMessage ediMessage, string strBuffer, axExpList expList)
         {
             m_strBuffer = strBuffer;
 
@@ -26,7 +26,7 @@ namespace axTrans.Core
             {
                 // The first field becomes the segment name. Every later field is added as an
                 // element.
-                if (m_strBuffer[curPos] == x12Msg.ElementSep && cLast != x12Msg.EscapeCharacter)
+                if (m_strBuffer[curPos] == ediMessage.ElementSep && cLast != ediMessage.EscapeCharacter)
                 {
                     if (nCount > 0)
                         m_arrElems.Add(m_strBuffer.Substring(nStart,curPos - nStart));

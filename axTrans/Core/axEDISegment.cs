@@ -80,11 +80,11 @@ namespace axTrans.Core
         /// Splits one segment's text by the element separator; the first piece is the name.
         /// nPosition is the index of the closing segment separator in the message buffer.
         /// </summary>
-        public void Read(axEDIMessage x12Msg, string strBuffer, axExpList expList, int nPosition)
+        public void Read(axEDIMessage ediMessage, string strBuffer, axExpList expList, int nPosition)
         {
             m_nPosition = nPosition;
             m_strBuffer = strBuffer;
-            List<int> removeSegs = new List<int>();
+            List<int> escapePositions = new List<int>();
             int nStart = 0;
             int nSegmElemCount = 0;
             char chrPrev = '\t';
@@ -92,9 +92,9 @@ namespace axTrans.Core
             int i;
             for (i = 0; i < strBuffer.Length; i++)
             {
-                if (strBuffer[i] == x12Msg.ElementSep && chrPrev != x12Msg.EscapeCharacter)
+                if (strBuffer[i] == ediMessage.ElementSep && chrPrev != ediMessage.EscapeCharacter)
                 {
-                    if (nSegmElemCount > 0) m_arrElems.Add(strBuffer.Substring(nStart, i - nStart).Replace(x12Msg.EscapeCharacter.ToString() + x12Msg.ElementSep, x12Msg.ElementSep.ToString()));
+                    if (nSegmElemCount > 0) m_arrElems.Add(strBuffer.Substring(nStart, i - nStart).Replace(ediMessage.EscapeCharacter.ToString() + ediMessage.ElementSep, ediMessage.ElementSep.ToString()));
                     else
                     {
                         m_strSegmName = strBuffer.Substring(nStart, i - nStart);
@@ -102,14 +102,14 @@ namespace axTrans.Core
                     }
                     nSegmElemCount++;
                     nStart = i + 1;
-                    removeSegs.Clear();
+                    escapePositions.Clear();
                 }
-                else if (strBuffer[i] == x12Msg.ElementSep  && chrPrev == x12Msg.EscapeCharacter)
+                else if (strBuffer[i] == ediMessage.ElementSep  && chrPrev == ediMessage.EscapeCharacter)
                 {
                         // Escaped separators are not split on here. The escape characters are
                         // dropped from each element as it is split; those of the last element
                         // are recorded and removed after the loop.
-                        removeSegs.Add(i - 1);
+                        escapePositions.Add(i - 1);
                 }
                 else if (nSegmElemCount == 0 && Char.IsLetterOrDigit(strBuffer[i]) == false)
                 {
@@ -124,19 +124,19 @@ namespace axTrans.Core
                     }
                 }
                 // An escaped escape character escapes nothing after it.
-                chrPrev = (chrPrev == x12Msg.EscapeCharacter && strBuffer[i] == x12Msg.EscapeCharacter) ? '\t' : strBuffer[i];
+                chrPrev = (chrPrev == ediMessage.EscapeCharacter && strBuffer[i] == ediMessage.EscapeCharacter) ? '\t' : strBuffer[i];
             }
 
             // Removes from right to left so the earlier recorded indexes stay valid.
-            for (int j = removeSegs.Count - 1; j > -1; j--)
+            for (int j = escapePositions.Count - 1; j > -1; j--)
             {
-                int z = removeSegs[j];
+                int z = escapePositions[j];
                 strBuffer = strBuffer.Remove(z, 1);
             }
 
             // The buffer shrank by one character per escape, so the end index moves back by the
             // same amount.
-            i-=removeSegs.Count ;
+            i-=escapePositions.Count ;
 
             // With no element separator the whole text is the name; otherwise the rest after the
             // last separator is the final element.
