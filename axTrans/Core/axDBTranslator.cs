@@ -429,9 +429,9 @@ namespace axTrans.Core
 		{
 			ArrayList arrQueries = new ArrayList();
 
-			for( int nDatabase=0; nDatabase < dbRoot.ItemsCount; nDatabase++ )
+			for( int nQuery=0; nQuery < dbRoot.ItemsCount; nQuery++ )
 			{
-				axMapSQLQuery queryItem = (axMapSQLQuery)dbRoot[nDatabase];
+				axMapSQLQuery queryItem = (axMapSQLQuery)dbRoot[nQuery];
 				if( queryItem.MasterQuery == strMasterQuery )
 					arrQueries.Add(queryItem);	
 			}
@@ -476,9 +476,9 @@ namespace axTrans.Core
 						for(int nParam =0; nParam < arrParamNames.Count; nParam++)
 						{
 							string strParamName = (string)arrParamNames[nParam];
-							OdbcParameter odbcParamName = lineParams.CreateOdbcParameter(strParamName);
+							OdbcParameter odbcParam = lineParams.CreateOdbcParameter(strParamName);
 
-							odbcReader.AddParameter(odbcParamName);
+							odbcReader.AddParameter(odbcParam);
 						}
 					
 					}
