@@ -122,14 +122,14 @@ namespace axTrans.Core
             // This text is the part before ';' and becomes the Formula; the part after it is the
             // Param. For "=replace(a+;b)" Formula is "a+" and Param is "b", so Replace receives the
             // regex as strFormula and the replacement as strParam.
-            string strParamBoundary = strFormula.Substring(0, n);
+            string strFormulaPart = strFormula.Substring(0, n);
             
             string strParam = null;            
             if (n >= 0) strParam = strFormula.Substring(n+1);
             // Unescaping happens only in the part after ';'; the part before it keeps any "\;" as
             // written.
             strParam = strParam.Replace("\\;",";");
-            return new axFormula(strParamBoundary, strParam);
+            return new axFormula(strFormulaPart, strParam);
             
         }
 
