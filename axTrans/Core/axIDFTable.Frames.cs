@@ -112,11 +112,11 @@ namespace axTrans.Core
                 m_arrProcSeq.Clear();
             m_nCurrId = nCurrId;
             m_arrProcSeq.Add(nCurrProcSeq);
-            long nFile = -1;
+            long nMaxProcSeq = -1;
                 foreach (long n in m_arrProcSeq)
                 {
-                    if (n > -1 && n > nFile)
-                        nFile = n;
+                    if (n > -1 && n > nMaxProcSeq)
+                        nMaxProcSeq = n;
                 }
             // Trims the list to the current value and the running maximum so the maximum is kept
             // while memory stays bounded.
@@ -124,13 +124,13 @@ namespace axTrans.Core
             {
                 m_arrProcSeq.Clear();
                 m_arrProcSeq.Add(nCurrProcSeq);
-                m_arrProcSeq.Add(nFile);
+                m_arrProcSeq.Add(nMaxProcSeq);
             }
             // A current sequence of -1 always returns -1, whatever maximum is stored.
             if (nCurrProcSeq == -1)
                 return -1;
             else
-                return nFile;
+                return nMaxProcSeq;
         }
     }
 

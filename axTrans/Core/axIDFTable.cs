@@ -157,15 +157,15 @@ namespace axTrans.Core
 		{
 			if(m_tabItemGroupsView.ContainsKey(nId))
 			{
-				axIDFGroup group_idfTable_Added = (axIDFGroup)(m_tabItemGroupsView[nId]);
+				axIDFGroup itemGroup = (axIDFGroup)(m_tabItemGroupsView[nId]);
 				// All view items use proc seq 0.
-				group_idfTable_Added.Add(strData,0,nPart);
+				itemGroup.Add(strData,0,nPart);
 			}
 			else
 			{
-				axIDFGroup group_idfTable_Added = new axIDFGroup();
-				group_idfTable_Added.Add(strData,0,nPart);
-				m_tabItemGroupsView.Add(nId, group_idfTable_Added);
+				axIDFGroup itemGroup = new axIDFGroup();
+				itemGroup.Add(strData,0,nPart);
+				m_tabItemGroupsView.Add(nId, itemGroup);
 			}
 		}
 
@@ -173,14 +173,14 @@ namespace axTrans.Core
 		{
 			if(m_tabItemGroups.ContainsKey(nId))
 			{
-				axIDFGroup group_idfTable_Added = (axIDFGroup)(m_tabItemGroups[nId]);
-				group_idfTable_Added.Add(strData, nProcSeq, nPart);
+				axIDFGroup itemGroup = (axIDFGroup)(m_tabItemGroups[nId]);
+				itemGroup.Add(strData, nProcSeq, nPart);
 			}
 			else
 			{
-				axIDFGroup group_idfTable_Added = new axIDFGroup();
-				group_idfTable_Added.Add(strData, nProcSeq, nPart);
-				m_tabItemGroups.Add(nId, group_idfTable_Added);
+				axIDFGroup itemGroup = new axIDFGroup();
+				itemGroup.Add(strData, nProcSeq, nPart);
+				m_tabItemGroups.Add(nId, itemGroup);
 			}
 		}
 
