@@ -237,7 +237,6 @@ namespace axTrans.Core
 		/// <returns>IDFItem</returns>
 		public axIDFItem GetItem (axMapObject mapObj, bool bKeepSync)
 		{
-			int nId = mapObj.Id;
 			if (m_tabItemGroups.ContainsKey (mapObj.Id))
 			{
 				axIDFGroup idfGroup = (axIDFGroup) m_tabItemGroups[mapObj.Id];
