@@ -418,8 +418,8 @@ namespace axTrans.Core
 
 			for( int nQuery =0; nQuery < arrQueries.Count; nQuery++ )
 			{
-				axMapSQLQuery queryMasterItem = (axMapSQLQuery)arrQueries[nQuery];
-				arrNames.AddRange(queryMasterItem.GetParameterNames());
+				axMapSQLQuery queryDetailItem = (axMapSQLQuery)arrQueries[nQuery];
+				arrNames.AddRange(queryDetailItem.GetParameterNames());
 			}
 			
 			return arrNames;
