@@ -73,8 +73,8 @@ namespace axTrans.Core
             {
                 // "MSH" in the first 30 characters selects fixed HL7 defaults, with a carriage
                 // return ending each segment.
-                int nStartHeader7 = strBuffer.IndexOf("MSH", 0, 30);
-                if (nStartHeader7 >= 0)
+                int nStartMSH = strBuffer.IndexOf("MSH", 0, 30);
+                if (nStartMSH >= 0)
                 {
                     m_cSegmentSep = '\r';
                     m_cElementSep = '|';
