@@ -27,8 +27,8 @@ namespace axTrans.Core
 
 			// Envelope segments never count toward the segment totals used by the SE and UNT
 			// counts.
-			String[] a = { "ISA", "GS", "GE", "IEA", "UNA", "UNB", "UNG", "UNE", "UNZ" };
-			foreach (string seg in a)
+			String[] arrEnvelopeSegs = { "ISA", "GS", "GE", "IEA", "UNA", "UNB", "UNG", "UNE", "UNZ" };
+			foreach (string seg in arrEnvelopeSegs)
 				ignorableTable.Add( seg, seg );
 		}
 
