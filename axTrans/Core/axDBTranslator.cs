@@ -418,8 +418,8 @@ namespace axTrans.Core
 
 			for( int nQuery =0; nQuery < arrQueries.Count; nQuery++ )
 			{
-				axMapSQLQuery queryMasterItem = (axMapSQLQuery)arrQueries[nQuery];
-				arrNames.AddRange(queryMasterItem.GetParameterNames());
+				axMapSQLQuery queryDetailItem = (axMapSQLQuery)arrQueries[nQuery];
+				arrNames.AddRange(queryDetailItem.GetParameterNames());
 			}
 			
 			return arrNames;
@@ -429,9 +429,9 @@ namespace axTrans.Core
 		{
 			ArrayList arrQueries = new ArrayList();
 
-			for( int nDatabase=0; nDatabase < dbRoot.ItemsCount; nDatabase++ )
+			for( int nQuery=0; nQuery < dbRoot.ItemsCount; nQuery++ )
 			{
-				axMapSQLQuery queryItem = (axMapSQLQuery)dbRoot[nDatabase];
+				axMapSQLQuery queryItem = (axMapSQLQuery)dbRoot[nQuery];
 				if( queryItem.MasterQuery == strMasterQuery )
 					arrQueries.Add(queryItem);	
 			}
@@ -476,9 +476,9 @@ namespace axTrans.Core
 						for(int nParam =0; nParam < arrParamNames.Count; nParam++)
 						{
 							string strParamName = (string)arrParamNames[nParam];
-							OdbcParameter odbcParamName = lineParams.CreateOdbcParameter(strParamName);
+							OdbcParameter odbcParam = lineParams.CreateOdbcParameter(strParamName);
 
-							odbcReader.AddParameter(odbcParamName);
+							odbcReader.AddParameter(odbcParam);
 						}
 					
 					}
