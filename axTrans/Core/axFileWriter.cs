@@ -55,13 +55,11 @@ namespace axTrans.Core
             // FileShare.None.
             Close();            
             base.Reopen();
-            axInputParams prInput = m_prInput;
-            axMap map = m_map;
             axMapFileMsg mapFile = (axMapFileMsg)m_mapRoot;
             if (mapFile.UseBuffer)
             {
                 // data path can be temp buffer, file, HTTP or FTP
-                string strDataPath = DetermineDataPath(prInput, map, mapFile);
+                string strDataPath = DetermineDataPath(m_prInput, m_map, mapFile);
                 // Buffer output needs no path, stream or connection, so nothing further is set up.
                 if (m_enProtocol == axAccessProtocol.Buffer) return;
                 // An empty path is rejected here so the File, Http and Ftp branches below can rely
@@ -70,7 +68,7 @@ namespace axTrans.Core
                 m_strDataPath = strDataPath;
                 m_prInput.CurrentOutputFile = strDataPath;
                 // Indicate current file name in the report for the success message
-                prInput.ReportItem.SetOutputReport(m_map.FileName, m_mapRoot.Name, strDataPath); 
+                m_prInput.ReportItem.SetOutputReport(m_map.FileName, m_mapRoot.Name, strDataPath); 
 
                 if (m_enProtocol == axAccessProtocol.File)
                 {
@@ -180,7 +178,7 @@ namespace axTrans.Core
                 else
                     byteBuffer = Encoding.ASCII.GetBytes(m_strBuff);
 
-                byte[] byteRes = client.UploadData(m_strDataPath, "POST", byteBuffer);
+                client.UploadData(m_strDataPath, "POST", byteBuffer);
             }
             else if (m_enProtocol == axAccessProtocol.Ftp)
             {
