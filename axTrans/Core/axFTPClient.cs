@@ -18,34 +18,34 @@ namespace axTrans.Core
             string strCon = connectString.Substring(6);
             // The last '/' separates the file name, so a URL ending in '/' leaves an empty file
             // name.
-            int n = strCon.LastIndexOf("/");
-            if (n > -1)
+            int nLastSlash = strCon.LastIndexOf("/");
+            if (nLastSlash > -1)
             {
-                m_remoteFile = strCon.Substring(n+1);
-                strCon = strCon.Substring(0,n);
+                m_remoteFile = strCon.Substring(nLastSlash+1);
+                strCon = strCon.Substring(0,nLastSlash);
             }
             else
                 return false;
 
-            int n1 = strCon.IndexOf("/");
-            if (n1 > -1)
+            int nFirstSlash = strCon.IndexOf("/");
+            if (nFirstSlash > -1)
             {
-                m_remotePath = strCon.Substring(n1);
-                strCon = strCon.Substring(0,n1);
+                m_remotePath = strCon.Substring(nFirstSlash);
+                strCon = strCon.Substring(0,nFirstSlash);
             }
             
-            int n2 = strCon.IndexOf("@");
-            // With no '@', n2 is -1 and the whole remaining text becomes the host, keeping the
+            int nAt = strCon.IndexOf("@");
+            // With no '@', nAt is -1 and the whole remaining text becomes the host, keeping the
             // default user and password.
-            m_remoteHost = strCon.Substring(n2 + 1);
-            if (n2 > 0)
+            m_remoteHost = strCon.Substring(nAt + 1);
+            if (nAt > 0)
             {
-                strCon = strCon.Substring(0,n2);                
-                int n3 = strCon.IndexOf(":");
-                if (n3 > -1)
+                strCon = strCon.Substring(0,nAt);                
+                int nColon = strCon.IndexOf(":");
+                if (nColon > -1)
                 {
-                    m_remotePass = strCon.Substring(n3 + 1);
-                    m_remoteUser = strCon.Substring(0,n3);
+                    m_remotePass = strCon.Substring(nColon + 1);
+                    m_remoteUser = strCon.Substring(0,nColon);
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace axTrans.Core
 			m_remotePort = 21;
 			m_remoteFile = "";
 			m_debug = false;
-			m_logined = false;
+			m_loggedIn = false;
 		}
 
 		public void SetRemoteFile(string remoteFile)			{	m_remoteFile = remoteFile;	}
@@ -83,7 +83,7 @@ namespace axTrans.Core
 
 		public string[] GetFileList(string mask)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}			
@@ -123,7 +123,7 @@ namespace axTrans.Core
 
 		public long GetFileSize(string fileName)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -183,7 +183,7 @@ namespace axTrans.Core
 					throw new IOException(m_reply.Substring(4));
 				}
 			}
-			m_logined = true;			
+			m_loggedIn = true;			
 			// Changes to the parsed remote path once logged in; the default "." skips this.
 			Chdir(m_remotePath);
 		} 
@@ -216,7 +216,7 @@ namespace axTrans.Core
 		
 		public void Download(string remFileName, string locFileName, bool resume)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -250,7 +250,7 @@ namespace axTrans.Core
 				}
 				if(offset > 0)
 				{
-					long pos = output.Seek(offset, SeekOrigin.Begin);
+					output.Seek(offset, SeekOrigin.Begin);
 				}
 			}
 			try
@@ -289,7 +289,7 @@ namespace axTrans.Core
 
         public string DownloadData(string remFileName)
         {
-            if(!m_logined)
+            if(!m_loggedIn)
             {
                 Login();
             }           
@@ -353,7 +353,7 @@ namespace axTrans.Core
 
         public void UploadData(string fileName, string strData)
 		{
-			if(!m_logined) 
+			if(!m_loggedIn) 
 			{
 				Login();
 			}
@@ -387,7 +387,7 @@ namespace axTrans.Core
         
 		public void Upload(string fileName, bool resume)
 		{
-			if(!m_logined) 
+			if(!m_loggedIn) 
 			{
 				Login();
 			}
@@ -444,7 +444,7 @@ namespace axTrans.Core
 
 		public void DeleteRemoteFile(string fileName)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -457,7 +457,7 @@ namespace axTrans.Core
 
 		public void RenameRemoteFile(string oldFileName, string newFileName)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -476,7 +476,7 @@ namespace axTrans.Core
 		
 		public void Mkdir(string dirName)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -489,7 +489,7 @@ namespace axTrans.Core
 
 		public void Rmdir(string dirName)
 		{
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -507,7 +507,7 @@ namespace axTrans.Core
 			{
 				return;
 			}
-			if(!m_logined)
+			if(!m_loggedIn)
 			{
 				Login();
 			}
@@ -547,7 +547,7 @@ namespace axTrans.Core
 				m_clientSocket.Close();
 				m_clientSocket = null;
 			}
-			m_logined = false;
+			m_loggedIn = false;
 		}
 
 
@@ -673,7 +673,7 @@ namespace axTrans.Core
 		int m_bytes;
 		int m_retValue;
 		bool m_debug;
-		bool m_logined;
+		bool m_loggedIn;
 		string m_reply;
 		byte[] buffer = new byte[BLOCK_SIZE];
 		Encoding ASCII = Encoding.ASCII;
