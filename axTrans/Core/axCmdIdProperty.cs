@@ -78,25 +78,21 @@ namespace axTrans.Core
 				Object[] parameters = new Object[1];
 				ParameterInfo[] aParams;
 				aParams = mi.GetParameters();
-				int nDummy=0;
-				long lDummy=0;
-				bool bDummy=true;
-				string strDummy="";
 				try
 				{
 					foreach(ParameterInfo info in aParams)
 					{
 						Type infoType = info.ParameterType;
-						if(infoType == strDummy.GetType()) {
+						if(infoType == typeof(string)) {
 							parameters[0] = idObj.Value;
 						}
-						else if(infoType == nDummy.GetType()) {
+						else if(infoType == typeof(int)) {
 							parameters[0] = int.Parse(idObj.Value);
 						}
-						else if(infoType == lDummy.GetType()) {
+						else if(infoType == typeof(long)) {
 							parameters[0] = long.Parse(idObj.Value);
 						}
-						else if(infoType == bDummy.GetType()) {
+						else if(infoType == typeof(bool)) {
 							parameters[0] = bool.Parse(idObj.Value);
 						}
 						else
