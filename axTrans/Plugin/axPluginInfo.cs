@@ -60,14 +60,11 @@ namespace axTrans.Plugin
 								continue;
 
 							MethodInfo method = (MethodInfo)info;
-							int nparams = method.GetParameters().Length;
-
 							//Only interested in the methods
 							//that take three parameters
-							bool bYN = (method.GetParameters().Length == 3);
 							// Any method with exactly three parameters is listed, whatever their
 							// types, as "file:type:method", the form PluginCall parses.
-							if (bYN)
+							if (method.GetParameters().Length == 3)
 							{
 								m_arrPlugin.Add(strShortName + ":" + 
 									type.FullName 
