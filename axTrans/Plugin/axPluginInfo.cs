@@ -63,7 +63,7 @@ namespace axTrans.Plugin
 							//Only interested in the methods
 							//that take three parameters
 							// Any method with exactly three parameters is listed, whatever their
-							// types, as "file:type:method", the form PluginCall parses.
+							// types, as "file:type:method", the form axPluginCall parses.
 							if (method.GetParameters().Length == 3)
 							{
 								m_arrPlugin.Add(strShortName + ":" + 
