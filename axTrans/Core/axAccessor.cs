@@ -156,10 +156,10 @@ namespace axTrans.Core
 			while((nIndex=strDataPath.IndexOf(m_ccId,lastPos))>-1)
 			{
 				nIndex += 2;
-				int len = strDataPath.IndexOf("%",nIndex);
-				if(len<0)
+				int nEnd = strDataPath.IndexOf("%",nIndex);
+				if(nEnd<0)
 					throw new axTrans.Exceptions.axDataPathException("Invalid macro value in the DataPath property",0);
-				string id = strDataPath.Substring(nIndex, len-nIndex);
+				string id = strDataPath.Substring(nIndex, nEnd-nIndex);
 				int nSeq=0;
 				try
 				{
