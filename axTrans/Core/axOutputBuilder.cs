@@ -63,7 +63,6 @@ namespace axTrans.Core
 
         public override void Open(axMapRoot mapRoot)
         {
-            axMapFileMsg fileMsg = (axMapFileMsg)mapRoot;
             m_fileWriter.Open(m_prInput, m_prMap);
         }
 
