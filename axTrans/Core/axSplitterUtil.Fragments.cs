@@ -117,12 +117,12 @@ namespace axTrans.Core
 									throw new axException("Error in split. Unable to find fragment end for output file name");
 
 								
-								String strIncome = strNewOutput.Substring(nIndex,nIndexEnd-nIndex);
+								String strFragName = strNewOutput.Substring(nIndex,nIndexEnd-nIndex);
 								// Names that contain invalid characters, or that are "." or "..",
 								// are rejected.
-								if(strIncome.IndexOfAny(Path.GetInvalidFileNameChars())!=-1 || strIncome=="." || strIncome=="..")
+								if(strFragName.IndexOfAny(Path.GetInvalidFileNameChars())!=-1 || strFragName=="." || strFragName=="..")
 									throw new axException("Error in split. Fragment for output file name is not a valid file name");
-								strOutFile = strOutFilePattern.Replace("*",strIncome);
+								strOutFile = strOutFilePattern.Replace("*",strFragName);
 							}
 							FileStream outFile = new FileStream(strOutFile, FileMode.Create, FileAccess.Write);
 							StreamWriter streamWriter = new StreamWriter(outFile);
