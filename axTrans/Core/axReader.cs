@@ -124,9 +124,9 @@ namespace axTrans.Core
             else
             {
                 // The part after the last backslash is used as a search pattern in that directory.
-                int nFIleIndex = strPath.LastIndexOf("\\");
-                string strDir = strPath.Substring(0, nFIleIndex + 1);
-                string strFile = strPath.Substring(nFIleIndex + 1);
+                int nLastBackslash = strPath.LastIndexOf("\\");
+                string strDir = strPath.Substring(0, nLastBackslash + 1);
+                string strFile = strPath.Substring(nLastBackslash + 1);
                 m_arrFiles = Directory.GetFiles(strDir, strFile);
                 if (m_arrFiles.Length == 0 && prInput.RuntimeMode == axRuntimeMode.Manual) throw new axDataPathException("No files found in input check the DataPath property", 0);
 
