@@ -4,13 +4,6 @@ using axTrans.Exceptions;
 
 namespace axTrans.Core
 {
-	/// <summary>
-	/// Summary description for axEdiMessage.
-	/// </summary>
-	public partial class axEDIMessage
-	{
-    }
-
     public partial class axEDISegment
     {
         public void Read(axEDIMessage ediMessage, string strBuffer, axExpList expList)
