@@ -64,6 +64,7 @@ namespace axTrans.Core
         }
         public override bool Open(axMapRoot mapRoot)
         {
+            axMapFileMsg fileMsg = (axMapFileMsg)mapRoot;
             return m_fileReader.Open(m_prInput, m_prMap);
         }
 

@@ -63,6 +63,7 @@ namespace axTrans.Core
 
         public override void Open(axMapRoot mapRoot)
         {
+            axMapFileMsg fileMsg = (axMapFileMsg)mapRoot;
             m_fileWriter.Open(m_prInput, m_prMap);
         }
 

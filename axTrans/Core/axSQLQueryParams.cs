@@ -56,7 +56,7 @@ namespace axTrans.Core
 				if(strFieldName==strName)
 				{
 					OdbcParameter param = new OdbcParameter(strName, mapField.OdbcDataType);
-					param.Value = m_arrData[i];
+					param.Value = (string)m_arrData[i];
 					param.Direction = ParameterDirection.Input;
 					return param;
 				}
